@@ -1,0 +1,11 @@
+namespace Common.Primitives.Enums
+{
+  /// <summary>
+  /// The receiver terminal kind for each platform.
+  /// </summary>
+  public enum ReceiverType
+  {
+    MtReceiver,
+    CtReceiver
+  }
+}

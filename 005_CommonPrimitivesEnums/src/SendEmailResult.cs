@@ -1,0 +1,12 @@
+namespace Common.Primitives.Enums
+{
+  /// <summary>
+  /// The outcome of sending an email. InvalidInputData is kept separate from a send failure.
+  /// </summary>
+  public enum SendEmailResult
+  {
+    Success,
+    Fail,
+    InvalidInputData
+  }
+}

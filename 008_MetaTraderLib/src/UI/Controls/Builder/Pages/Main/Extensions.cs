@@ -1,0 +1,30 @@
+using WelroTor.Lib.UI.Controls.Builder.Pages.Main;
+using WelroTor.Lib.UI.Controls.Builder.Pages.Main.Services;
+using Common.Primitives.Enums;
+using MetaTrader.Lib.UI.Controls.PathsBox;
+
+namespace MetaTrader.Lib.UI.Controls.Builder.Pages.Main
+{
+    public static class Extensions
+    {
+        /// <summary>
+        /// Only MetaTrader4 pages get a paths box; any other platform throws.
+        /// </summary>
+        public static BuilderPageMain WithPathsBox(this BuilderPageMain mailPage)
+        {
+            switch (mailPage.TargetPlatform)
+            {
+                case PlatformType.MetaTrader4:
+                    var pathsBox = new WelroTor.Lib.UI.Controls.PathsBox.PathsBox(new MtPathsBoxViewModel());
+                    mailPage.MainPanelInsert(pathsBox);
+                    // The paths box service is registered with the page so the builder can read
+                    // the chosen path.
+                    mailPage.Context.Services.Add((BuilderPageMainService)pathsBox.GetServiceForBuilder());
+                    break;
+                default:
+                    throw new System.NotSupportedException($"{nameof(WithPathsBox)} : {mailPage.TargetPlatform}");
+            }
+            return mailPage;
+        }
+    }
+}

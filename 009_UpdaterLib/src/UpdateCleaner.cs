@@ -1,0 +1,17 @@
+using System.IO;
+using Common.Constants;
+
+namespace Updater.Lib
+{
+    public static class UpdateCleaner
+    {
+        #region Methods
+
+        public static void Clear()
+        {
+            var readyFile = Path.Combine(Const.AppPath, Const.GetFile[ConstFile.Exe_Temp]);
+            if (File.Exists(readyFile)) File.Delete(readyFile);
+        }
+        #endregion Methods
+    }
+}
