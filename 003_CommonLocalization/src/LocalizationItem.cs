@@ -24,19 +24,19 @@ namespace Common.Localization
         /// After the Json edit, the matching resource dictionary entry is refreshed so bound views
         /// see the change.
         /// </summary>
-        protected override void SetValue(string value, Language lang = Default)
+        protected override void SetValue(string value, Language lang = None)
         {
             base.SetValue(value, lang);
-            if (lang == EN || lang == Default)
-                LocalizationResource.SetResource(this, value, EN);
-            if (lang == JP || lang == Default)
-                LocalizationResource.SetResource(this, value, Language.JP);
+            if (lang == English || lang == None)
+                LocalizationResource.SetResource(this, value, English);
+            if (lang == Japanese || lang == None)
+                LocalizationResource.SetResource(this, value, Language.Japanese);
         }
 
         public void UpdateResource()
         {
-            LocalizationResource.SetResource(this, EnglishValue, EN);
-            LocalizationResource.SetResource(this, JapaneseValue, Language.JP);
+            LocalizationResource.SetResource(this, EnglishValue, English);
+            LocalizationResource.SetResource(this, JapaneseValue, Language.Japanese);
         }
         /// <summary>
         /// Reads the current language; if the item has no entry yet it is pushed into the
@@ -44,10 +44,10 @@ namespace Common.Localization
         /// </summary>
         public override string ToString()
         {
-            var res = LocalizationResource.GetResource(this, Default);
+            var res = LocalizationResource.GetResource(this, None);
             if (res != null) return res;
             UpdateResource();
-            return LocalizationResource.GetResource(this, Default);
+            return LocalizationResource.GetResource(this, None);
         }
 
         public static implicit operator string(LocalizationItem item) => item.ToString();

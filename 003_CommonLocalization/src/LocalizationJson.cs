@@ -20,7 +20,7 @@ namespace Common.Localization
         private readonly JsonSerializerOptions _options;
         private bool _needSave;
 
-        public string FileLoad => GetPath[ConstPath.LocalizationExternal];
+        public string FileLoad => GetPath[ConstPath.LocalizationLoad];
         public string FileSave => GetPath[ConstPath.LocalizationSave];
 
         public LocalizationJson()
@@ -51,7 +51,7 @@ namespace Common.Localization
             _nodes.Add(item.DefaultValue, item);
             _needSave = true;
         }
-        public void Edit(LocalizationValues item, Language lang = Language.Default)
+        public void Edit(LocalizationValues item, Language lang = Language.None)
         {
             string key = item.DefaultValue;
             // Throws KeyNotFoundException if the key was never registered, so Init must precede
@@ -60,12 +60,11 @@ namespace Common.Localization
             {
                 return;
             }
+            // The node is the item itself, which already holds the new text: writing it back
+            // through the node's setter would call Edit again without end.
             if (_nodes.ContainsKey(key))
             {
-                if (lang == Language.EN || lang == Language.Default)
-                    _nodes[key].EnglishValue = item.EnglishValue;
-                if (lang == Language.JP || lang == Language.Default)
-                    _nodes[key].JapaneseValue = item.JapaneseValue;
+                _needSave = true;
             }
             else
             {

@@ -13,13 +13,13 @@ namespace Common.Localization
         protected string _japaneseValue;
         public virtual string EnglishValue 
         {
-            get => GetValue(EN);
-            set => SetValue(value, EN);
+            get => GetValue(English);
+            set => SetValue(value, English);
         }
         public virtual string JapaneseValue
         {
-            get => GetValue(JP);
-            set => SetValue(value, JP);
+            get => GetValue(Japanese);
+            set => SetValue(value, Japanese);
         }
 
         protected virtual string GetValue(Language lang)
@@ -27,21 +27,21 @@ namespace Common.Localization
             string res = default;
             switch (lang)
             {
-                case EN: res = _englishValue; break;
-                case JP: res = _japaneseValue; break;
-                // Only EN and JP are readable; Default or any other language throws.
+                case English: res = _englishValue; break;
+                case Japanese: res = _japaneseValue; break;
+                // Only English and Japanese are readable; None or any other language throws.
                 default: System.ThrowHelper.ThrowInvalidOperationException(); break;
             }
             return res;
         }
         /// <summary>
-        /// Default writes both languages at once, so one value fills every translation.
+        /// None writes both languages at once, so one value fills every translation.
         /// </summary>
-        protected virtual void SetValue(string value, Language lang = Default)
+        protected virtual void SetValue(string value, Language lang = None)
         {
-            if (lang == EN || lang == Default)
+            if (lang == English || lang == None)
                 _englishValue = value;
-            if (lang == JP || lang == Default)
+            if (lang == Japanese || lang == None)
                 _japaneseValue = value;
         }
     }

@@ -14,8 +14,8 @@ namespace Common.Localization
         public static object SearchItem(System.Type type, string name)
         {
             var field = type.GetRuntimeFields()
-                .Where(f => f.FieldType.GetInterfaces().Any(i => i == typeof(ILocalizationItem)))
-                .FirstOrDefault(f => ((ILocalizationItem)f.GetValue(null)).Name == name);
+                .Where(f => f.IsStatic && f.FieldType.GetInterfaces().Any(i => i == typeof(ILocalizationItem)))
+                .FirstOrDefault(f => ((ILocalizationItem)f.GetValue(null))?.Name == name);
             // looking in nested types
             if (field == null)
             {

@@ -20,22 +20,22 @@ namespace Common.Localization
         private static readonly Dictionary<Language, ResourceDictionary> _dictionaries;
         private static readonly List<Collection<ResourceDictionary>> _subscribers;
         public static event Action LocalizationChanged;
-        private static Language _currentLanguage = EN;
+        private static Language _currentLanguage = English;
 
         static LocalizationResource()
         {
             _dictionaries = new Dictionary<Language, ResourceDictionary>
             {
-                { EN, new ResourceDictionary() },
-                { JP, new ResourceDictionary() }
+                { English, new ResourceDictionary() },
+                { Japanese, new ResourceDictionary() }
             };
             _subscribers = new List<Collection<ResourceDictionary>>();
         }
 
         public static void UpdateView(Language language)
         {
-            // Default maps to EN so the lookup always hits a real dictionary.
-            _currentLanguage = language == Default ? EN : language;
+            // None maps to English so the lookup always hits a real dictionary.
+            _currentLanguage = language == None ? English : language;
             _subscribers.ForEach(s =>
             {
                 // Any of our dictionaries is removed before adding the new one, so a subscriber
@@ -64,14 +64,14 @@ namespace Common.Localization
         private static void ClearSubscriber(ICollection<ResourceDictionary> subscriber) =>
             _dictionaries.Where(d => subscriber.Contains(d.Value)).ForEach(d => subscriber.Remove(d.Value));
 
-        public static void SetResource(ILocalizationItem key, string value, Language lang = Default)
+        public static void SetResource(ILocalizationItem key, string value, Language lang = None)
         {
             switch (lang)
             {
-                // Default writes the same value into every language dictionary.
-                case Default: _dictionaries.ForEach(d => SetResource(d.Value, key, value)); break;
-                case EN:
-                case JP: SetResource(_dictionaries[lang], key, value); break;
+                // None writes the same value into every language dictionary.
+                case None: _dictionaries.ForEach(d => SetResource(d.Value, key, value)); break;
+                case English:
+                case Japanese: SetResource(_dictionaries[lang], key, value); break;
             }
         }
         public static void SetResource(ResourceDictionary dictionary, ILocalizationItem key, string value)
@@ -99,9 +99,9 @@ namespace Common.Localization
         /// Returns null when the key has no entry, which ToString relies on to trigger
         /// UpdateResource.
         /// </summary>
-        public static string GetResource(ILocalizationItem key, Language lang = Default)
+        public static string GetResource(ILocalizationItem key, Language lang = None)
         {
-            var res = lang == Default ? 
+            var res = lang == None ? 
                 (string)_dictionaries[_currentLanguage][key] : 
                 (string)_dictionaries[lang][key];
             return res;

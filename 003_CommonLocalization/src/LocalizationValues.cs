@@ -31,13 +31,13 @@ namespace Common.Localization
         /// <summary>
         /// The base field is set first so Json.Edit copies the new value, not the old one.
         /// </summary>
-        protected override void SetValue(string value, Language lang = Default)
+        protected override void SetValue(string value, Language lang = None)
         {
             base.SetValue(value, lang);
-            if (lang == EN || lang == Default)
-                Json.Edit(this, EN);
-            if (lang == JP || lang == Default)
-                Json.Edit(this, Language.JP);
+            if (lang == English || lang == None)
+                Json.Edit(this, English);
+            if (lang == Japanese || lang == None)
+                Json.Edit(this, Language.Japanese);
         }
     }
 }

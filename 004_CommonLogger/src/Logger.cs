@@ -25,7 +25,7 @@ namespace Common.Logger
                 // replaces Log.Logger.
                 if (!_isInstanceInit)
                 {
-                    Init(ConstPatterns.LogFile);
+                    Init(ConstPatterns.LogCopier);
                 }
                 return _instance;
             }
@@ -48,7 +48,7 @@ namespace Common.Logger
         /// </summary>
         private Logger()
         {
-            var path = Const.GetPath[ConstPath.LogDir];
+            var path = Const.GetPath[ConstPath.Logs];
 
             if (!Directory.Exists(path))
             {
@@ -109,7 +109,7 @@ namespace Common.Logger
         {
             // Each key gets its own subdirectory under LogKeysDir. A key containing path
             // separators would nest deeper.
-            var path = Path.Combine(Const.GetPath[ConstPath.LogKeysDir], key);
+            var path = Path.Combine(Const.GetPath[ConstPath.CtLogs], key);
 
             if (!Directory.Exists(path))
             {
@@ -126,7 +126,7 @@ namespace Common.Logger
                 {
                     // The file is named ".log" inside the key directory. Daily rolling adds the
                     // date to the name.
-                    logger = GetLogger($@"{path}\{".log"}");
+                    logger = GetLogger(Path.Combine(path, ".log"));
                     _loggers[key] = logger;
                 }
             }
@@ -144,7 +144,7 @@ namespace Common.Logger
                 .MinimumLevel.Information()
                 .Enrich.FromLogContext() //https://github.com/serilog/serilog/wiki/Enrichment#logcontext
                 .WriteTo.Async(x => x
-                    .File(pattern, rollingInterval: RollingInterval.Day, outputTemplate: Const.GetPattern[ConstPatterns.LogMessage], fileSizeLimitBytes: 1024 * 1024 * 1024, retainedFileCountLimit: 31),
+                    .File(pattern, rollingInterval: RollingInterval.Day, outputTemplate: Const.GetPattern[ConstPatterns.LogTemplate], fileSizeLimitBytes: 1024 * 1024 * 1024, retainedFileCountLimit: 31),
                     10000)
                 .CreateLogger();
 

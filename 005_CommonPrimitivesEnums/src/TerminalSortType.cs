@@ -44,6 +44,11 @@ namespace Common.Primitives.Enums
     /// <summary>
     /// Sort by frequency of use, up time
     /// </summary>
-    FreqOfUseUpTime
+    FreqOfUseUpTime,
+
+    /// <summary>
+    /// No sort type given: the sort type kept in the sort settings is used
+    /// </summary>
+    None
   }
 }

@@ -18,10 +18,10 @@ namespace Common.Dependency.Configs
         void Serialize(List<IExpertData> expertDataCollection = null, string filePath = null);
 
         /// <summary>
-        /// The mode decides how a single expert is merged into the stored schema; Replace is the
+        /// The mode decides how a single expert is merged into the stored schema; AddOrUpdate is the
         /// default.
         /// </summary>
-        void Serialize(IExpertData expertData, SchemaSerializeMode mode = SchemaSerializeMode.Replace, string filePath = null);
+        void Serialize(IExpertData expertData, SchemaSerializeMode mode = SchemaSerializeMode.AddOrUpdate, string filePath = null);
 
         /// <summary>
         /// Returns whether the schema was loaded.

@@ -161,14 +161,14 @@ namespace Common.Constants
             // Intervals are in milliseconds. A ProblemManagerType missing from this table throws
             // on lookup through the indexer.
             GetDefaultTimerStep = new Dictionary<ProblemManagerType, int> {
-                { ProblemManagerType.Wrong_Allowed , 1000 },
-                { ProblemManagerType.Terminal_Restart, 5000 },
-                { ProblemManagerType.Invalid_Waiting_Mt5_Profile , 5000},
-                { ProblemManagerType.Mt_Not_Installed , 2000 },
-                { ProblemManagerType.Mt_Not_Found_Window , 5000 },
-                { ProblemManagerType.Task_Not_Started , 2000 },
-                { ProblemManagerType.Mt4_Waiting_Profile , 1000 },
-                { ProblemManagerType.Receiver_Symbol_Mismatch , 5000 },
+                { ProblemManagerType.AutoTradingDllEnabled, 1000 },
+                { ProblemManagerType.TerminalLaunched, 5000 },
+                { ProblemManagerType.ChartEa, 5000},
+                { ProblemManagerType.EaVersion, 2000 },
+                { ProblemManagerType.TerminalPath, 5000 },
+                { ProblemManagerType.CopyingOrders, 2000 },
+                { ProblemManagerType.MultipleEa, 1000 },
+                { ProblemManagerType.Settings, 5000 },
 
             };
         }
