@@ -1,6 +1,7 @@
 using System.Windows;
 using Common.Constants;
 using Common.Logger;
+using WelroTor.Lib;
 
 namespace WelroTor.App
 {
@@ -15,6 +16,7 @@ namespace WelroTor.App
             base.OnStartup(e);
 
             var host = Microsoft.Extensions.Hosting.Host.CreateDefaultBuilder(e.Args)
+                .ConfigureServices(WtHostExtensions.ConfigureServices)
                 .Build();
 
             Common.Dependency.Host.Init(host);

@@ -17,6 +17,8 @@ namespace Common.Primitives.Enums
     ExecutedBuy = 9,
     BuyPending = 10,
     SellPending = 11,
-    CloseBy = 12
+    CloseBy = 12,
+    BuyStopLimit = 13,
+    SellStopLimit = 14
   }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Linq;
 using System.Xml.Serialization;
 using Common.Dependency.Data;
 using Common.Localization;
@@ -129,6 +130,20 @@ public abstract class ExpertData : IExpertData, IComparable, ICloneable, IDispos
 public void CloneBool(ExpertData clone)
 {
     clone.AutoFixProblems = AutoFixProblems;
+    clone.CloseAllPositionsOnStopTrading = CloseAllPositionsOnStopTrading;
+    clone.CopyingOrderByType = CopyingOrderByType;
+    clone.CopyModifyDeleteOAccountAllow = CopyModifyDeleteOAccountAllow;
+    clone.CopyOnlyLosingTrades = CopyOnlyLosingTrades;
+    clone.CopyOnlyProfitableTrades = CopyOnlyProfitableTrades;
+    clone.CopyPendingExecutionOrders = CopyPendingExecutionOrders;
+    clone.IsAllowedAccounts = IsAllowedAccounts;
+    clone.IsCopyCertainHours = IsCopyCertainHours;
+    clone.IsCopySpecificTime = IsCopySpecificTime;
+    clone.ProcessPendingBuyExecution = ProcessPendingBuyExecution;
+    clone.ProcessPendingSellExecution = ProcessPendingSellExecution;
+    clone.ShowAdvancedLogs = ShowAdvancedLogs;
+    clone.ShowInfoLabels = ShowInfoLabels;
+    clone.WriteLoggingFileExperts = WriteLoggingFileExperts;
     clone.CopyBuy = CopyBuy;
     clone.CopyBuyLimit = CopyBuyLimit;
     clone.CopyBuyStop = CopyBuyStop;
@@ -190,7 +205,7 @@ public bool EqualsBool(IExpertData other) =>
 	public IChartInfo ChartInfo { get; set; }
 
 	public virtual EaType EaType =>
-		EaType.Source;
+		EaType.None;
 
 	public virtual string TerminalHash =>
 		string.Empty;
@@ -260,6 +275,17 @@ public bool EqualsBool(IExpertData other) =>
 		// alters the other. This assumes ChartInfo is not null.
 		clone.ChartInfo = new ChartInfo( ChartInfo.Path );
 
+	}
+
+	/// <summary>
+	/// This expert as the scheme file holds it: an ExpertData element with the xsi:type of its class.
+	/// </summary>
+	public XElement GetXElement()
+	{
+		var document = new XDocument();
+		using ( var writer = document.CreateWriter() )
+			new XmlSerializer( typeof(ExpertData) ).Serialize( writer, this );
+		return document.Root;
 	}
 
 	object ICloneable.Clone() =>

@@ -24,7 +24,7 @@ namespace WelroTor.Lib.Services.Configs
 
     public static void CheckFolder()
     {
-      Utils.CreateDirIfNotExist(Const.GetPath[ConstPath.CONFIGURATION_PATH]);
+      Utils.CreateDirIfNotExist(Const.GetPath[ConstPath.AllConfigs]);
     }
   }
 }

@@ -44,7 +44,7 @@ namespace WelroTor.Lib.Services.Email
     {
       if (!EmailChecker.IsValid(ClientEmail))
       {
-        Logger.Error(LoggerTag.ProgramConfiguration, $"Client email is invalid: {ClientEmail}");
+        Logger.Error(LoggerTag.FC_Main, $"Client email is invalid: {ClientEmail}");
         return false;
       }
 
@@ -53,7 +53,7 @@ namespace WelroTor.Lib.Services.Email
       string[] recipientList = Recipient.Split(';');
       if (recipientList.Length < 1)
       {
-        Logger.Error(LoggerTag.ProgramConfiguration, "No recipient");
+        Logger.Error(LoggerTag.FC_Main, "No recipient");
         return false;
       }
 
@@ -61,7 +61,7 @@ namespace WelroTor.Lib.Services.Email
       {
         if (!EmailChecker.IsValid(recipient))
         {
-          Logger.Error(LoggerTag.ProgramConfiguration, $"Recipient email is invalid: {recipient}");
+          Logger.Error(LoggerTag.FC_Main, $"Recipient email is invalid: {recipient}");
           return false;
         }
       }

@@ -53,7 +53,7 @@ namespace WelroTor.Lib.Services.Email
     {
       if (invalidRequest)
       {
-        return SendEmailResult.InvalidRequest;
+        return SendEmailResult.InvalidInputData;
       }
 
       for (int i = 0; i < tryCount; i++)
@@ -65,18 +65,18 @@ namespace WelroTor.Lib.Services.Email
         }
         catch (SmtpFailedRecipientsException ex)
         {
-          Logger.Error(LoggerTag.ProgramConfiguration, ex, "Server is not responding with SendEmail");
+          Logger.Error(LoggerTag.FC_Main, ex, "Server is not responding with SendEmail");
         }
         catch (SmtpException ex)
         {
-          Logger.Error(LoggerTag.ProgramConfiguration, ex, "Failed to send email");
+          Logger.Error(LoggerTag.FC_Main, ex, "Failed to send email");
         }
         catch (Exception ex)
         {
-          Logger.Error(LoggerTag.ProgramConfiguration, ex, "Unknown email send error");
+          Logger.Error(LoggerTag.FC_Main, ex, "Unknown email send error");
         }
       }
-      return SendEmailResult.ServerError;
+      return SendEmailResult.Fail;
     }
 
     public void Dispose()

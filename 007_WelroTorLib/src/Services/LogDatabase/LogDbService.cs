@@ -15,7 +15,7 @@ namespace WelroTor.Lib.Services.LogDatabase
         /// <summary>
         /// The path is read from Const on every access.
         /// </summary>
-        private string _dbFilePath => Const.GetPath[ConstPath.LogsDatabase];
+        private string _dbFilePath => Const.GetPath[ConstPath.LogDatabase];
         private string _dbConnection => $"Data Source={_dbFilePath}";
         private string _dbTable => "Logs";
 

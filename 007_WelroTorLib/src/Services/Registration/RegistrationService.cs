@@ -27,7 +27,7 @@ namespace WelroTor.Lib.Services.Registration
             try {
                 return IntPtr.Size == 8 ? CheckRegistrationKey64(key, licenseType) : CheckRegistrationKey(key, licenseType);
             } catch (Exception e) {
-                Logger.Error(LoggerTag.Registration, e, "Registration key verification error");
+                Logger.Error(LoggerTag.FC_Registration, e, "Registration key verification error");
                 return false;
             }
         }
@@ -44,12 +44,12 @@ namespace WelroTor.Lib.Services.Registration
                 // valid. Reading Result blocks this thread until the response arrives.
                 var request = new RestRequest(string.Empty, Method.Post);
                 request.AddJsonBody(new { key, licenseType, hardwareId = GetHardwareId() });
-                var client = new RestClient(Const.GetLink[ConstLink.KeyValidatorApi]);
+                var client = new RestClient(Const.GetLink[ConstLink.ApiLicenseCheck]);
                 var responseTask =  client.ExecuteAsync(request);
                 Host.Dispatcher.BeginInvoke((Action)(() => responseTask.Wait()));
                 return responseTask.Result.StatusCode == HttpStatusCode.OK;
             } catch (Exception e) {
-                Logger.Error(LoggerTag.Registration, e, "Registration key verification error");
+                Logger.Error(LoggerTag.FC_Registration, e, "Registration key verification error");
                 return false;
             }
         }
@@ -66,7 +66,7 @@ namespace WelroTor.Lib.Services.Registration
                 disk.Get();
                 return disk["VolumeSerialNumber"].ToString()!;
             } catch (Exception e) {
-                Logger.Error(LoggerTag.Registration, e, "Could not get HDID");
+                Logger.Error(LoggerTag.FC_Registration, e, "Could not get HDID");
             }
             return (string)Unknown;
         }

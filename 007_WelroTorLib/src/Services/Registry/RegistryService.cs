@@ -29,9 +29,9 @@ namespace WelroTor.Lib.Services.Registry
         /// when only the value is missing.
         /// </summary>
         private static string GetValue([CallerMemberName] string propertyName = null!) =>
-            (string) Microsoft.Win32.Registry.GetValue(Const.GetPath[ConstPath.RegistrySettings], propertyName, string.Empty);
+            (string) Microsoft.Win32.Registry.GetValue(Const.GetPath[ConstPath.Registry], propertyName, string.Empty);
         
         private static void SetValue(string value, [CallerMemberName] string propertyName = null!) =>
-            Microsoft.Win32.Registry.SetValue(Const.GetPath[ConstPath.RegistrySettings], propertyName, value);
+            Microsoft.Win32.Registry.SetValue(Const.GetPath[ConstPath.Registry], propertyName, value);
     }
 }

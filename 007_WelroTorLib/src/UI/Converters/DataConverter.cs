@@ -19,7 +19,7 @@ namespace WelroTor.Lib.UI.Converters
         {
             if (value is DateTime v)
             {
-                return v == default(DateTime) ? new SolidColorBrush(Color.FromRgb(212, 212, 212)) : new SolidColorBrush(Color.FromRgb(34, 34, 34));
+                return v == default(DateTime) ? new SolidColorBrush(System.Windows.Media.Color.FromRgb(212, 212, 212)) : new SolidColorBrush(System.Windows.Media.Color.FromRgb(34, 34, 34));
             }
 
             throw new NotSupportedException("DateTimeForegroundConverter - value is not DateTime");

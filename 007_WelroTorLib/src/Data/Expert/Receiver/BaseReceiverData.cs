@@ -243,7 +243,7 @@ namespace WelroTor.Lib.Data.Expert.Receiver
 			DisallowedMagicNumbers = new MqlCompatibleList();
 			DisallowedSymbols = new MqlCompatibleList();
 			SymbolsMapping = initDefaultSymbolsMapping ? GetSymbolMappingWithDefault() : new SymbolNameMappingList();
-			WaitForCloseType = WaitForCloseTypes.OnTimeExpiration;
+			WaitForCloseType = WaitForCloseTypes.None;
 		}
 
 		/// <summary>

@@ -86,7 +86,7 @@ namespace WelroTor.Lib.Services.Configs.App
     public AppConfig()
     {
       // Defaults are set in the constructor, which XmlSerializer also runs when it loads.
-      LastSchemaLoadPath = Const.GetPath[ConstPath.BACKTEST_FILE];
+      LastSchemaLoadPath = Const.GetPath[ConstPath.DefaultSchemeConfig];
       _registrationService = Host.GetService<IRegistrationService>();
       _registryService = Host.GetService<IRegistryService>();
     }
@@ -105,7 +105,7 @@ namespace WelroTor.Lib.Services.Configs.App
       // A remembered schema path that no longer exists falls back to the default file.
       if (string.IsNullOrEmpty(LastSchemaLoadPath) || !System.IO.File.Exists(LastSchemaLoadPath))
       {
-        LastSchemaLoadPath = Const.GetPath[ConstPath.BACKTEST_FILE];
+        LastSchemaLoadPath = Const.GetPath[ConstPath.DefaultSchemeConfig];
       }
       BuildVersion = other.BuildVersion;
       DontShowUpdate = other.DontShowUpdate;
@@ -116,7 +116,7 @@ namespace WelroTor.Lib.Services.Configs.App
     {
       if (string.IsNullOrEmpty(filePath))
       {
-        filePath = Const.GetPath[ConstPath.APP_CONFIG_FILE];
+        filePath = Const.GetPath[ConstPath.AppConfig];
       }
 
       // Deletes and rewrites the file; errors are handled by TryAction.
@@ -137,7 +137,7 @@ namespace WelroTor.Lib.Services.Configs.App
     {
       if (string.IsNullOrEmpty(filePath))
       {
-        filePath = Const.GetPath[ConstPath.APP_CONFIG_FILE];
+        filePath = Const.GetPath[ConstPath.AppConfig];
       }
 
       if (!System.IO.File.Exists(filePath))
@@ -162,7 +162,7 @@ namespace WelroTor.Lib.Services.Configs.App
       {
         // Any load failure deletes the settings file, so the next start uses the defaults.
         System.IO.File.Delete(filePath);
-        Common.Logger.Logger.Error(Common.Logger.LoggerTag.ProgramConfiguration, ex, "Error when Deserialize");
+        Common.Logger.Logger.Error(Common.Logger.LoggerTag.FC_Main, ex, "Error when Deserialize");
       }
     }
   }

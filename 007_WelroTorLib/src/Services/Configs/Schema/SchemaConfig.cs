@@ -75,7 +75,7 @@ namespace WelroTor.Lib.Services.Configs.Schema
     /// Edits one expert in the file in place, matched by Guid, instead of rewriting the whole
     /// schema.
     /// </summary>
-    public void Serialize(IExpertData expertData, SchemaSerializeMode mode = SchemaSerializeMode.Edit, string filePath = null)
+    public void Serialize(IExpertData expertData, SchemaSerializeMode mode = SchemaSerializeMode.AddOrUpdate, string filePath = null)
     {
       filePath = PathValidate(filePath);
 
@@ -103,7 +103,7 @@ namespace WelroTor.Lib.Services.Configs.Schema
 
           switch (mode)
           {
-            case SchemaSerializeMode.Edit:
+            case SchemaSerializeMode.AddOrUpdate:
               if (item != null)
               {
                 item.ReplaceWith(data.GetXElement());
@@ -125,8 +125,14 @@ namespace WelroTor.Lib.Services.Configs.Schema
         }
       }
 
-      // With no file or no collection element, the file is rewritten holding only this expert,
-      // even in Remove mode.
+      // With no file or no collection element, the file is rewritten: in Remove mode from the
+      // working copy without this expert, otherwise holding only this expert.
+      if (mode == SchemaSerializeMode.Remove)
+      {
+        IExpertDataCollection.RemoveAll(e => e.Guid == expertData.Guid);
+        Serialize(null, filePath);
+        return;
+      }
       Serialize(new List<IExpertData> { expertData }, filePath);
     }
 
@@ -156,7 +162,7 @@ namespace WelroTor.Lib.Services.Configs.Schema
       }
       catch (InvalidOperationException ex)
       {
-        Common.Logger.Logger.Error(Common.Logger.LoggerTag.ProgramConfiguration, ex, Errors.Load.EnglishValue);
+        Common.Logger.Logger.Error(Common.Logger.LoggerTag.FC_Main, ex, Errors.Load.EnglishValue);
         // Malformed XML deletes the schema file and tells the user to set copying up again; other
         // errors keep the file.
         System.IO.File.Delete(filePath);
@@ -165,7 +171,7 @@ namespace WelroTor.Lib.Services.Configs.Schema
       }
       catch (Exception ex)
       {
-        Common.Logger.Logger.Error(Common.Logger.LoggerTag.ProgramConfiguration, ex, "Error when Deserialize");
+        Common.Logger.Logger.Error(Common.Logger.LoggerTag.FC_Main, ex, "Error when Deserialize");
         return false;
       }
     }

@@ -20,10 +20,10 @@ namespace WelroTor.Lib.Services.Configs.SettingsTemplate
 
     public static void CheckFolder()
     {
-      Utils.CreateDirIfNotExist(Const.GetPath[ConstPath.TEMPLATE_DIRECTORY]);
+      Utils.CreateDirIfNotExist(Const.GetPath[ConstPath.Templates]);
     }
 
-    public string TemplateFolderPath => Const.GetPath[ConstPath.TEMPLATE_DIRECTORY];
+    public string TemplateFolderPath => Const.GetPath[ConstPath.Templates];
 
     public void DeleteTemplateFile(string templateName, TradingPlatform platform, EaType expertType)
     {
@@ -43,9 +43,9 @@ namespace WelroTor.Lib.Services.Configs.SettingsTemplate
       {
         bool tp = platform switch
         {
-          TradingPlatform.TradingService => t.IExpertData.TradingPlatform == TradingPlatform.TradingService,
-          TradingPlatform.MT4           => t.IExpertData.TradingPlatform <= TradingPlatform.MT5,
-          TradingPlatform.MT5           => t.IExpertData.TradingPlatform <= TradingPlatform.MT5,
+          TradingPlatform.CTrader => t.IExpertData.TradingPlatform == TradingPlatform.CTrader,
+          TradingPlatform.Mt4Terminal           => t.IExpertData.TradingPlatform <= TradingPlatform.Mt5Terminal,
+          TradingPlatform.Mt5Terminal           => t.IExpertData.TradingPlatform <= TradingPlatform.Mt5Terminal,
           _                             => false
         };
 
@@ -98,7 +98,7 @@ namespace WelroTor.Lib.Services.Configs.SettingsTemplate
         }
         catch (Exception ex)
         {
-          Logger.Info(LoggerTag.ProgramConfiguration, $"Template download error directory path : {TemplateFolderPath} error: {ex.Message}");
+          Logger.Info(LoggerTag.FC_Main, $"Template download error directory path : {TemplateFolderPath} error: {ex.Message}");
         }
       }
 #endif
@@ -114,16 +114,16 @@ namespace WelroTor.Lib.Services.Configs.SettingsTemplate
 
       switch (platform)
       {
-        case TradingPlatform.TradingService:
-          entryPlatform = TradingPlatform.TradingService.ToString();
+        case TradingPlatform.CTrader:
+          entryPlatform = TradingPlatform.CTrader.ToString();
           break;
 
-        case TradingPlatform.MT4:
-          entryPlatform = TradingPlatform.MT4.ToString().Replace("4", string.Empty);
+        case TradingPlatform.Mt4Terminal:
+          entryPlatform = TradingPlatform.Mt4Terminal.ToString().Replace("4", string.Empty);
           break;
 
-        case TradingPlatform.MT5:
-          entryPlatform = TradingPlatform.MT5.ToString().Replace("5", string.Empty);
+        case TradingPlatform.Mt5Terminal:
+          entryPlatform = TradingPlatform.Mt5Terminal.ToString().Replace("5", string.Empty);
           break;
 
         default:

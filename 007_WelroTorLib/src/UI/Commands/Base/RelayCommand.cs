@@ -72,8 +72,7 @@ namespace WelroTor.Lib.UI.Commands.Base
 
         public void Execute(object parameter)
         {
-            // A parameter that is not an object[] is never passed through. The same holds for any
-            // unresolved slot; T then receives its default.
+            // An unresolved parameter gives T its default.
             if(RelayCommandHelper.TryGetParameters(parameter, _types, out var parameters))
                 _execute.Invoke((T)parameters![0]);
             else
@@ -184,21 +183,18 @@ namespace WelroTor.Lib.UI.Commands.Base
     public static class RelayCommandHelper
     {
         /// <summary>
-        /// Returns true only when the parameter is an object[] and every expected slot resolved to
-        /// a non-null value. Example: {Button, MouseButtonEventArgs, "Hour"} with types {string,
+        /// Returns true only when every expected slot resolved to a non-null value. Example: {Button, MouseButtonEventArgs, "Hour"} with types {string,
         /// MouseEventArgs}. Button is not in the first position's type, so the search path runs.
         /// "Hour" matches string, and MouseButtonEventArgs matches as a subclass.
         /// </summary>
         public static bool TryGetParameters(object parameter, Type[] types, out object[]? parameters)
         {
-            // The array must hold at least as many items as there are types, otherwise indexing in
-            // CheckTypeError throws.
-            if (parameter is object[] objects)
-                parameters = CheckTypeError(objects, types) ?
-                    ParseType(objects, types) :
-                    objects.Take(types.Length).ToArray();
-            else
-                parameters = null;
+            // A single value that is not an object[] is taken as a one-item array.
+            if (parameter is not object[] objects)
+                objects = new[] { parameter };
+            parameters = CheckTypeError(objects, types) ?
+                ParseType(objects, types) :
+                objects.Take(types.Length).ToArray();
 
             // The comparison with false makes a null array count as failure.
             return parameters?.Any(p => p == null) == false;
@@ -211,7 +207,7 @@ namespace WelroTor.Lib.UI.Commands.Base
         /// </summary>
         private static bool CheckTypeError(System.Collections.Generic.IList<object> parameters, System.Collections.Generic.IEnumerable<Type> types)
         {
-            return types.Where((t, i) => parameters[i]?.GetType() != t ||
+            return types.Where((t, i) => i >= parameters.Count || parameters[i]?.GetType() != t ||
                                          parameters.Count(p => p?.GetType() == t) != 1).Any(); 
         }
 

@@ -35,7 +35,7 @@ namespace WelroTor.Lib.Data.Expert.CTrader.Receiver
         /// The hash is taken from the lower-cased Guid text, the same way as for the source data.
         /// </summary>
         public override string TerminalHash => Utils.SpecialHash(Guid.ToString ().ToLower());
-        public override EaType EaType => EaType.Receiver;
+        public override EaType EaType => EaType.CtReceiver;
         public override TradingPlatform TradingPlatform => TradingPlatform.CTrader;
 
         #endregion Public Properties
@@ -143,7 +143,7 @@ namespace WelroTor.Lib.Data.Expert.CTrader.Receiver
 
         public void CloneNumber(CtReceiverData clone)
         {
-            base.CloneBool(clone);
+            base.CloneNumber(clone);
 
             clone.CtAccountId = this.CtAccountId;
             clone.CtExpiry = this.CtExpiry;

@@ -19,7 +19,7 @@ namespace WelroTor.Lib.Data.Expert.CTrader.Source
         /// same hash whatever the case of its string form.
         /// </summary>
         public override string TerminalHash => Utils.SpecialHash(Guid.ToString ().ToLower ());
-        public override EaType EaType => EaType.Source;
+        public override EaType EaType => EaType.CtSource;
         public override TradingPlatform TradingPlatform => TradingPlatform.CTrader;
 
         #endregion Public Properties
@@ -143,7 +143,7 @@ namespace WelroTor.Lib.Data.Expert.CTrader.Source
 
         public void CloneNumber(CtSourceData clone)
         {
-            base.CloneBool(clone);
+            base.CloneNumber(clone);
             clone.CtAccountId = this.CtAccountId;
             clone.CtExpiry = this.CtExpiry;
             clone.CtLogin = this.CtLogin;

@@ -10,7 +10,7 @@ namespace WelroTor.Lib.Data.Expert.MetaTrader.Receiver
 	[System.Xml.Serialization.XmlRoot("ReceiverData")]
 	public class ReceiverData : BaseReceiverData
 	{
-		public override EaType EaType => EaType.MetaTraderReceiver;
+		public override EaType EaType => EaType.MtReceiver;
 
 		/// <summary>
 		/// Lower-cased like the sender's hash, so a sender and a receiver on the same terminal path
@@ -35,19 +35,19 @@ namespace WelroTor.Lib.Data.Expert.MetaTrader.Receiver
 		{
 			// The "64" subfolder is used only for 64-bit terminals. An empty segment is skipped by
 			// Path.Combine.
-			return Path.Combine(Const.GetPath[ConstPath.Experts_WelroTor_MetaTrader], Is64Bit ? "64" : string.Empty, Const.GetFile[ConstFile.MetaTrader_Receiver_Dll]);
+			return Path.Combine(Const.GetPath[ConstPath.Files], Is64Bit ? "64" : string.Empty, Const.GetFile[ConstFile.MtReceiverEACpp_DLL]);
 		}
 
 		public override string GetExpertFile()
 		{
-			string dir = Const.GetPath[ConstPath.Experts_WelroTor_MetaTrader];
+			string dir = Const.GetPath[ConstPath.Files];
 			// Any platform other than MetaTrader 4 or 5 throws.
 			switch (TradingPlatform)
 			{
-			case TradingPlatform.MetaTrader4:
-				return Path.Combine(dir, Const.GetFile[ConstFile.Mt4_Receiver_Ex4]);
-			case TradingPlatform.MetaTrader5:
-				return Path.Combine(dir, Const.GetFile[ConstFile.Mt5_Receiver_Ex5]);
+			case TradingPlatform.Mt4Terminal:
+				return Path.Combine(dir, Const.GetFile[ConstFile.MtReceiverEA_EX4]);
+			case TradingPlatform.Mt5Terminal:
+				return Path.Combine(dir, Const.GetFile[ConstFile.MtReceiverEA_EX5]);
 			}
 			throw new System.NotSupportedException();
 		}

@@ -16,7 +16,7 @@ namespace WelroTor.Lib.Data.Expert.MetaTrader.Source
 	[System.Xml.Serialization.XmlRoot("SourceData")]
 	public class SourceData : BaseSourceData
 	{
-		public override EaType EaType => EaType.MetaTraderSource;
+		public override EaType EaType => EaType.MtSource;
 
 		/// <summary>
 		/// The path is lower-cased before hashing, so paths that differ only in letter case give
@@ -43,19 +43,19 @@ namespace WelroTor.Lib.Data.Expert.MetaTrader.Source
 		{
 			// On a 64-bit terminal the DLL is looked for in a "64" subfolder. Path.Combine ignores
 			// an empty segment, so the 32-bit DLL comes from the folder itself.
-			return Path.Combine(Const.GetPath[ConstPath.Experts_WelroTor_MetaTrader], Is64Bit ? "64" : string.Empty, Const.GetFile[ConstFile.MetaTrader_Source_Dll]);
+			return Path.Combine(Const.GetPath[ConstPath.Files], Is64Bit ? "64" : string.Empty, Const.GetFile[ConstFile.MtSourceEACpp_DLL]);
 		}
 
 		public override string GetExpertFile()
 		{
-			string dir = Const.GetPath[ConstPath.Experts_WelroTor_MetaTrader];
+			string dir = Const.GetPath[ConstPath.Files];
 			// Only MetaTrader 4 and 5 have a sender file. Any other platform throws.
 			switch (TradingPlatform)
 			{
-			case TradingPlatform.MetaTrader4:
-				return Path.Combine(dir, Const.GetFile[ConstFile.Mt4_Source_Ex4]);
-			case TradingPlatform.MetaTrader5:
-				return Path.Combine(dir, Const.GetFile[ConstFile.Mt5_Source_Ex5]);
+			case TradingPlatform.Mt4Terminal:
+				return Path.Combine(dir, Const.GetFile[ConstFile.MtSourceEA_EX4]);
+			case TradingPlatform.Mt5Terminal:
+				return Path.Combine(dir, Const.GetFile[ConstFile.MtSourceEA_EX5]);
 			}
 			throw new NotSupportedException();
 		}
