@@ -11,12 +11,12 @@ namespace WelroTor.Tests.Common
         [Fact]
         public void EveryMemberResolvesInItsTable()
         {
-            Assert.Empty(Enum.GetValues<ConstLink>().Where(l => !Const.GetLink.ContainsKey(l)));
-            Assert.Empty(Enum.GetValues<ConstFile>().Where(f => !Const.GetFile.ContainsKey(f)));
-            Assert.Empty(Enum.GetValues<ConstPath>().Where(p => !Const.GetPath.ContainsKey(p)));
-            Assert.Empty(Enum.GetValues<ConstPatterns>().Where(p => !Const.GetPattern.ContainsKey(p)));
-            Assert.Empty(Enum.GetValues<ProblemManagerType>()
-                .Where(t => t != ProblemManagerType.None && !Const.GetDefaultTimerStep.ContainsKey(t)));
+            Assert.All(Enum.GetValues<ConstLink>(), l => Assert.True(Const.GetLink.ContainsKey(l), l.ToString()));
+            Assert.All(Enum.GetValues<ConstFile>(), f => Assert.True(Const.GetFile.ContainsKey(f), f.ToString()));
+            Assert.All(Enum.GetValues<ConstPath>(), p => Assert.True(Const.GetPath.ContainsKey(p), p.ToString()));
+            Assert.All(Enum.GetValues<ConstPatterns>(), p => Assert.True(Const.GetPattern.ContainsKey(p), p.ToString()));
+            Assert.All(Enum.GetValues<ProblemManagerType>().Where(t => t != ProblemManagerType.None),
+                t => Assert.True(Const.GetDefaultTimerStep.ContainsKey(t), t.ToString()));
         }
     }
 }

@@ -18,6 +18,12 @@ namespace WelroTor.Lib.Services.Email
     private const string ROBOT_EMAIL = "robot@copier-support.example";
     private const string PASSWORD = "<SMTP_PASSWORD>";
 
+    /// <summary>
+    /// The SMTP server; a run or test on another machine points these at its own server.
+    /// </summary>
+    public static string SmtpHost { get; set; } = HOST;
+    public static int SmtpPort { get; set; } = PORT;
+
     private readonly MailMessage _mailMessage;
     private readonly SmtpClient _smtpClient;
 
@@ -33,7 +39,7 @@ namespace WelroTor.Lib.Services.Email
         return;
       }
 
-      _smtpClient = new SmtpClient(HOST, PORT)
+      _smtpClient = new SmtpClient(SmtpHost, SmtpPort)
       {
         EnableSsl = ENABLE_SSL,
         Credentials = new NetworkCredential(ROBOT_EMAIL, PASSWORD),

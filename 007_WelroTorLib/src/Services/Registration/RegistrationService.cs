@@ -46,7 +46,6 @@ namespace WelroTor.Lib.Services.Registration
                 request.AddJsonBody(new { key, licenseType, hardwareId = GetHardwareId() });
                 var client = new RestClient(Const.GetLink[ConstLink.ApiLicenseCheck]);
                 var responseTask =  client.ExecuteAsync(request);
-                Host.Dispatcher.BeginInvoke((Action)(() => responseTask.Wait()));
                 return responseTask.Result.StatusCode == HttpStatusCode.OK;
             } catch (Exception e) {
                 Logger.Error(LoggerTag.FC_Registration, e, "Registration key verification error");

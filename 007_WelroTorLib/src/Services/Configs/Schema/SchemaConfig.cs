@@ -166,7 +166,7 @@ namespace WelroTor.Lib.Services.Configs.Schema
         // Malformed XML deletes the schema file and tells the user to set copying up again; other
         // errors keep the file.
         System.IO.File.Delete(filePath);
-        UI.Windows.Modal.ModalWindow.ShowInfo(Errors.Load);
+        ShowLoadError();
         return false;
       }
       catch (Exception ex)
@@ -175,6 +175,11 @@ namespace WelroTor.Lib.Services.Configs.Schema
         return false;
       }
     }
+
+    /// <summary>
+    /// A method of its own, so that loading a scheme needs no window type until an error is shown.
+    /// </summary>
+    private static void ShowLoadError() => UI.Windows.Modal.ModalWindow.ShowInfo(Errors.Load);
 
     public class Errors : LocalizationNode
     {
