@@ -2,6 +2,7 @@ using System.Windows;
 using Common.Constants;
 using Common.Logger;
 using WelroTor.Lib;
+using MetaTrader.Lib;
 
 namespace WelroTor.App
 {
@@ -17,6 +18,7 @@ namespace WelroTor.App
 
             var host = Microsoft.Extensions.Hosting.Host.CreateDefaultBuilder(e.Args)
                 .ConfigureServices(WtHostExtensions.ConfigureServices)
+                .ConfigureServices(MtHostExtensions.ConfigureServices)
                 .Build();
 
             Common.Dependency.Host.Init(host);

@@ -31,6 +31,16 @@ namespace Common.Primitives.Enums
     /// </summary>
     TerminalPathError,
 
+    /// <summary>
+    /// A terminal check found a problem that can be fixed.
+    /// </summary>
+    Problem,
+
+    /// <summary>
+    /// The terminal's settings are wrong (its path), which no fix here can correct.
+    /// </summary>
+    SettingsProblem,
+
     Warning
   }
 }

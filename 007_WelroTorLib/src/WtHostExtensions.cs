@@ -24,6 +24,7 @@ namespace WelroTor.Lib
             services.AddSingleton<IRegistrationService, RegistrationService>();
             services.AddSingleton<ISettingsTemplateService, SettingsTemplateService>();
             services.AddSingleton<ILogDbService, LogDbService>();
+            services.AddSingleton<Copier2Common.IMtConnect, Copier2Common.MtHttpMessageService>();
         }
     }
 }

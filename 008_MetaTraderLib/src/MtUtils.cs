@@ -119,13 +119,13 @@ namespace MetaTrader.Lib
 
         public static bool IsLaunched(string terminalPath)
         {
-            Logger.Info(LoggerTag.MtTerminal, $"Check if terminal is launched with path {terminalPath}");
+            Logger.Info(LoggerTag.MT_Utils, $"Check if terminal is launched with path {terminalPath}");
             return GetTerminalProcess(GetTerminalExe(terminalPath), true) != null;
         }
 
         public static Process GetTerminalProcess(string terminalExePath, bool isWriteLog = true)
         {
-            Logger.Info(LoggerTag.MtTerminal, $"GetTerminalProcess with terminal exe path {terminalExePath}");
+            Logger.Info(LoggerTag.MT_Utils, $"GetTerminalProcess with terminal exe path {terminalExePath}");
             var processes = Process.GetProcessesByName("terminal").ToList();
             processes.AddRange(Process.GetProcessesByName("terminal64"));
             foreach (var process in processes)
@@ -145,12 +145,12 @@ namespace MetaTrader.Lib
                 catch (Win32Exception ex)
                 {
                     // Need Administrator permission for program to access to process.
-                    Logger.Error(LoggerTag.MtTerminal, ex,
+                    Logger.Error(LoggerTag.MT_Utils, ex,
                         $"Has not access to process with id {process.Id} and name {process.ProcessName}");
                 }
                 catch (Exception e)
                 {
-                    Logger.Error(LoggerTag.MtTerminal, e, nameof(GetTerminalProcess));
+                    Logger.Error(LoggerTag.MT_Utils, e, nameof(GetTerminalProcess));
                 }
 
             return null;
@@ -186,7 +186,7 @@ namespace MetaTrader.Lib
                 }
                 catch (Exception ex)
                 {
-                    Logger.Error(LoggerTag.TaskScheduler, ex,
+                    Logger.Error(LoggerTag.MT_StartTerminal, ex,
                         $"Error when try to create process windows task scheduler for terminal path {terminalPath}");
                 }
 
@@ -221,7 +221,7 @@ namespace MetaTrader.Lib
             }
             catch (Exception ex)
             {
-                Logger.Error(LoggerTag.MtTerminal, ex, "Error when ShutDown");
+                Logger.Error(LoggerTag.MT_Utils, ex, "Error when ShutDown");
             }
         }
 
@@ -245,7 +245,7 @@ namespace MetaTrader.Lib
             }
             catch (Exception ex)
             {
-                Logger.Error(LoggerTag.MtTerminal, ex, "Error when StopTerminal");
+                Logger.Error(LoggerTag.MT_Utils, ex, "Error when StopTerminal");
             }
         }
         #endregion
@@ -278,7 +278,7 @@ namespace MetaTrader.Lib
         {
             switch (terminalDataFolderType)
             {
-                case TerminalDataFolderType.Root:
+                case TerminalDataFolderType.Root_Terminal:
                     return mtRootPath;
                 case TerminalDataFolderType.Roaming:
                     return GetTerminalPathInRoamingFolder(mtRootPath);
@@ -294,7 +294,7 @@ namespace MetaTrader.Lib
                 return string.Empty;
             }
 
-            var terminalRoot = Path.Combine(Const.GetPath[ConstPath.TerminalRoot], "Terminal");
+            var terminalRoot = Path.Combine(Const.GetPath[ConstPath.MetaQuote], "Terminal");
             if (!Directory.Exists(terminalRoot))
             {
                 return string.Empty;
@@ -339,7 +339,7 @@ namespace MetaTrader.Lib
                 return false;
             }
 
-            var originFilePath = Path.Combine(originFileDir, Const.GetFile[ConstFile.Origin]);
+            var originFilePath = Path.Combine(originFileDir, Const.GetFile[ConstFile.Origin_TXT]);
             if (!File.Exists(originFilePath))
             {
                 return false;
@@ -412,7 +412,7 @@ namespace MetaTrader.Lib
             var chartSymbol = DefaultMtSymbols.FirstOrDefault() ?? "EURUSD";
             if (string.IsNullOrWhiteSpace(terminalDataFolder) || !Directory.Exists(terminalDataFolder))
             {
-                Logger.Info(LoggerTag.MtTerminal,
+                Logger.Info(LoggerTag.MT_Utils,
                     $"GetSymbolFromDefaultChartOrDataFolder wrong path to directory {terminalDataFolder}");
                 return chartSymbol;
             }
@@ -470,19 +470,19 @@ namespace MetaTrader.Lib
             }
             catch (IOException ex)
             {
-                Logger.Error(LoggerTag.MtTerminal, ex, "Failed to read character from charts");
+                Logger.Error(LoggerTag.MT_Utils, ex, "Failed to read character from charts");
             }
 
             return chartSymbol;
         }
 
-        public static string GetLastProfilePath(string terminalPath, TradingPlatform platform = TradingPlatform.MT4)
+        public static string GetLastProfilePath(string terminalPath, TradingPlatform platform = TradingPlatform.Mt4Terminal)
         {
             switch (platform)
             {
-                case TradingPlatform.MT4:
+                case TradingPlatform.Mt4Terminal:
                     return GetLastProfileMt4Path(terminalPath);
-                case TradingPlatform.MT5:
+                case TradingPlatform.Mt5Terminal:
                     return GetLastProfileMt5Path(terminalPath);
                 default:
                     throw new InvalidOperationException();
@@ -497,7 +497,7 @@ namespace MetaTrader.Lib
                 return string.Empty;
             }
 
-            return Path.Combine(roamingPath, Const.GetPath[ConstPath.DirProfilesMT5]);
+            return Path.Combine(roamingPath, Const.GetPath[ConstPath.Mt4Profiles]);
         }
 
         private static string GetLastProfileMt4Path(string terminalPath)
@@ -506,17 +506,17 @@ namespace MetaTrader.Lib
             {
                 var terminalProfilesPath = GetTerminalProfilesPath(terminalPath);
                 var roamingProfileLogPath = !string.IsNullOrEmpty(terminalProfilesPath)
-                    ? Path.Combine(terminalProfilesPath, Const.GetFile[ConstFile.Profile])
+                    ? Path.Combine(terminalProfilesPath, Const.GetFile[ConstFile.LastProfile_INI])
                     : null;
 
                 var virtualProfilesPath = TerminalVirtualProfilesPath(terminalPath);
                 var virtualProfileLogPath = !string.IsNullOrEmpty(virtualProfilesPath)
-                    ? Path.Combine(virtualProfilesPath, Const.GetFile[ConstFile.Profile])
+                    ? Path.Combine(virtualProfilesPath, Const.GetFile[ConstFile.LastProfile_INI])
                     : null;
 
                 var roamingProfileFolder = GetRoamingProfileFolder(terminalPath);
                 var profileLogPathAtRoaming = !string.IsNullOrEmpty(roamingProfileFolder)
-                    ? Path.Combine(roamingProfileFolder, Const.GetFile[ConstFile.Profile])
+                    ? Path.Combine(roamingProfileFolder, Const.GetFile[ConstFile.LastProfile_INI])
                     : null;
 
                 // Among the data-folder, VirtualStore and roaming profile markers, the newest
@@ -595,8 +595,8 @@ namespace MetaTrader.Lib
             }
             catch (Exception e)
             {
-                Logger.Error(LoggerTag.MtTerminal, e,
-                    $"Error where GetLastProfilePath with terminal path {terminalPath} and trading platform {TradingPlatform.MT4}");
+                Logger.Error(LoggerTag.MT_Utils, e,
+                    $"Error where GetLastProfilePath with terminal path {terminalPath} and trading platform {TradingPlatform.Mt4Terminal}");
             }
 
             // Reached on any error or when no marker gives a name; may return null for an empty
@@ -627,7 +627,7 @@ namespace MetaTrader.Lib
                 return null;
             }
 
-            return Path.Combine(terminalPath, Const.GetPath[ConstPath.DirProfilesMT5]);
+            return Path.Combine(terminalPath, Const.GetPath[ConstPath.Mt4Profiles]);
         }
 
         private static string TerminalVirtualProfilesPath(string terminalPath)
@@ -639,16 +639,16 @@ namespace MetaTrader.Lib
 
             if (!HasVirtualFolder(terminalPath))
             {
-                return Path.Combine(terminalPath, Const.GetPath[ConstPath.DirProfilesMT5]);
+                return Path.Combine(terminalPath, Const.GetPath[ConstPath.Mt4Profiles]);
             }
 
             var virtualTerminalPath = GetTerminalPathInVirtualStoreOrEmptyString(terminalPath);
             if (!string.IsNullOrEmpty(virtualTerminalPath) && Directory.Exists(virtualTerminalPath))
             {
-                return Path.Combine(virtualTerminalPath, Const.GetPath[ConstPath.DirProfilesMT5]);
+                return Path.Combine(virtualTerminalPath, Const.GetPath[ConstPath.Mt4Profiles]);
             }
 
-            return Path.Combine(terminalPath, Const.GetPath[ConstPath.DirProfilesMT5]);
+            return Path.Combine(terminalPath, Const.GetPath[ConstPath.Mt4Profiles]);
         }
 
         private static bool HasVirtualFolder(string terminalPath)
@@ -694,8 +694,8 @@ namespace MetaTrader.Lib
 
         private static string ProfilePath(string terminalPath)
         {
-            var profile = GetMT5DefaultProfile(Path.Combine(terminalPath, Const.GetPath[ConstPath.DirOriginMT5]));
-            var profilePath = Path.Combine(terminalPath, Const.GetPath[ConstPath.MQL5], profile);
+            var profile = GetMT5DefaultProfile(Path.Combine(terminalPath, Const.GetPath[ConstPath.Mt5ConfigCommon]));
+            var profilePath = Path.Combine(terminalPath, Const.GetPath[ConstPath.Mt5Profiles], profile);
             return profilePath;
         }
 
@@ -723,7 +723,7 @@ namespace MetaTrader.Lib
             }
             catch (Exception e)
             {
-                Logger.Error(LoggerTag.MtTerminal, e,
+                Logger.Error(LoggerTag.MT_Utils, e,
                     $"Error where GetMT5DefaultProfile with config file {configFile}");
             }
 
@@ -739,19 +739,19 @@ namespace MetaTrader.Lib
             if (string.IsNullOrWhiteSpace(roamingPath) || !Directory.Exists(roamingPath))
                 return ProfilePath(terminalPath);
 
-            var t1 = LastModifyPath(Path.Combine(terminalPath, Const.GetPath[ConstPath.DirOriginMT5]), TradingPlatform.MT5);
-            var t2 = LastModifyPath(roamingPath, TradingPlatform.MT5);
+            var t1 = LastModifyPath(Path.Combine(terminalPath, Const.GetPath[ConstPath.Mt5ConfigCommon]), TradingPlatform.Mt5Terminal);
+            var t2 = LastModifyPath(roamingPath, TradingPlatform.Mt5Terminal);
 
-            Logger.Info(LoggerTag.MtTerminal,
+            Logger.Info(LoggerTag.MT_Utils,
                 $"GetLastProfileMt5Path terminalPath: {terminalPath}, roamingPath: {roamingPath}");
             // A tie, including both sides having no files (default DateTime), picks the roaming
             // folder.
             return ProfilePath(t1 > t2 ? terminalPath : roamingPath);
         }
 
-        private static DateTime LastModifyPath(string path, TradingPlatform platform = TradingPlatform.MT5)
+        private static DateTime LastModifyPath(string path, TradingPlatform platform = TradingPlatform.Mt5Terminal)
         {
-            if (platform == TradingPlatform.MT5)
+            if (platform == TradingPlatform.Mt5Terminal)
             {
                 if (Directory.Exists(path))
                 {
@@ -861,14 +861,14 @@ namespace MetaTrader.Lib
             chartsPath = GetLastProfileMt5Path(terminalDataFolderPath);
             if (string.IsNullOrWhiteSpace(chartsPath))
             {
-                Logger.Info(LoggerTag.MtTerminal,
+                Logger.Info(LoggerTag.MT_Utils,
                     $"Install expert mt5 error, empty charts path, terminalDataFolderPath: {terminalDataFolderPath}");
                 return false;
             }
 
             if (!Directory.Exists(chartsPath))
             {
-                Logger.Error(LoggerTag.MtTerminal, $"Charts directory not exists, path: {chartsPath}");
+                Logger.Error(LoggerTag.MT_Utils, $"Charts directory not exists, path: {chartsPath}");
                 return false;
             }
 
@@ -908,7 +908,7 @@ namespace MetaTrader.Lib
                 return null;
             }
 
-            var pathForm = Path.Combine(mqlFilesFolder, Const.GetFile[ConstFile.FormActiveSymbol]);
+            var pathForm = Path.Combine(mqlFilesFolder, Const.GetFile[ConstFile.AllSymbols_CSV]);
             if (!File.Exists(pathForm))
             {
                 return null;
@@ -927,7 +927,7 @@ namespace MetaTrader.Lib
             }
 
             // An unknown platform combines to dataFolder\Files.
-            var mqlFolderPath = Path.Combine(dataFolder, platform == TradingPlatform.MT4 ? "MQL4" : platform == TradingPlatform.MT5 ? "MQL5" : string.Empty, "Files");
+            var mqlFolderPath = Path.Combine(dataFolder, platform == TradingPlatform.Mt4Terminal ? "MQL4" : platform == TradingPlatform.Mt5Terminal ? "MQL5" : string.Empty, "Files");
             if (!Directory.Exists(mqlFolderPath))
             {
                 return string.Empty;

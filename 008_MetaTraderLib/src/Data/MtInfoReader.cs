@@ -68,7 +68,7 @@ public class MtInfoReader : IMtInfoReader
         {
             // Any failure is logged and swallowed; fields already assigned before the failure stay
             // set.
-            Logger.Error(LoggerTag.FailedLoadTerminalInfo, ex, "Failed to load new terminal data");
+            Logger.Error(LoggerTag.MT_Error, ex, "Failed to load new terminal data");
         }
     }
 
@@ -119,11 +119,11 @@ public class MtInfoReader : IMtInfoReader
         // Path.Combine discards earlier segments if dataFolderPath is rooted, so the result may
         // simply be under dataFolderPath.
         return Path.Combine(
-            Const.GetPath[ConstPath.MqlFilesMetaTradersResult],
+            Const.GetPath[ConstPath.MetaQuote],
             "Terminal",
             dataFolderPath,
             $"MQL{mqlNum}",
             "Files",
-            Const.GetFile[ConstFile.MtInfoData]);
+            Const.GetFile[ConstFile.AccountInfo_CSV]);
     }
 }

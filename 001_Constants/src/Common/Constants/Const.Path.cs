@@ -30,6 +30,7 @@ namespace Common.Constants
         Mt4Profiles,
         Mt5Profiles,
         Mt5ConfigCommon,
+        CopierFolder,
         CtLogs
     }
 }

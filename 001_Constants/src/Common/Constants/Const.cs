@@ -210,6 +210,7 @@ namespace Common.Constants
                 { ConstPath.AllSymbols, Path.Combine(AppPath, FILES_DIR, GetFile[ConstFile.AllSymbols_EX5]) },
                 { ConstPath.AppData, Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), WELROTOR, "AppLogs") },
                 { ConstPath.MetaQuote, Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "MetaQuotes") },
+                { ConstPath.CopierFolder, Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), WELROTOR) },
 
                 { ConstPath.Mt4Profiles, "profiles" },
                 { ConstPath.Mt5Profiles, Path.Combine("MQL5", "Profiles", "Charts") },

@@ -39,7 +39,7 @@ namespace MetaTrader.Lib.Services.Charts
                 return;
             }
 
-            Logger.Info(LoggerTag.ChartWriter, "Encoding for chart: " + Encoding.Default.BodyName);
+            Logger.Info(LoggerTag.MT_Utils, "Encoding for chart: " + Encoding.Default.BodyName);
 
             // No XML declaration is written, and the system ANSI code page is used so the terminal
             // and ChartReader read the same bytes back.

@@ -47,7 +47,7 @@ namespace MetaTrader.Lib.Services.Charts
             set => _charts = value;
         }
 
-        public ChartsWorker(string mtFolder, TradingPlatform tradingPlatform = TradingPlatform.Mt4)
+        public ChartsWorker(string mtFolder, TradingPlatform tradingPlatform = TradingPlatform.Mt4Terminal)
         {
             _mtFolder = mtFolder;
             _platform = tradingPlatform;
@@ -106,9 +106,9 @@ namespace MetaTrader.Lib.Services.Charts
             {
                 // On Mt4 the expert is placed on a new chart file in the last profile; nothing is
                 // written until Save is called.
-                case TradingPlatform.Mt4:
+                case TradingPlatform.Mt4Terminal:
                 {
-                    var chartName = MtUtils.GetNameForNewChart(MtUtils.GetLastProfilePath(_mtFolder, TradingPlatform.Mt4));
+                    var chartName = MtUtils.GetNameForNewChart(MtUtils.GetLastProfilePath(_mtFolder, TradingPlatform.Mt4Terminal));
                     // No free chart name means no chart is created and the request is silently
                     // dropped.
                     if (string.IsNullOrWhiteSpace(chartName))
@@ -122,7 +122,7 @@ namespace MetaTrader.Lib.Services.Charts
                     Charts.Add(chart);
                     break;
                 }
-                case TradingPlatform.Mt5:
+                case TradingPlatform.Mt5Terminal:
                     MtUtils.InstallExpertMT5(_mtFolder, expert.Name, chartSymbol);
                     break;
             }
@@ -138,7 +138,7 @@ namespace MetaTrader.Lib.Services.Charts
                 fileName = chartName;
             }
 
-            var chart = new Chart(Path.Combine(MtUtils.GetLastProfilePath(_mtFolder, TradingPlatform.Mt4), fileName))
+            var chart = new Chart(Path.Combine(MtUtils.GetLastProfilePath(_mtFolder, TradingPlatform.Mt4Terminal), fileName))
             {
                 Symbol = symbol ?? MtUtils.GetSymbolFromDefaultChartOrDataFolder(_mtFolder)
             };
@@ -180,7 +180,7 @@ namespace MetaTrader.Lib.Services.Charts
         {
             // Mt5 charts are installed directly by SetupExpertOnTheNewChart, so nothing is written
             // here.
-            if (_platform == TradingPlatform.Mt5)
+            if (_platform == TradingPlatform.Mt5Terminal)
             {
                 return;
             }

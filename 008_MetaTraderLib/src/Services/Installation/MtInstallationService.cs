@@ -71,7 +71,7 @@ namespace MetaTrader.Lib.Services.Installation
         {
             try
             {
-                Logger.Info(LoggerTag.APP_DATA, "Installation was started");
+                Logger.Info(LoggerTag.MT_Installation, "Installation was started");
 
                 List<MtInstaller> InstallData()
                 {
@@ -101,7 +101,7 @@ namespace MetaTrader.Lib.Services.Installation
                     // and the restart list all use this single list.
                     var allInstallers = new List<MtInstaller>(CreateSourcesInstallers().Concat(CreateReceiversInstallers()));
 
-                    Logger.Info(LoggerTag.APP_DATA, "All terminal installers was created successfully!");
+                    Logger.Info(LoggerTag.MT_Installation, "All terminal installers was created successfully!");
 
                     return allInstallers;
 
@@ -109,10 +109,10 @@ namespace MetaTrader.Lib.Services.Installation
                     {
                         sources.ForEach(sourceData =>
                         {
-                            Logger.Info(LoggerTag.APP_DATA, "Create installer for source terminal");
+                            Logger.Info(LoggerTag.MT_Installation, "Create installer for source terminal");
 
-                            Logger.Info(LoggerTag.APP_DATA, "Create installer for source " + sourceData.NameInScheme + " (" + sourceData.MtPath + ")");
-                            Logger.Info(LoggerTag.APP_DATA, string.Format("Receivers count = {0}", sourceData.Receivers.Count));
+                            Logger.Info(LoggerTag.MT_Installation, "Create installer for source " + sourceData.NameInScheme + " (" + sourceData.MtPath + ")");
+                            Logger.Info(LoggerTag.MT_Installation, string.Format("Receivers count = {0}", sourceData.Receivers.Count));
 
                             for (var i = 0; i < sourceData.Receivers.Count; i++)
                             {
@@ -122,27 +122,27 @@ namespace MetaTrader.Lib.Services.Installation
                                         sourceData.Receivers[i].Guid, sourceData.NameInScheme)
                                     : string.Format("Receiver {0} : {1} ({2})", i, terminal.ExpertData.NameInScheme,
                                         terminal.ExpertData.MtPath);
-                                Logger.Info(LoggerTag.APP_DATA, text);
+                                Logger.Info(LoggerTag.MT_Installation, text);
                             }
                         });
 
                         receivers.ForEach(receiverData =>
                         {
-                            Logger.Info(LoggerTag.APP_DATA, "Create installer for receiver terminal");
+                            Logger.Info(LoggerTag.MT_Installation, "Create installer for receiver terminal");
 
-                            Logger.Info(LoggerTag.APP_DATA, "Create installer for receiver " + receiverData.NameInScheme + " (" + receiverData.MtPath + ")");
+                            Logger.Info(LoggerTag.MT_Installation, "Create installer for receiver " + receiverData.NameInScheme + " (" + receiverData.MtPath + ")");
                         });
                     }
 
                     IEnumerable<MtInstaller> CreateSourcesInstallers()
                     {
-                        Logger.Info(LoggerTag.APP_DATA, "Create installers for source terminals");
+                        Logger.Info(LoggerTag.MT_Installation, "Create installers for source terminals");
 
                         var installers = new List<MtInstaller>();
                         foreach (var sourceData in sources)
                         {
-                            Logger.Info(LoggerTag.APP_DATA, "Create installer for source " + sourceData.NameInScheme + " (" + sourceData.MtPath + ")");
-                            Logger.Info(LoggerTag.APP_DATA, string.Format("Receivers count = {0}", sourceData.Receivers.Count));
+                            Logger.Info(LoggerTag.MT_Installation, "Create installer for source " + sourceData.NameInScheme + " (" + sourceData.MtPath + ")");
+                            Logger.Info(LoggerTag.MT_Installation, string.Format("Receivers count = {0}", sourceData.Receivers.Count));
 
                             // Logs each receiver GUID that cannot be resolved in the schema. The
                             // source installer is still created.
@@ -154,7 +154,7 @@ namespace MetaTrader.Lib.Services.Installation
                                         sourceData.Receivers[i].Guid, sourceData.NameInScheme)
                                     : string.Format("Receiver {0} : {1} ({2})", i, terminal.ExpertData.NameInScheme,
                                         terminal.ExpertData.MtPath);
-                                Logger.Info(LoggerTag.APP_DATA, text);
+                                Logger.Info(LoggerTag.MT_Installation, text);
                             }
 
                             installers.Add(new MtInstaller(sourceData));
@@ -165,12 +165,12 @@ namespace MetaTrader.Lib.Services.Installation
 
                     IEnumerable<MtInstaller> CreateReceiversInstallers()
                     {
-                        Logger.Info(LoggerTag.APP_DATA, "Create installers for receiver terminals");
+                        Logger.Info(LoggerTag.MT_Installation, "Create installers for receiver terminals");
 
                         var installers = new List<MtInstaller>();
                         foreach (var receiverData in receivers)
                         {
-                            Logger.Info(LoggerTag.APP_DATA, "Create installer for receiver " + receiverData.NameInScheme + " (" + receiverData.MtPath + ")");
+                            Logger.Info(LoggerTag.MT_Installation, "Create installer for receiver " + receiverData.NameInScheme + " (" + receiverData.MtPath + ")");
 
                             installers.Add(new MtInstaller(receiverData));
                         }
@@ -181,24 +181,24 @@ namespace MetaTrader.Lib.Services.Installation
 
                 void PrepareActionsForTerminals(IEnumerable<MtInstaller> allTerminalInstallers)
                 {
-                    Logger.Info(LoggerTag.APP_DATA, "Prepare actions for terminal installers.");
+                    Logger.Info(LoggerTag.MT_Installation, "Prepare actions for terminal installers.");
 
                     // Each installer prepares its own actions independently, so the order across
                     // terminals is not fixed. The restart check below must run after this, since
                     // it reads InstallActions.
                     Parallel.ForEach(allTerminalInstallers, terminalInstaller =>
                     {
-                        Logger.Info(LoggerTag.APP_DATA, "Prepare actions for terminal " + terminalInstaller.ExpertData.NameInScheme);
+                        Logger.Info(LoggerTag.MT_Installation, "Prepare actions for terminal " + terminalInstaller.ExpertData.NameInScheme);
                         terminalInstaller.PrepareActionsForThisTerminal();
-                        Logger.Info(LoggerTag.APP_DATA, "All actions for terminal " + terminalInstaller.ExpertData.NameInScheme + " was prepared");
+                        Logger.Info(LoggerTag.MT_Installation, "All actions for terminal " + terminalInstaller.ExpertData.NameInScheme + " was prepared");
                     });
 
-                    Logger.Info(LoggerTag.APP_DATA, "All actions for terminal installers was prepared.");
+                    Logger.Info(LoggerTag.MT_Installation, "All actions for terminal installers was prepared.");
                 }
 
                 IList<MtInstaller> GetTerminalsForRestart(IEnumerable<MtInstaller> allTerminalInstallers)
                 {
-                    Logger.Info(LoggerTag.APP_DATA, "Get terminals for restart");
+                    Logger.Info(LoggerTag.MT_Installation, "Get terminals for restart");
 
                     // A restart is needed only for a terminal that is running now and has at least
                     // one action marked ShouldRestartTerminal. Terminals that are not running are
@@ -206,7 +206,7 @@ namespace MetaTrader.Lib.Services.Installation
                     var terminalsForRestart = allTerminalInstallers.Where(p => MtUtils.IsLaunched(p.ExpertData.MtPath)
                     && p.InstallActions.Any(installAction => installAction.ShouldRestartTerminal)).ToList();
 
-                    terminalsForRestart.ForEach(r => Logger.Info(LoggerTag.APP_DATA, "Need to restart terminal " + r.ExpertData.NameInScheme + " (" + r.ExpertData.MtPath + ")"));
+                    terminalsForRestart.ForEach(r => Logger.Info(LoggerTag.MT_Installation, "Need to restart terminal " + r.ExpertData.NameInScheme + " (" + r.ExpertData.MtPath + ")"));
 
                     return terminalsForRestart;
                 }
@@ -222,7 +222,7 @@ namespace MetaTrader.Lib.Services.Installation
 
                     if (UserAllowsToRestartTerminals())
                     {
-                        Logger.Info(LoggerTag.APP_DATA, "Allowed to close terminals");
+                        Logger.Info(LoggerTag.MT_Installation, "Allowed to close terminals");
 
                         CLoseAllMt4Terminals();
                     }
@@ -296,7 +296,7 @@ namespace MetaTrader.Lib.Services.Installation
 
                 void PerformAllInstallActions(IEnumerable<MtInstaller> allTerminalInstallers)
                 {
-                    Logger.Info(LoggerTag.APP_DATA, "Start copying files...");
+                    Logger.Info(LoggerTag.MT_Installation, "Start copying files...");
 
                     // Files for different terminals are copied in parallel. This runs only after
                     // the close step, so restart-bound terminals are already shut down.
@@ -329,7 +329,7 @@ namespace MetaTrader.Lib.Services.Installation
                     }
                 }
 
-                Logger.Info(LoggerTag.APP_DATA, "Installation was finished");
+                Logger.Info(LoggerTag.MT_Installation, "Installation was finished");
 
 
                 if (showMessages)
@@ -362,7 +362,7 @@ namespace MetaTrader.Lib.Services.Installation
         /// </summary>
         private static string GetTerminalProcessOwner(string terminalPath)
         {
-            Process process = MtUtils.GetTerminalProcess(MtUtils.GetTerminalExe(terminalPath), logIfNot: true);
+            Process process = MtUtils.GetTerminalProcess(MtUtils.GetTerminalExe(terminalPath), isWriteLog: true);
             if (process != null)
             {
                 try
@@ -381,7 +381,7 @@ namespace MetaTrader.Lib.Services.Installation
                 }
                 catch (Exception e)
                 {
-                    Logger.Error(LoggerTag.APP_DATA, e, "Error terminal process owner");
+                    Logger.Error(LoggerTag.MT_Installation, e, "Error terminal process owner");
                 }
             }
 

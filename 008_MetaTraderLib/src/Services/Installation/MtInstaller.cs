@@ -76,34 +76,34 @@ namespace MetaTrader.Lib.Services.Installation
             if (ExpertData == null || string.IsNullOrWhiteSpace(ExpertData.MtPath))
                 return;
 
-            Logger.Info(LoggerTag.Installation, "Getting data folder of terminal");
+            Logger.Info(LoggerTag.MT_Installation, "Getting data folder of terminal");
             var terminalDataFolderPath = ExpertData.MtPath;
             // The local functions capture terminalDataFolderPath by reference, so this first pass
             // uses MtPath and the second pass uses the roaming folder.
             InternalPrepareActions();
-            Logger.Info(LoggerTag.Installation, "Getting data folder of terminal in roaming");
+            Logger.Info(LoggerTag.MT_Installation, "Getting data folder of terminal in roaming");
             terminalDataFolderPath = MtUtils.GetPathOfTerminalDataFolderByType(ExpertData.MtPath,
                 TerminalDataFolderType.Roaming);
             // No roaming folder means only the first pass runs.
             if (string.IsNullOrEmpty(terminalDataFolderPath))
                 return;
-            Logger.Info(LoggerTag.Installation, $"Roaming data folder of terminal is {terminalDataFolderPath}");
+            Logger.Info(LoggerTag.MT_Installation, $"Roaming data folder of terminal is {terminalDataFolderPath}");
             InternalPrepareActions();
 
             // Step order matters: the config action comes first and the service action last, and
             // PerformInstallActions keeps that order.
             void InternalPrepareActions()
             {
-                Logger.Info(LoggerTag.Installation, "Preparing features values for EA");
+                Logger.Info(LoggerTag.MT_Installation, "Preparing features values for EA");
                 InstallActions.Add(GetConfigureExpertAction());
 
-                Logger.Info(LoggerTag.Installation, "Preparing actions with copying files into terminal folder");
+                Logger.Info(LoggerTag.MT_Installation, "Preparing actions with copying files into terminal folder");
                 InstallActions.AddRange(GetCopyMtFilesActions());
 
-                Logger.Info(LoggerTag.Installation, "Preparing actions with charts");
+                Logger.Info(LoggerTag.MT_Installation, "Preparing actions with charts");
                 InstallActions.AddRange(GetChartsInstallActions());
 
-                Logger.Info(LoggerTag.Installation, "Preparing action with services");
+                Logger.Info(LoggerTag.MT_Installation, "Preparing action with services");
                 InstallActions.AddRange(GetServicesInstallActions(terminalDataFolderPath));
             }
 
@@ -112,9 +112,9 @@ namespace MetaTrader.Lib.Services.Installation
             {
                 switch (ExpertData.EaType)
                 {
-                    case EaType.Source:
+                    case EaType.MtSource:
                         return new ConfigSourceWriter(ExpertData as SourceData, terminalDataFolderPath);
-                    case EaType.Receiver:
+                    case EaType.MtReceiver:
                         return new ConfigReceiverWriter(ExpertData as ReceiverData, terminalDataFolderPath);
                     // Only Source and Receiver can be configured. Any other type stops preparation
                     // with an exception.
@@ -139,7 +139,7 @@ namespace MetaTrader.Lib.Services.Installation
                 if (Directory.Exists(Path.Combine(terminalDataFolderPath, "MQL5")))
                 {
                     string exePath;
-                    string terminalExeFilePath = Path.Combine(terminalDataFolderPath, Const.GetFile[ConstFile.TerminalOfTerminalDataFolder]);
+                    string terminalExeFilePath = Path.Combine(terminalDataFolderPath, Const.GetFile[ConstFile.Origin_TXT]);
                     // Without the pointer file, the terminal executable is looked for under MtPath
                     // itself. Otherwise the first line of that file is used as the executable
                     // folder.
@@ -186,29 +186,29 @@ namespace MetaTrader.Lib.Services.Installation
                     if (!(ExpertData is SourceData) && !(ExpertData is ReceiverData))
                         throw new InvalidDataException("ExpertData type is not supported");
 
-                    string filesPath = Const.GetPath[ConstPath.InstallationFiles];
+                    string filesPath = Const.GetPath[ConstPath.Files];
                     string expertFilePathMt4;
                     string expertFilePathMt5;
                     string expertFilePathLibMt5;
                     switch (ExpertData)
                     {
                         case SourceData _:
-                            expertFilePathMt4 = Path.Combine(filesPath, Const.GetFile[ConstFile.Mt4SourceExpert]);
-                            expertFilePathMt5 = Path.Combine(filesPath, Const.GetFile[ConstFile.Mt5SourceExpert]);
+                            expertFilePathMt4 = Path.Combine(filesPath, Const.GetFile[ConstFile.MtSourceEA_EX4]);
+                            expertFilePathMt5 = Path.Combine(filesPath, Const.GetFile[ConstFile.MtSourceEA_EX5]);
                             // Only MT5 on 64-bit takes the library from the "64" subfolder. Every
                             // other case uses the root copy.
                             if (osBit == "64" && mtVersion == 5)
-                                expertFilePathLibMt5 = Path.Combine(filesPath, "64", Const.GetFile[ConstFile.Mt5DllSourceExpert]);
+                                expertFilePathLibMt5 = Path.Combine(filesPath, "64", Const.GetFile[ConstFile.MtSourceEACpp_DLL]);
                             else
-                                expertFilePathLibMt5 = Path.Combine(filesPath, Const.GetFile[ConstFile.Mt5DllSourceExpert]);
+                                expertFilePathLibMt5 = Path.Combine(filesPath, Const.GetFile[ConstFile.MtSourceEACpp_DLL]);
                             break;
                         case ReceiverData _:
-                            expertFilePathMt4 = Path.Combine(filesPath, Const.GetFile[ConstFile.Mt4ReceiverExpert]);
-                            expertFilePathMt5 = Path.Combine(filesPath, Const.GetFile[ConstFile.Mt5ReceiverExpert]);
+                            expertFilePathMt4 = Path.Combine(filesPath, Const.GetFile[ConstFile.MtReceiverEA_EX4]);
+                            expertFilePathMt5 = Path.Combine(filesPath, Const.GetFile[ConstFile.MtReceiverEA_EX5]);
                             if (osBit == "64" && mtVersion == 5)
-                                expertFilePathLibMt5 = Path.Combine(filesPath, "64", Const.GetFile[ConstFile.Mt5DllReceiverExpert]);
+                                expertFilePathLibMt5 = Path.Combine(filesPath, "64", Const.GetFile[ConstFile.MtReceiverEACpp_DLL]);
                             else
-                                expertFilePathLibMt5 = Path.Combine(filesPath, Const.GetFile[ConstFile.Mt5DllReceiverExpert]);
+                                expertFilePathLibMt5 = Path.Combine(filesPath, Const.GetFile[ConstFile.MtReceiverEACpp_DLL]);
                             break;
                         default:
                             throw new NotSupportedException($"{nameof(SetFilesToCopy)} : {ExpertData.GetHashCode()}");
@@ -221,22 +221,22 @@ namespace MetaTrader.Lib.Services.Installation
                         new MtFile
                         {
                             SourceFilePath = mtVersion == 5 ? expertFilePathMt5 : expertFilePathMt4,
-                            FileType = MtFileType.Expert
+                            FileType = MtFileType.ExpertAdvisor
                         },
                         new MtFile
                         {
                             SourceFilePath = expertFilePathLibMt5,
-                            FileType = MtFileType.SharedLibrary
+                            FileType = MtFileType.Library
                         }
                     });
                     // The service file exists only for MT5.
                     if (mtVersion == 5)
                     {
-                        var servicePathName = Path.Combine(filesPath, Const.GetFile[ConstFile.Service]);
+                        var servicePathName = Path.Combine(filesPath, Const.GetFile[ConstFile.AllSymbols_EX5]);
                         filesToCopy.Add(new MtFile()
                         {
                             SourceFilePath = servicePathName,
-                            FileType = MtFileType.Service
+                            FileType = MtFileType.Services
                         });
                     }
                 }
@@ -263,7 +263,7 @@ namespace MetaTrader.Lib.Services.Installation
             List<IInstallAction> GetChartsInstallActions()
             {
                 string expertName = GetNewExpertName(ExpertData.EaType);
-                Logger.Info(LoggerTag.Installation, "Try to get charts with " + expertName);
+                Logger.Info(LoggerTag.MT_Installation, "Try to get charts with " + expertName);
                 var chartsWithNewExperts = GetChartsByExpertName(terminalDataFolderPath, expertName);
                 var mainChartWithExpert = GetChart();
                 // Every other chart already running this expert counts as a duplicate and is
@@ -284,7 +284,7 @@ namespace MetaTrader.Lib.Services.Installation
                     }
                     else if (Directory.Exists(Path.Combine(terminalDataFolderPath, "MQL4")) || (!terminalDataFolderPath.Equals(terminalPathInRoamingFolder) && Directory.Exists(Path.Combine(terminalPathInRoamingFolder, "MQL4"))))
                     {
-                        Logger.Info(LoggerTag.Installation,
+                        Logger.Info(LoggerTag.MT_Installation,
                             "There where no old charts with appropriate EA type so we will create a new one");
                         mainChartWithExpert = GetNewChartWithExpert(terminalDataFolderPath, expertName);
                         result.Add(new ChartInstallAction(mainChartWithExpert));
@@ -299,14 +299,14 @@ namespace MetaTrader.Lib.Services.Installation
                 // Source and Receiver at once.
                 if (chartsToChange.Count > 0)
                 {
-                    Logger.Info(LoggerTag.Installation,
+                    Logger.Info(LoggerTag.MT_Installation,
                         $"Need to remove {chartsToChange.Count} charts with clone installed WelroTor EAs");
                     chartsToRemove.AddRange(chartsToChange);
                 }
 
                 if (chartsWithOppositeExpert.Count > 0)
                 {
-                    Logger.Info(LoggerTag.Installation,
+                    Logger.Info(LoggerTag.MT_Installation,
                         $"Need to remove {chartsWithOppositeExpert.Count} charts with installed opposite WelroTor EAs(to remove cyclicality)");
                     chartsToRemove.AddRange(chartsWithOppositeExpert);
                 }
@@ -343,9 +343,9 @@ namespace MetaTrader.Lib.Services.Installation
             {
                 switch (eaType)
                 {
-                    case EaType.Source:
+                    case EaType.MtSource:
                         return "SourceEA";
-                    case EaType.Receiver:
+                    case EaType.MtReceiver:
                         return "ReceiverEA";
                     default:
                         throw new ArgumentOutOfRangeException("eaType is not supported in GetNewExpertName");
@@ -357,11 +357,11 @@ namespace MetaTrader.Lib.Services.Installation
                 EaType oppositeExpert;
                 switch (ExpertData.EaType)
                 {
-                    case EaType.Source:
-                        oppositeExpert = EaType.Receiver;
+                    case EaType.MtSource:
+                        oppositeExpert = EaType.MtReceiver;
                         break;
-                    case EaType.Receiver:
-                        oppositeExpert = EaType.Source;
+                    case EaType.MtReceiver:
+                        oppositeExpert = EaType.MtSource;
                         break;
                     default:
                         throw new NotSupportedException($"{nameof(GetOppositeExpertsWhichShouldBeRemoved)} : " +
@@ -375,19 +375,19 @@ namespace MetaTrader.Lib.Services.Installation
             {
                 List<IInstallAction> actionsServices = new List<IInstallAction>();
                 // Services are enabled only for MT5 platforms that have an MQL5 folder.
-                if (ExpertData.TradingPlatform != TradingPlatform.Mt5)
+                if (ExpertData.TradingPlatform != TradingPlatform.Mt5Terminal)
                     return actionsServices;
                 if (string.IsNullOrWhiteSpace(dataPath) || !Directory.Exists(Path.Combine(dataPath, "MQL5")))
                     return actionsServices;
 
-                actionsServices.Add(new ServiceEnableAction(dataPath, "AllSymbols", Const.GetFile[ConstFile.Service]));
+                actionsServices.Add(new ServiceEnableAction(dataPath, "AllSymbols", Const.GetFile[ConstFile.AllSymbols_EX5]));
                 return actionsServices;
             }
         }
 
         public void PerformInstallActions()
         {
-            Logger.Info(LoggerTag.Installation, "Start installation actions for terminal " + ExpertData.NameInScheme);
+            Logger.Info(LoggerTag.MT_Installation, "Start installation actions for terminal " + ExpertData.NameInScheme);
 
             try
             {
@@ -398,7 +398,7 @@ namespace MetaTrader.Lib.Services.Installation
             catch (UnauthorizedAccessException unEx)
             {
                 ModalWindow.Show(new InfoBox((string)CannotGetAccess, ExpertData.MtPath, (string)PleaseMove), AccessError);
-                Logger.Error(LoggerTag.Installation, unEx, "Error unauthorized access");
+                Logger.Error(LoggerTag.MT_Installation, unEx, "Error unauthorized access");
             }
         }
 
@@ -415,7 +415,7 @@ namespace MetaTrader.Lib.Services.Installation
             }
             catch (Exception e)
             {
-                Logger.Info(LoggerTag.Installation, "Can not get chart with expert name: " + e.Message);
+                Logger.Info(LoggerTag.MT_Installation, "Can not get chart with expert name: " + e.Message);
             }
 
             return chartsWithExpert;
@@ -458,10 +458,10 @@ namespace MetaTrader.Lib.Services.Installation
                 .Where(chart =>
                     chart.Expert != null &&
                     (chart.Expert.Name == "SourceEA"
-                        ? EaType.Source
+                        ? EaType.MtSource
                         : chart.Expert.Name == "ReceiverEA"
-                            ? EaType.Receiver
-                            : EaType.Unknown) == eaType).ToList();
+                            ? EaType.MtReceiver
+                            : EaType.None) == eaType).ToList();
         }
 
         #endregion

@@ -46,56 +46,53 @@ namespace MetaTrader.Lib.Services.Problems
         protected override void InitProblemManagers()
         {
             List<ProblemManagerType> disabledTypes = MtUtils.ParseProblemTypes(ExpertData.ProblemTypesDisabled);
-            // The custom timers are parsed from the same ProblemTypesDisabled setting as the
-            // disabled list, so one value drives both switching checks off and overriding their
-            // intervals.
-            List<(ProblemManagerType type, int? timerSeconds)> customTimerTypes = MtUtils.ParseProblemTypesCustomTimer(ExpertData.ProblemTypesDisabled);
+            List<(ProblemManagerType type, int? timerSeconds)> customTimerTypes = MtUtils.ParseProblemTypesCustomTimer(ExpertData.ProblemTypesCustomTimer);
 
             // Problems found by the terminal path check are handed to FixMtPath through
             // WithExternalFixer.
             Add(new TerminalPathManager(MtPath, Platform,
                     isEnabled: !disabledTypes.Contains(ProblemManagerType.TerminalPath),
-                    updateTimerSeconds: MtUtils.TryGetCustomTimer(ProblemManagerType.TerminalPath, customTimerTypes))
+                    seconds: MtUtils.TryGetCustomTimer(ProblemManagerType.TerminalPath, customTimerTypes))
                 .WithExternalFixer(FixMtPath));
 
             Add(new ChartEaManager(MtPath, Platform,
                     isEnabled: !disabledTypes.Contains(ProblemManagerType.ChartEa),
-                    updateTimerSeconds: MtUtils.TryGetCustomTimer(ProblemManagerType.ChartEa, customTimerTypes))
-                .WithDll(DllFile).WithExpert(ExpertFile).WithExpertType(EaType.Receiver).Build());
+                    seconds: MtUtils.TryGetCustomTimer(ProblemManagerType.ChartEa, customTimerTypes))
+                .WithDll(DllFile).WithExpert(ExpertFile).WithExpertType(EaType.MtReceiver).Build());
 
             Add(new EaVersionManager(MtPath, Platform,
                     isEnabled: !disabledTypes.Contains(ProblemManagerType.EaVersion),
-                    updateTimerSeconds: MtUtils.TryGetCustomTimer(ProblemManagerType.EaVersion, customTimerTypes))
-                .WithDll(DllFile).WithExpert(ExpertFile).WithExpertType(EaType.Receiver));
+                    seconds: MtUtils.TryGetCustomTimer(ProblemManagerType.EaVersion, customTimerTypes))
+                .WithDll(DllFile).WithExpert(ExpertFile).WithExpertType(EaType.MtReceiver));
 
             Add(new TerminalLaunchedManager(MtPath,
                     isEnabled: !disabledTypes.Contains(ProblemManagerType.TerminalLaunched),
-                    updateTimerSeconds: MtUtils.TryGetCustomTimer(ProblemManagerType.TerminalLaunched, customTimerTypes))
+                    seconds: MtUtils.TryGetCustomTimer(ProblemManagerType.TerminalLaunched, customTimerTypes))
                 .WithTerminalExe(TerminalExeFile));
 
             // Duplicate experts are found by the name "ReceiverEA" together with the terminal
             // executable. Renaming the receiver expert means changing this string too.
             Add(new MultipleEaManager(Platform,
                     isEnabled: !disabledTypes.Contains(ProblemManagerType.MultipleEa),
-                    updateTimerSeconds: MtUtils.TryGetCustomTimer(ProblemManagerType.MultipleEa, customTimerTypes))
+                    seconds: MtUtils.TryGetCustomTimer(ProblemManagerType.MultipleEa, customTimerTypes))
                 .WithExpertName("ReceiverEA")
                 .WithTerminalExe(TerminalExeFile)
                 .Build());
 
             // Auto-trading and DLL permissions are checked against the receiver's own ini path.
-            Add(new AutoTradingDllEnabledManager(MtPath, Platform, EaType.Receiver,
+            Add(new AutoTradingDllEnabledManager(MtPath, Platform, EaType.MtReceiver,
                     isEnabled: !disabledTypes.Contains(ProblemManagerType.AutoTradingDllEnabled),
-                    updateTimerSeconds: MtUtils.TryGetCustomTimer(ProblemManagerType.AutoTradingDllEnabled, customTimerTypes))
-                .WithExpertIni(Const.GetPath[ConstPath.ReceiverIni]));
+                    seconds: MtUtils.TryGetCustomTimer(ProblemManagerType.AutoTradingDllEnabled, customTimerTypes))
+                .WithExpertIni(Const.GetFile[ConstFile.Experts_INI]));
 
             Add(new CopyingOrdersManager(
                     isEnabled: !disabledTypes.Contains(ProblemManagerType.CopyingOrders),
-                    updateTimerSeconds: MtUtils.TryGetCustomTimer(ProblemManagerType.CopyingOrders, customTimerTypes))
+                    seconds: MtUtils.TryGetCustomTimer(ProblemManagerType.CopyingOrders, customTimerTypes))
                 .WithExpertData(ExpertData));
 
             Add(new SettingsManager(expert: ExpertData,
-                isEnabled: !disabledTypes.Contains(ProblemManagerType.SettingsIncoherent),
-                updateTimerSeconds: MtUtils.TryGetCustomTimer(ProblemManagerType.SettingsIncoherent, customTimerTypes),
+                isEnabled: !disabledTypes.Contains(ProblemManagerType.Settings),
+                seconds: MtUtils.TryGetCustomTimer(ProblemManagerType.Settings, customTimerTypes),
                 getGuidTerminal: GetGuidTerminal));
         }
 

@@ -45,9 +45,9 @@ namespace MetaTrader.Lib.Services.Problems
             // ChartEaManager and MultipleEaManager are finished with Build() before being added,
             // while the other managers are added straight from their With calls.
             Add(new ChartEaManager(MtPath, Platform, !listProblemTypesDisabled.Contains(ProblemManagerType.ChartEa), MtUtils.TryGetCustomTimer(ProblemManagerType.ChartEa, listProblemTypesCustomTimer))
-                .WithDll(DllFile).WithExpert(ExpertFile).WithExpertType(EaType.Source).Build());
+                .WithDll(DllFile).WithExpert(ExpertFile).WithExpertType(EaType.MtSource).Build());
             Add(new EaVersionManager(MtPath, Platform, !listProblemTypesDisabled.Contains(ProblemManagerType.EaVersion), MtUtils.TryGetCustomTimer(ProblemManagerType.EaVersion, listProblemTypesCustomTimer))
-                .WithDll(DllFile).WithExpert(ExpertFile).WithExpertType(EaType.Source));
+                .WithDll(DllFile).WithExpert(ExpertFile).WithExpertType(EaType.MtSource));
             Add(new TerminalLaunchedManager(MtPath, !listProblemTypesDisabled.Contains(ProblemManagerType.TerminalLaunched), MtUtils.TryGetCustomTimer(ProblemManagerType.TerminalLaunched, listProblemTypesCustomTimer))
                 .WithTerminalExe(TerminalExeFile));
             // The fixed name "SourceEA" is what this check uses for the sending side's expert.
@@ -55,9 +55,9 @@ namespace MetaTrader.Lib.Services.Problems
                 .WithExpertName("SourceEA")
                 .WithTerminalExe(TerminalExeFile)
                 .Build());
-            // The ini file comes from the source-side constant, matching EaType.Source.
-            Add(new AutoTradingDllEnabledManager(MtPath, Platform, EaType.Source, !listProblemTypesDisabled.Contains(ProblemManagerType.AutoTradingDll), MtUtils.TryGetCustomTimer(ProblemManagerType.AutoTradingDll, listProblemTypesCustomTimer))
-                .WithExpertIni(Const.GetFile[ConstFile.SourceExpertIni]));
+            // The ini file comes from the source-side constant, matching EaType.MtSource.
+            Add(new AutoTradingDllEnabledManager(MtPath, Platform, EaType.MtSource, !listProblemTypesDisabled.Contains(ProblemManagerType.AutoTradingDllEnabled), MtUtils.TryGetCustomTimer(ProblemManagerType.AutoTradingDllEnabled, listProblemTypesCustomTimer))
+                .WithExpertIni(Const.GetFile[ConstFile.Experts_INI]));
             Add(new CopyingOrdersManager(!listProblemTypesDisabled.Contains(ProblemManagerType.CopyingOrders), MtUtils.TryGetCustomTimer(ProblemManagerType.CopyingOrders, listProblemTypesCustomTimer))
                 .WithExpertData(ExpertData));
             // Only this check receives GetGuidTerminal, together with the whole ExpertData.

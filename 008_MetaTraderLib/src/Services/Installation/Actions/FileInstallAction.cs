@@ -27,14 +27,14 @@ namespace MetaTrader.Lib.Services.Installation.Actions
             string destinationFolder = new FileInfo(_destinationFilePath).DirectoryName;
             Utils.CreateDirIfNotExist(destinationFolder);
 
-            Logger.Info(LoggerTag.INSTALLATION, 
+            Logger.Info(LoggerTag.MT_Installation, 
                 $"Try to copy file {_mtFile.SourceFilePath} to the terminal folder {destinationFolder}");
             // Only IOException is caught and logged; other exceptions, such as access denied,
             // reach the caller.
             try {
                 File.Copy(_mtFile.SourceFilePath, _destinationFilePath, overwrite: true);
             } catch (IOException ex) {
-                Logger.Error(LoggerTag.INSTALLATION, ex,
+                Logger.Error(LoggerTag.MT_Installation, ex,
                     $"Unsuccessful file copying, source file path: {_mtFile.SourceFilePath} destination file path: {_destinationFilePath}");
             }
         }

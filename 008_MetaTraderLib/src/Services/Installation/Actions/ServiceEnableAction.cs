@@ -30,7 +30,7 @@ namespace MetaTrader.Lib.Services.Installation.Actions
             // With no data folder there is nothing to write to, so this is a no-op.
             if (string.IsNullOrWhiteSpace(_dataFolder)) return;
             var configFolder = Path.Combine(_dataFolder, "config");
-            var serviceInitPath = Path.Combine(configFolder, Const.GetFile[ConstFile.FILE_Service_Init]);
+            var serviceInitPath = Path.Combine(configFolder, Const.GetFile[ConstFile.Services_INI]);
 
             if (File.Exists(serviceInitPath))
             {

@@ -97,7 +97,7 @@ namespace MetaTrader.Lib.Services.Installation.Models
 				CopyFileToFolder(mtFile.SourceFilePath, GetOutputFolder(mtFile, _mqFolder));
 				CopyFileToFolder(mtFile.SourceFilePath, GetOutputFolder(mtFile, MqFolderInRoaming));
 			} catch (Exception e) {
-				Logger.Info(LoggerTag.MT,
+				Logger.Info(LoggerTag.MT_Installation,
 					$"Cannot copy file because {e.Message}");
 			}
 		}
@@ -165,7 +165,7 @@ namespace MetaTrader.Lib.Services.Installation.Models
 				string strFullFileOutputFolderPath;
 				switch (mtFile.FileType)
 				{
-					case MtFileType.Expert:
+					case MtFileType.ExpertAdvisor:
 						strFullFileOutputFolderPath = Path.Combine(strMQLFolderPath, "Experts");
 						break;
 					case MtFileType.Library:
@@ -183,13 +183,13 @@ namespace MetaTrader.Lib.Services.Installation.Models
 					case MtFileType.Preset:
 						strFullFileOutputFolderPath = Path.Combine(strMQLFolderPath, "Presets");
 						break;
-					case MtFileType.Files:
+					case MtFileType.OtherFiles:
 						strFullFileOutputFolderPath = Path.Combine(strMQLFolderPath, "Files");
 						break;
-					case MtFileType.Image:
+					case MtFileType.Images:
 						strFullFileOutputFolderPath = Path.Combine(strMQLFolderPath, "Images");
 						break;
-					case MtFileType.Service:
+					case MtFileType.Services:
 						strFullFileOutputFolderPath = Path.Combine(strMQLFolderPath, "Services");
 						break;
 					default:
@@ -216,7 +216,7 @@ namespace MetaTrader.Lib.Services.Installation.Models
 				string strFullFileOutputFolderPath;
 				switch (mtFile.FileType)
 				{
-					case MtFileType.Expert:
+					case MtFileType.ExpertAdvisor:
 						strFullFileOutputFolderPath = IsMt5 ? Path.Combine(mqlFolder, "Experts") :
 							Path.Combine(mqlFolder, "experts");
 						break;
@@ -243,11 +243,11 @@ namespace MetaTrader.Lib.Services.Installation.Models
 						strFullFileOutputFolderPath = IsMt5 ? Path.Combine(mqlFolder, "Presets") :
 							Path.Combine(mqlFolder, "experts", "presets");
 						break;
-					case MtFileType.Files:
+					case MtFileType.OtherFiles:
 						strFullFileOutputFolderPath = IsMt5 ? Path.Combine(mqlFolder, "Files") :
 							Path.Combine(mqlFolder, "experts", "files");
 						break;
-					case MtFileType.Service:
+					case MtFileType.Services:
 						strFullFileOutputFolderPath = IsMt5 ? Path.Combine(mqlFolder, "Services") :
 							Path.Combine(mqlFolder, "experts", "services");
 						break;

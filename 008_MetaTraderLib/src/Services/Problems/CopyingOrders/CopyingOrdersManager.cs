@@ -20,10 +20,10 @@ namespace MetaTrader.Lib.Services.Problems.CopyingOrders
 
         public CopyingOrdersManager(bool isEnabled, int? seconds) : base(
             isEnabled,
-            seconds.HasValue ? seconds.Value * 1000 : Const.GetDefaultTimerStep[ProblemManagerType.CopyOrders]
+            seconds.HasValue ? seconds.Value * 1000 : Const.GetDefaultTimerStep[ProblemManagerType.CopyingOrders]
         )
         {
-            Type = ProblemManagerType.CopyOrders;
+            Type = ProblemManagerType.CopyingOrders;
             Message = ErrorMessage;
             _timeFiltering = new TimeFilteringService();
         }
@@ -44,7 +44,7 @@ namespace MetaTrader.Lib.Services.Problems.CopyingOrders
         {
             // DateTime.MinValue is passed as the time argument to the filter; the result decides
             // success or error.
-            ChangeStatus(_timeFiltering.CheckCopying(_expert, DateTime.MinValue) ? StatusType.Success : StatusType.Error);
+            ChangeStatus(_timeFiltering.CheckCopying(_expert, DateTime.MinValue) ? StatusType.Ok : StatusType.Error);
         }
 
         protected override System.Threading.Tasks.Task<bool> FixAsync(System.Threading.CancellationToken ct = default)

@@ -62,7 +62,7 @@ namespace MetaTrader.Lib.Services.Problems.EaVersion
             // Fails at once if the reference EA or dll is missing; these are the sources every
             // terminal copy is compared with.
             var isCorrectInfo = File.Exists(_dll) && File.Exists(_expert) && !string.IsNullOrEmpty(MtPath) && CheckEaFolders() && CheckDllFolders();
-            ChangeStatus(isCorrectInfo ? StatusType.Success : StatusType.Error);
+            ChangeStatus(isCorrectInfo ? StatusType.Ok : StatusType.Error);
         }
 
         private bool CheckEaFolders()
@@ -152,7 +152,7 @@ namespace MetaTrader.Lib.Services.Problems.EaVersion
         {
             return System.Threading.Tasks.Task.Run(() =>
             {
-                Logger.Info(LoggerTag.Problems, "EaVersionProblemManager try to fix problem");
+                Logger.Info(LoggerTag.MT_EaVersionProblems, "EaVersionProblemManager try to fix problem");
 
                 var focus = false;
 
@@ -168,17 +168,17 @@ namespace MetaTrader.Lib.Services.Problems.EaVersion
                         }
                         catch (System.Exception e)
                         {
-                            Logger.Error(LoggerTag.Problems, e, "Copy dll or ea error");
+                            Logger.Error(LoggerTag.MT_EaVersionProblems, e, "Copy dll or ea error");
                         }
                     }
                     else
                     {
-                        Logger.Info(LoggerTag.Problems, "Mt folder is not specified");
+                        Logger.Info(LoggerTag.MT_EaVersionProblems, "Mt folder is not specified");
                     }
                 }
                 else
                 {
-                    Logger.Info(LoggerTag.Problems, "Some source files are missing");
+                    Logger.Info(LoggerTag.MT_EaVersionProblems, "Some source files are missing");
                 }
 
                 CheckProblem(null, null);
@@ -221,15 +221,15 @@ namespace MetaTrader.Lib.Services.Problems.EaVersion
                 switch (Path.GetExtension(file).Replace(".", string.Empty).ToLower())
                 {
                     case "ex4":
-                        Logger.Info(LoggerTag.Problems, $"Copy mt4 expert {_expert} to {file}");
+                        Logger.Info(LoggerTag.MT_EaVersionProblems, $"Copy mt4 expert {_expert} to {file}");
                         File.Copy(_expert, file, true);
                         break;
                     case "ex5":
-                        Logger.Info(LoggerTag.Problems, $"Copy mt5 expert {_expert} to {file}");
+                        Logger.Info(LoggerTag.MT_EaVersionProblems, $"Copy mt5 expert {_expert} to {file}");
                         File.Copy(_expert, file, true);
                         break;
                     case "dll":
-                        Logger.Info(LoggerTag.Problems, $"Copy dll {_dll} to {file}");
+                        Logger.Info(LoggerTag.MT_EaVersionProblems, $"Copy dll {_dll} to {file}");
                         File.Copy(_dll, file, true);
                         break;
                 }

@@ -41,10 +41,10 @@ namespace MetaTrader.Lib.Services.Problems.MultipleEa
         /// </summary>
         public MultipleEaManager(TradingPlatform tradingPlatform, bool isEnabled, int? seconds) : base(
             isEnabled,
-            seconds.HasValue ? seconds.Value * 1000 : Const.GetDefaultTimerStep[ProblemManagerType.MultipleCopierEa]
+            seconds.HasValue ? seconds.Value * 1000 : Const.GetDefaultTimerStep[ProblemManagerType.MultipleEa]
         )
         {
-            Type = ProblemManagerType.MultipleCopierEa;
+            Type = ProblemManagerType.MultipleEa;
             Name = Label;
             _platform = tradingPlatform;
             ShouldRestart = true;
@@ -94,7 +94,7 @@ namespace MetaTrader.Lib.Services.Problems.MultipleEa
                 return;
             }
 
-            ChangeStatus(same ? StatusType.Error : StatusType.Success);
+            ChangeStatus(same ? StatusType.Error : StatusType.Ok);
         }
 
         private string AnotherExpertName()

@@ -51,8 +51,8 @@ namespace MetaTrader.Lib.Services.Problems.Settings
                 // That type decides which role-specific switch runs for every element.
                 ExpertData expert = expertType switch
                 {
-                    EaType.Master => new BaseSourceData(),
-                    EaType.Slave => new BaseReceiverData(),
+                    EaType.MtSource => new BaseSourceData(),
+                    EaType.MtReceiver => new BaseReceiverData(),
                     _ => null
                 };
 
@@ -273,7 +273,7 @@ namespace MetaTrader.Lib.Services.Problems.Settings
 
                     // The Type defaults to MetaTrader. A "Type" child only overrides it when
                     // Enum.TryParse accepts the text, which is case-sensitive here.
-                    var receiver = new ReceiverInfo { Type = ReceiverType.MetaTrader };
+                    var receiver = new ReceiverInfo { Type = ReceiverType.MtReceiver };
                     foreach (XmlElement p in n2.ChildNodes)
                     {
                         var childNodeValue = p.Value ?? p.FirstChild?.Value;

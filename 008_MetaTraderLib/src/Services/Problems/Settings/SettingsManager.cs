@@ -48,7 +48,7 @@ namespace MetaTrader.Lib.Services.Problems.Settings
             Name = Label;
             _expert = expert;
             MtPath = expert.MtPath;
-            _terminalDataFolder = MtUtils.GetPathOfTerminalDataFolderByType(MtPath, TerminalDataFolderType.HashKey);
+            _terminalDataFolder = MtUtils.GetPathOfTerminalDataFolderByType(MtPath, TerminalDataFolderType.Roaming);
             _configReader = new ConfigExpertReader(getGuidTerminal);
 
             ConfigExpertAction configUpdater;
@@ -80,7 +80,7 @@ namespace MetaTrader.Lib.Services.Problems.Settings
 
         public override void CheckProblem(object sender, System.Timers.ElapsedEventArgs e)
         {
-            ChangeStatus(CheckSettingsFile() ? StatusType.Success : StatusType.Error);
+            ChangeStatus(CheckSettingsFile() ? StatusType.Ok : StatusType.Error);
         }
 
         /// <summary>
@@ -104,8 +104,8 @@ namespace MetaTrader.Lib.Services.Problems.Settings
         {
             // Any platform other than MT5 is treated as MQL4, so the file is looked up under
             // MQL4/Files.
-            var mqlVersion = _expert.TradingPlatform == TradingPlatform.MT5 ? 5 : 4;
-            var fileName = _expert.EaType == EaType.Provider ? Const.GetFile[ConstFile.SourceSettings] : Const.GetFile[ConstFile.ReceiverSettings];
+            var mqlVersion = _expert.TradingPlatform == TradingPlatform.Mt5Terminal ? 5 : 4;
+            var fileName = _expert.EaType == EaType.MtSource ? Const.GetFile[ConstFile.SourceConfig_XML] : Const.GetFile[ConstFile.ReceiverConfig_XML];
 
             // сравниваем данные с файлами конфигураций провайдера/получателя
             var confingFilePath = GetPathToFileInMql(mqlVersion, MtPath, fileName);
@@ -166,7 +166,7 @@ namespace MetaTrader.Lib.Services.Problems.Settings
                 }
             }
 
-            Logger.Info(LoggerTag.Problems, $"LoadSettings, Read config error, path: {configFilePath}");
+            Logger.Info(LoggerTag.MT_SettingsProblems, $"LoadSettings, Read config error, path: {configFilePath}");
 
             return null;
         }

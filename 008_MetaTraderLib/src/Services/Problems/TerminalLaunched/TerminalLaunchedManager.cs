@@ -27,10 +27,10 @@ namespace MetaTrader.Lib.Services.Problems.TerminalLaunched
 
         public TerminalLaunchedManager(string mtPath, bool isEnabled, int? seconds) : base(
             isEnabled,
-            seconds.HasValue ? seconds.Value * 1000 : Const.GetDefaultTimerStep[ProblemManagerType.TerminalStatus]
+            seconds.HasValue ? seconds.Value * 1000 : Const.GetDefaultTimerStep[ProblemManagerType.TerminalLaunched]
         )
         {
-            Type = ProblemManagerType.TerminalStatus;
+            Type = ProblemManagerType.TerminalLaunched;
             Message = ErrorMessage;
             Name = Label;
             MtPath = mtPath;
@@ -52,7 +52,7 @@ namespace MetaTrader.Lib.Services.Problems.TerminalLaunched
         public override void CheckProblem(object sender, ElapsedEventArgs e)
         {
             var isCorrectInfo = MtUtils.GetRelatedProcessByExePath(_terminalExe) != null;
-            ChangeStatus(isCorrectInfo ? StatusType.Success : StatusType.Error);
+            ChangeStatus(isCorrectInfo ? StatusType.Ok : StatusType.Error);
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace MetaTrader.Lib.Services.Problems.TerminalLaunched
                 }
                 catch (FileNotFoundException e)
                 {
-                    Logger.Error(LoggerTag.Problems, e, "Error in terminal launched manager");
+                    Logger.Error(LoggerTag.MT_StartTerminal, e, "Error in terminal launched manager");
                     return false;
                 }
             });

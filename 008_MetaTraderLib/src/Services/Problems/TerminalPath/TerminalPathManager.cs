@@ -39,12 +39,12 @@ namespace MetaTrader.Lib.Services.Problems.TerminalPath
         {
             var isCorrectInfo = Platform switch
                                 {
-                                    TradingPlatform.MT4 => CheckPath() && File.Exists(Path.Combine(MtPath, "terminal.exe")),
-                                    TradingPlatform.MT5 => CheckPath() && File.Exists(Path.Combine(MtPath, "terminal64.exe")),
+                                    TradingPlatform.Mt4Terminal => CheckPath() && File.Exists(Path.Combine(MtPath, "terminal.exe")),
+                                    TradingPlatform.Mt5Terminal => CheckPath() && File.Exists(Path.Combine(MtPath, "terminal64.exe")),
                                     _ => false
                                 };
 
-            ChangeStatus(isCorrectInfo ? StatusType.Success : StatusType.Critical);
+            ChangeStatus(isCorrectInfo ? StatusType.Ok : StatusType.TerminalPathError);
         }
 
         private bool CheckPath()

@@ -53,7 +53,7 @@ namespace MetaTrader.Lib.Services.Installation.Actions.Config
 
         public void PerformAction()
         {
-            Logger.Info(LoggerTag.SCHEMA, "SaveSettingsAs" + this._type + " for terminal '" 
+            Logger.Info(LoggerTag.MT_UpdateSettings, "SaveSettingsAs" + this._type + " for terminal '" 
                                                            + _expertData.NameInScheme + "' Path = " + _expertData.MtPath);
 
             // Writes to both the data folder and the install path, so whichever one the terminal
@@ -73,27 +73,27 @@ namespace MetaTrader.Lib.Services.Installation.Actions.Config
 			{
 				return;
 			}
-			Logger.Info(LoggerTag.SCHEMA,
+			Logger.Info(LoggerTag.MT_UpdateSettings,
 				"Update" + this._type + "Settings Path = " + mtPath);
-			int mqlVersion = _expertData.TradingPlatform == TradingPlatform.MetaTrader5 ? 5 : 4;
+			int mqlVersion = _expertData.TradingPlatform == TradingPlatform.Mt5Terminal ? 5 : 4;
 			string configFilePath = GetPathToFileInMqlFolder(mqlVersion, mtPath,
-				this._type == "Source" ? Const.GetFile[ConstFile.FILE_Scheme_Master] : Const.GetFile[ConstFile.FILE_Scheme_Slave]);
+				this._type == "Source" ? Const.GetFile[ConstFile.SourceConfig_XML] : Const.GetFile[ConstFile.ReceiverConfig_XML]);
 			if (string.IsNullOrWhiteSpace(configFilePath)) {
-				Logger.Info(LoggerTag.SCHEMA, "config file path empty in update " 
+				Logger.Info(LoggerTag.MT_UpdateSettings, "config file path empty in update " 
 				                                       + this._type.ToLower() + " settings");
 				return;
 			}
-			Logger.Info(LoggerTag.SCHEMA,
+			Logger.Info(LoggerTag.MT_UpdateSettings,
 				"Update" + this._type + "Settings configFilePath = " + configFilePath);
 			// Order matters: the empty settings document is written first, WriteData fills it,
 			// then the update flag file tells the add-on to reload.
 			CreateSettingsFile(configFilePath);
-			Logger.Info(LoggerTag.SCHEMA, "Settings file created");
+			Logger.Info(LoggerTag.MT_UpdateSettings, "Settings file created");
 			WriteData(configFilePath);
-			Logger.Info(LoggerTag.SCHEMA, "WriteDataFor"
+			Logger.Info(LoggerTag.MT_UpdateSettings, "WriteDataFor"
 			                                       + this._type + " - finished");
 			CreateUpdateSettingsFile(mtPath,this._type == "Source" ?UPDATE_MASTER_SETTINGS_FILE_NAME : UPDATE_SLAVE_SETTINGS_FILE_NAME, _expertData.TradingPlatform);
-			Logger.Info(LoggerTag.SCHEMA,
+			Logger.Info(LoggerTag.MT_UpdateSettings,
 				"Update" + this._type + "Settings - finished");
 		}
 
@@ -129,7 +129,7 @@ namespace MetaTrader.Lib.Services.Installation.Actions.Config
 		/// </summary>
 		protected string GetPathToFileInMqlFolder(int mqlVersion, string pathToTerminalFolder, string fileName)
 		{
-			Logger.Info(LoggerTag.SCHEMA, string.Format("GetPathToFileInMql{0}Folder Path = {1}",
+			Logger.Info(LoggerTag.MT_UpdateSettings, string.Format("GetPathToFileInMql{0}Folder Path = {1}",
 				mqlVersion, pathToTerminalFolder));
 			if (string.IsNullOrEmpty(pathToTerminalFolder))
 			{
@@ -139,11 +139,11 @@ namespace MetaTrader.Lib.Services.Installation.Actions.Config
 			string pathMql = Path.Combine(pathToTerminalFolder, string.Format("MQL{0}", mqlVersion));
 			if (!Directory.Exists(pathMql))
 			{
-				Logger.Error(LoggerTag.SCHEMA, pathMql + " is not exist");
+				Logger.Error(LoggerTag.MT_UpdateSettings, pathMql + " is not exist");
 				return string.Empty;
 			}
 			string filesFolder = Path.Combine(pathMql, "Files");
-			Logger.Info(LoggerTag.SCHEMA, string.Format("GetPathToFileInMql{0}Folder filesFolder = {1}",
+			Logger.Info(LoggerTag.MT_UpdateSettings, string.Format("GetPathToFileInMql{0}Folder filesFolder = {1}",
 				mqlVersion, filesFolder));
 			Utils.CreateDirIfNotExist(filesFolder);
 			return Path.Combine(filesFolder, fileName);
@@ -154,7 +154,7 @@ namespace MetaTrader.Lib.Services.Installation.Actions.Config
 		/// Only the file's existence matters: an existing file is left as it is, and a new one is
 		/// created empty.
 		/// </summary>
-		protected void CreateUpdateSettingsFile(string mtPath, string fileName, TradingPlatform tradingPlatform = TradingPlatform.MetaTrader4)
+		protected void CreateUpdateSettingsFile(string mtPath, string fileName, TradingPlatform tradingPlatform = TradingPlatform.Mt4Terminal)
 		{
 			if (string.IsNullOrEmpty(mtPath))
 			{
@@ -177,7 +177,7 @@ namespace MetaTrader.Lib.Services.Installation.Actions.Config
 			catch (IOException ioex)
 			{
                 void _LogError(Exception ex) {
-                    Logger.Error(LoggerTag.SCHEMA, ex,
+                    Logger.Error(LoggerTag.MT_UpdateSettings, ex,
                         $"Error when CreateUpdateSettingsFile MT path {mtPath} file name {fileName} trading platform {tradingPlatform}");
                 }
                 _LogError(ioex);

@@ -33,7 +33,7 @@ namespace MetaTrader.Lib.Services.Installation.Actions.Config
         /// </summary>
         protected override void WriteData(string configFilePath)
         {
-            Logger.Info(LoggerTag.Installer, "WriteDataForReceiver");
+            Logger.Info(LoggerTag.MT_UpdateSettings, "WriteDataForReceiver");
             var document = new XmlDocument();
             WelroTor.Lib.Extensions.TryAction(() =>
             {

@@ -16,17 +16,18 @@ namespace MetaTrader.Lib.Services.Installation.Actions.Config
         {
             // The extension length passed on is 5 for Mt5 and 4 otherwise, matching the longer
             // MQL5 folder and extension names.
-            int exeLength = (expertData.TradingPlatform == TradingPlatform.Mt5) ? 5 : 4;
+            int exeLength = (expertData.TradingPlatform == TradingPlatform.Mt5Terminal) ? 5 : 4;
 
-            string[] dataFolders = { MtUtils.GetPathOfTerminalDataFolderByType(expertData.MtPath), MtUtils.GetPathOfTerminalDataFolderByType(expertData.MtPath, TerminalDataFolderType.Common) };
+            string[] dataFolders = { MtUtils.GetPathOfTerminalDataFolderByType(expertData.MtPath, TerminalDataFolderType.Root_Terminal), MtUtils.GetPathOfTerminalDataFolderByType(expertData.MtPath, TerminalDataFolderType.Roaming) };
             foreach (string dataFolder in dataFolders)
             {
-                EaType[] eaTypes = new[] { EaType.Expert, EaType.Source };
+                if (string.IsNullOrWhiteSpace(dataFolder)) continue;
+                EaType[] eaTypes = new[] { EaType.MtReceiver, EaType.MtSource };
                 foreach (EaType eaType in eaTypes)
                 {
                     // Both the compiled and the source settings file names are tried in each data
                     // folder; a missing or blank path is skipped rather than treated as an error.
-                    string configFilePath = GetPathToFileInMqlFolder(exeLength, dataFolder, eaType == EaType.Expert ? Const.GetFile[ConstFile.SettingsExe] : Const.GetFile[ConstFile.SettingsSrc]);
+                    string configFilePath = GetPathToFileInMqlFolder(exeLength, dataFolder, eaType == EaType.MtReceiver ? Const.GetFile[ConstFile.ReceiverConfig_XML] : Const.GetFile[ConstFile.SourceConfig_XML]);
                     if (!string.IsNullOrWhiteSpace(configFilePath) && File.Exists(configFilePath))
                     {
                         File.Delete(configFilePath);

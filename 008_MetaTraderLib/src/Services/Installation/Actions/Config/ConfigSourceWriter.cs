@@ -39,13 +39,13 @@ namespace MetaTrader.Lib.Services.Installation.Actions.Config
             // The cast fails with an exception if the data is not SourceData; the settings folder
             // is always the common terminal data folder here.
             _expertData = _sourceData = (SourceData)data;
-            _terminalDataFolder = MtUtils.GetPathOfTerminalDataFolderByType(_sourceData.MtPath, TerminalDataFolderType.Common);
+            _terminalDataFolder = MtUtils.GetPathOfTerminalDataFolderByType(_sourceData.MtPath, TerminalDataFolderType.Roaming);
             return this;
         }
 
         protected override void WriteData(string configFilePath)
         {
-            Logger.Info(LoggerTag.ConfigFiles, "WriteDataForSource");
+            Logger.Info(LoggerTag.MT_UpdateSettings, "WriteDataForSource");
 
             XmlDocument document = new XmlDocument();
 
@@ -64,7 +64,7 @@ namespace MetaTrader.Lib.Services.Installation.Actions.Config
 
         private void FillXmlDocWithSourceData(XmlDocument document)
         {
-            Logger.Info(LoggerTag.ConfigFiles, "FillXmlDocWithSourceData");
+            Logger.Info(LoggerTag.MT_UpdateSettings, "FillXmlDocWithSourceData");
 
             #region Receivers
 
@@ -88,10 +88,10 @@ namespace MetaTrader.Lib.Services.Installation.Actions.Config
                 // Guid; any other type aborts the whole write before anything is saved.
                 switch (rec.Type)
                 {
-                    case ReceiverType.MetaTrader:
+                    case ReceiverType.MtReceiver:
                         path = rec.Path;
                         break;
-                    case ReceiverType.CTrader:
+                    case ReceiverType.CtReceiver:
                         path = rec.Guid.ToString();
                         break;
                     default:
@@ -164,7 +164,7 @@ namespace MetaTrader.Lib.Services.Installation.Actions.Config
             AppendChildNodeToSettingsFile(document, "ShowAdvancedLogs", _sourceData.ShowAdvancedLogs);
             AppendChildNodeToSettingsFile(document, "RegKey", register.SerialKey);
             AppendChildNodeToSettingsFile(document, "ValueAndPips", _sourceData.ValuePipsSize);
-            AppendChildNodeToSettingsFile(document, "CopierFolder", Const.GetPath[ConstPath.Copier]);
+            AppendChildNodeToSettingsFile(document, "CopierFolder", Const.GetPath[ConstPath.CopierFolder]);
             AppendChildNodeToSettingsFile(document, "GUID", _sourceData.Guid.ToString());
             AppendChildNodeToSettingsFile(document, "IsCopySpecificTime", _sourceData.IsCopySpecificTime);
             AppendChildNodeToSettingsFile(document, "IsCopyCertainHours", _sourceData.IsCopyCertainHours);
