@@ -80,9 +80,8 @@ namespace MetaTrader.Lib.Services.Problems.Settings
 
         private void ReadGeneralConfig(XmlNode node, string nodeValue, ref ExpertData expert)
         {
-            // Element names are matched case-sensitively. "Guid" here and "GUID" in the receiver
-            // switch are different keys, and so are "isAllowedAccount" and names like
-            // "IsCopyCertainHours".
+            // Element names are matched case-sensitively, as the writers spell them: "GUID",
+            // "isAllowedAccount" and names like "IsCopyCertainHours".
             switch (node.Name)
             {
                 case "CopyLong":
@@ -170,7 +169,7 @@ namespace MetaTrader.Lib.Services.Problems.Settings
                     // string settings do not need a null check.
                     expert.ValuePipsSize = nodeValue ?? string.Empty;
                     break;
-                case "Guid":
+                case "GUID":
                     // There is no TryParse on this key. Text that is missing or not a valid Guid
                     // makes the constructor throw.
                     expert.Guid = new Guid(nodeValue);
@@ -296,11 +295,7 @@ namespace MetaTrader.Lib.Services.Problems.Settings
                                     receiver.ReceiverLotMultiplier = lot;
                                 break;
                             case "TaskFolder":
-                                Guid id = Guid.Empty;
-                                // The terminal Guid lookup is posted to the Host dispatcher with
-                                // the Receiver role and this task folder name.
-                                Host.Dispatcher.BeginInvoke(new Func<Guid>(() => id = _getGuidTerminal?.Invoke(RoleType.Receiver, childNodeValue) ?? Guid.Empty));
-                                receiver.Guid = id;
+                                receiver.Guid = GetReceiverGuid(childNodeValue);
                                 receiver.TaskFolder = childNodeValue;
                                 break;
                             case "Type":
@@ -593,7 +588,7 @@ namespace MetaTrader.Lib.Services.Problems.Settings
                         receiverData.ExpirationTime = expirationTime;
                     break;
                 case "GUID":
-                    // Like "Guid" in the shared switch, invalid or missing text makes the
+                    // Like "GUID" in the shared switch, invalid or missing text makes the
                     // constructor throw.
                     receiverData.Guid = new Guid(nodeValue);
                     break;
@@ -693,6 +688,13 @@ namespace MetaTrader.Lib.Services.Problems.Settings
         /// reads as false and still counts as parsed. Null or empty text returns false, so callers
         /// keep the value they already had.
         /// </summary>
+        /// <summary>
+        /// The terminal Guid lookup runs on the Host dispatcher with the Receiver role and this task
+        /// folder name; Invoke waits for its result.
+        /// </summary>
+        private Guid GetReceiverGuid(string taskFolder) =>
+            Host.Dispatcher.Invoke(() => _getGuidTerminal?.Invoke(RoleType.Receiver, taskFolder) ?? Guid.Empty);
+
         private bool TryParseBool(string value, out bool result)
         {
             result = false;
