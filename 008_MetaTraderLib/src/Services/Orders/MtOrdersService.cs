@@ -45,10 +45,16 @@ namespace MetaTrader.Lib.Services.Orders
                         ?.SetStatus(msg.Status);
                     break;
                 case MtOperation.OpenSettings:
-                    Host.GetService<ISchemaViewModel>().ShowSettingsTerminal(msg.Guid);
+                    OpenSettings(msg.Guid);
                     break;
             }
         }
+
+        /// <summary>
+        /// The settings window opens on the UI thread; the messages come on the listener's.
+        /// </summary>
+        private static void OpenSettings(string guid) =>
+            Host.Dispatcher.InvokeAsync(() => Host.GetService<ISchemaViewModel>().ShowSettingsTerminal(guid));
 
         private static ITerminalOrders GetTerminalOrders(MsgFromMt msg)
         {

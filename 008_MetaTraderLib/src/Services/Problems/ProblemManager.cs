@@ -97,13 +97,22 @@ namespace MetaTrader.Lib.Services.Problems
 
         public virtual void StopCheckingByTime() => _timer.Stop();
 
+        /// <summary>
+        /// A tick that comes while the last one still runs is skipped.
+        /// </summary>
         private void OnTimerElapsed(object sender, ElapsedEventArgs e)
         {
-            if (!IsEnabled || Fixing) return;
-
-            CheckProblem(sender, e);
-            if (IsAutoFix && Status != StatusType.Ok && Status != StatusType.Unknown)
-                _ = FixProblemAsync();
+            if (!IsEnabled || Fixing || !Monitor.TryEnter(_timer)) return;
+            try
+            {
+                CheckProblem(sender, e);
+                if (IsAutoFix && Status != StatusType.Ok && Status != StatusType.Unknown)
+                    _ = FixProblemAsync();
+            }
+            finally
+            {
+                Monitor.Exit(_timer);
+            }
         }
 
         public virtual void Dispose()
