@@ -17,7 +17,7 @@ namespace Updater.Lib
         {
             var info = FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location);
             var version = $"{info.FileMajorPart}.{info.FileMinorPart}.{info.FileBuildPart}.{info.FilePrivatePart}";
-            var client = new RestClient($"{Const.GetLink[ConstLink.UpdateServer]}/{version}");
+            var client = new RestClient($"{Const.GetLink[ConstLink.ApiUpdateCheck]}/{version}");
             var request = new RestRequest(string.Empty);
             var response = await client.ExecuteAsync(request);
             if (response.StatusCode != HttpStatusCode.OK || response.Content == null) return null;

@@ -9,7 +9,7 @@ namespace Updater.Lib
 
         public static void Clear()
         {
-            var readyFile = Path.Combine(Const.AppPath, Const.GetFile[ConstFile.Exe_Temp]);
+            var readyFile = Path.Combine(Const.AppPath, Const.GetFile[ConstFile.Updater_TMP_EXE]);
             if (File.Exists(readyFile)) File.Delete(readyFile);
         }
         #endregion Methods

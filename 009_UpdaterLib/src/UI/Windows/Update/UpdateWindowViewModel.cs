@@ -40,8 +40,8 @@ namespace Updater.Lib.UI.Windows.Update
             DownloadPanelVisibility = Visibility.Visible;
             var directory = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "WelroTor");
             Utils.CreateDirIfNotExist(directory);
-            var url = $"{Const.GetLink[ConstLink.FC4DownloadUpdate]}/get/fc4/{_version}";
-            _webClient.DownloadFileAsync(new System.Uri(url), Path.Combine(directory, Const.GetFile[ConstFile.Exe_2]));
+            var url = $"{Const.GetLink[ConstLink.ApiUpdate]}/get/fc4/{_version}";
+            _webClient.DownloadFileAsync(new System.Uri(url), Path.Combine(directory, Const.GetFile[ConstFile.Updater_EXE]));
         }));
 
         public RelayCommand CancelCommand => _cancelCommand ?? (_cancelCommand = new RelayCommand(_ =>
@@ -138,10 +138,10 @@ namespace Updater.Lib.UI.Windows.Update
 
         private void DownloadFileCompleted(object s, AsyncCompletedEventArgs e)
         {
-            Logger.Info(LoggerTag.Update, "Download file completed");
+            Logger.Info(LoggerTag.FC_Update, "Download file completed");
             if (e.Error != null)
             {
-                Logger.Error(LoggerTag.Update, e.Error, "An error occured where file download");
+                Logger.Error(LoggerTag.FC_Update, e.Error, "An error occured where file download");
                 return;
             }
             if (e.Cancelled) return;
@@ -150,8 +150,8 @@ namespace Updater.Lib.UI.Windows.Update
 
         private void InstallUpdate()
         {
-            var readyFile = Path.Combine(Const.AppPath, Const.GetFile[ConstFile.Exe_2]);
-            var readyFileNewName = Path.Combine(Const.AppPath, Const.GetFile[ConstFile.Exe_Temp]);
+            var readyFile = Path.Combine(Const.AppPath, Const.GetFile[ConstFile.Updater_EXE]);
+            var readyFileNewName = Path.Combine(Const.AppPath, Const.GetFile[ConstFile.Updater_TMP_EXE]);
             try
             {
                 File.Move(readyFile, readyFileNewName);
@@ -167,7 +167,7 @@ namespace Updater.Lib.UI.Windows.Update
             }
             catch (System.Exception ex)
             {
-                Logger.Error(LoggerTag.Update, ex, "Update failed");
+                Logger.Error(LoggerTag.FC_Update, ex, "Update failed");
                 if (File.Exists(readyFileNewName))
                 {
                     if (File.Exists(readyFile)) File.Delete(readyFile);
