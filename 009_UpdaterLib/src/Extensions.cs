@@ -12,7 +12,7 @@ namespace Updater.Lib
         public static FileVersion ToFileVersion(this string version)
         {
             var split = version.Split(new[] {'.'});
-            if (split.Count() != 4 || !split.All(x => x.All(char.IsDigit))) return null;
+            if (split.Count() != 4 || !split.All(x => x.All(char.IsDigit) && int.TryParse(x, out _))) return null;
             return new FileVersion
             {
                 MajorPart = int.Parse(split[0]),

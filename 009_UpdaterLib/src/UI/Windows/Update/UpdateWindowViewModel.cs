@@ -38,7 +38,7 @@ namespace Updater.Lib.UI.Windows.Update
         public RelayCommand InstallCommand => _installCommand ?? (_installCommand = new RelayCommand(_ =>
         {
             DownloadPanelVisibility = Visibility.Visible;
-            var directory = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "WelroTor");
+            var directory = Const.AppPath;
             Utils.CreateDirIfNotExist(directory);
             var url = $"{Const.GetLink[ConstLink.ApiUpdate]}/get/fc4/{_version}";
             _webClient.DownloadFileAsync(new System.Uri(url), Path.Combine(directory, Const.GetFile[ConstFile.Updater_EXE]));
@@ -139,12 +139,12 @@ namespace Updater.Lib.UI.Windows.Update
         private void DownloadFileCompleted(object s, AsyncCompletedEventArgs e)
         {
             Logger.Info(LoggerTag.FC_Update, "Download file completed");
+            if (e.Cancelled) return;
             if (e.Error != null)
             {
                 Logger.Error(LoggerTag.FC_Update, e.Error, "An error occured where file download");
                 return;
             }
-            if (e.Cancelled) return;
             InstallUpdate();
         }
 
@@ -168,9 +168,8 @@ namespace Updater.Lib.UI.Windows.Update
             catch (System.Exception ex)
             {
                 Logger.Error(LoggerTag.FC_Update, ex, "Update failed");
-                if (File.Exists(readyFileNewName))
+                if (File.Exists(readyFileNewName) && !File.Exists(readyFile))
                 {
-                    if (File.Exists(readyFile)) File.Delete(readyFile);
                     File.Move(readyFileNewName, readyFile);
                 }
             }
