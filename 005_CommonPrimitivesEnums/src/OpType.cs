@@ -19,6 +19,7 @@ namespace Common.Primitives.Enums
     SellPending = 11,
     CloseBy = 12,
     BuyStopLimit = 13,
-    SellStopLimit = 14
+    SellStopLimit = 14,
+    Inactive = 15
   }
 }

@@ -53,7 +53,7 @@ namespace CTrader.Lib.v2
             }, "Refresh tokens error");
         }
 
-        public static string GetTasksFolder(string terminalHash)
+        public static string GetTasksFolder(this string terminalHash)
         {
             // If APPDATA is unset this is null and Path.Combine throws.
             var appData = Environment.GetEnvironmentVariable("APPDATA");

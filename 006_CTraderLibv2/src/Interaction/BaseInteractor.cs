@@ -83,7 +83,7 @@ namespace CTrader.Lib.v2.Interaction
         {
             BeforeReconnectingEvent?.Invoke();
 
-            Logger.Warning(Session.Info.TerminalName, LoggerTag.NETWORK, "Disconnect, try reconnecting");
+            Logger.Warning(Session.Info.TerminalName, LoggerTag.CT_Connection, "Disconnect, try reconnecting");
             Session.StatusType = StatusType.Wait;
 
             // Cancelling ends the three channel loops, and disposing drops terminal subscriptions,
@@ -100,7 +100,7 @@ namespace CTrader.Lib.v2.Interaction
             await Service.Authorize(Session.Info.AccessToken);
             
             Session.StatusType = StatusType.Connected;
-            Logger.Info(Session.Info.TerminalName, LoggerTag.NETWORK, "Reconnected");
+            Logger.Info(Session.Info.TerminalName, LoggerTag.CT_Connection, "Reconnected");
 
             AfterReconnectingEvent?.Invoke();
         }
@@ -131,7 +131,7 @@ namespace CTrader.Lib.v2.Interaction
 
         protected virtual void OnErrorEvent(ErrorInfo error)
         {
-            Logger.Warning(Session.Info.TerminalName, LoggerTag.DATA,
+            Logger.Warning(Session.Info.TerminalName, LoggerTag.CT_Error,
                 $"[{error.Type}] : {error.Message}");
 
             if (!Service.Api.IsConnected)
@@ -161,7 +161,7 @@ namespace CTrader.Lib.v2.Interaction
                         // ends for good.
                         if (error.Message.Contains("CH_ACCESS_TOKEN_INVALID"))
                         {
-                            var refreshTokensModel = await Extensions.TryFuncNotNullAsync<RefreshTokenModel>(RefreshTokens, "Refresh tokens error", "SubscribeToErrors");
+                            var refreshTokensModel = await WelroTor.Lib.Extensions.TryFuncNotNullAsync<RefreshTokenModel>(RefreshTokens, "Refresh tokens error", "SubscribeToErrors");
 
                             if (refreshTokensModel == null)
                                 return;
@@ -321,7 +321,7 @@ namespace CTrader.Lib.v2.Interaction
         {
             // For a copier, an update without a label is not tied to a master trade and is not
             // shown.
-            if (RoleType == RoleType.Copier && String.IsNullOrWhiteSpace(updatePositionModel.Label))
+            if (RoleType == RoleType.Receiver && String.IsNullOrWhiteSpace(updatePositionModel.Label))
                 return null;
 
             var position = updatePositionModel.New;
@@ -338,7 +338,7 @@ namespace CTrader.Lib.v2.Interaction
 
             return new Order
             {
-                FirstParentTicket = (long.TryParse(position.Label, out var parentId) ? parentId : RoleType == RoleType.Master ? position.Id : 0),
+                FirstParentTicket = (long.TryParse(position.Label, out var parentId) ? parentId : RoleType == RoleType.Source ? position.Id : 0),
                 Ticket = position.Id,
                 Comment = position.Comment,
                 Lot = volume,
@@ -364,7 +364,7 @@ namespace CTrader.Lib.v2.Interaction
         /// </summary>
         private Order GetGridPendingOrder(UpdatePendingOrderModel updateOrderModel)
         {
-            if (RoleType == RoleType.Copier && String.IsNullOrWhiteSpace(updateOrderModel.Label))
+            if (RoleType == RoleType.Receiver && String.IsNullOrWhiteSpace(updateOrderModel.Label))
                 return null;
 
             var order = updateOrderModel.New;
@@ -378,7 +378,7 @@ namespace CTrader.Lib.v2.Interaction
 
             return new Order
             {
-                FirstParentTicket = (long.TryParse(order.Label, out var parentId) ? parentId : RoleType == RoleType.Master ? order.Id : 0),
+                FirstParentTicket = (long.TryParse(order.Label, out var parentId) ? parentId : RoleType == RoleType.Source ? order.Id : 0),
                 Ticket = order.Id,
                 Comment = order.Comment,
                 Lot = volume,
@@ -486,7 +486,7 @@ namespace CTrader.Lib.v2.Interaction
 
             // Wait status makes the error loop skip further errors until the refresh finishes.
             Session.StatusType = StatusType.Wait;
-            Logger.Warning(Session.Info.TerminalName, LoggerTag.NETWORK, "Tokens refreshing");
+            Logger.Warning(Session.Info.TerminalName, LoggerTag.CT_Connection, "Tokens refreshing");
 
             RefreshTokenModel tokens = null;
 
@@ -498,16 +498,16 @@ namespace CTrader.Lib.v2.Interaction
             }
             catch (Exception e)
             {
-                Logger.Error(Session.Info.TerminalName, LoggerTag.DATA, e.Message);
+                Logger.Error(Session.Info.TerminalName, LoggerTag.CT_Error, e.Message);
             }
 
             if (tokens == null)
-                Logger.Error(Session.Info.TerminalName, LoggerTag.NETWORK, "Tokens NOT refreshed");
+                Logger.Error(Session.Info.TerminalName, LoggerTag.CT_Connection, "Tokens NOT refreshed");
             else
             {
                 await Service.Authorize(tokens.AccessToken);
 
-                Logger.Info(Session.Info.TerminalName, LoggerTag.NETWORK, "Tokens refreshed, account authorized");
+                Logger.Info(Session.Info.TerminalName, LoggerTag.CT_Connection, "Tokens refreshed, account authorized");
             }
             
             return tokens;

@@ -35,7 +35,7 @@ namespace CTrader.Lib.v2.Pipelines
         public bool Execute()
         {
             var name = Data.NameInScheme;
-            Logger.Info(name, LoggerTag.CTrader, new[] { "Start filtering/modifying pipeline" });
+            Logger.Info(name, LoggerTag.CT_Task, new[] { "Start filtering/modifying pipeline" });
 
             // All() short-circuits and the yield lists are lazy, so handlers after a failure are
             // never even constructed.

@@ -70,7 +70,7 @@ public class SessionService : IDisposable
         var isNeed = timePass >= needInterval;
         if (isNeed)
         {
-            Logger.Info(Info.TerminalName, LoggerTag.CTraderSession, "Time to refresh tokens");
+            Logger.Info(Info.TerminalName, LoggerTag.CT_RefreshToken, "Time to refresh tokens");
         }
         return isNeed;
     }

@@ -57,29 +57,29 @@ namespace CTrader.Lib.v2.Interaction.Receiver
                 switch (task.Type)
                 {
                     case TaskType.PartialOpen:
-                        Logger.Info(Session.Info.TerminalName, LoggerTag.Receiver, $"Ticket {task.Ticket} is being processed: {nameof(PositionPartialOpen)}, volume = {task.Volume}");
+                        Logger.Info(Session.Info.TerminalName, LoggerTag.CT_Task, $"Ticket {task.Ticket} is being processed: {nameof(PositionPartialOpen)}, volume = {task.Volume}");
                         PositionPartialOpen(position, volume, client);
                         break;
                     case TaskType.PartialClose:
-                        Logger.Info(Session.Info.TerminalName, LoggerTag.Receiver, $"Ticket {task.Ticket} is being processed: {nameof(PositionPartialClose)}, volume = {task.Volume}");
+                        Logger.Info(Session.Info.TerminalName, LoggerTag.CT_Task, $"Ticket {task.Ticket} is being processed: {nameof(PositionPartialClose)}, volume = {task.Volume}");
                         PositionPartialClose(position.Id, volume, client);
                         break;
                     case TaskType.Modify:
                         if (task.BeforeModify(position.StopLossInPrice, position.TakeProfitInPrice, out string before_modify_message))
                         {
-                            Logger.Warning(Session.Info.TerminalName, LoggerTag.Validation, before_modify_message);
+                            Logger.Warning(Session.Info.TerminalName, LoggerTag.CT_Modifying, before_modify_message);
                         }
 
-                        Logger.Info(Session.Info.TerminalName, LoggerTag.Receiver, $"Ticket {task.Ticket} is being processed: {nameof(PositionModify)}, sl = {task.StopLoss}, tp = {task.TakeProfit}");
+                        Logger.Info(Session.Info.TerminalName, LoggerTag.CT_Task, $"Ticket {task.Ticket} is being processed: {nameof(PositionModify)}, sl = {task.StopLoss}, tp = {task.TakeProfit}");
                         PositionModify(task, position.Id, client);
                         break;
                     case TaskType.Delete:
-                        Logger.Info(Session.Info.TerminalName, LoggerTag.Receiver, $"Ticket {task.Ticket} is being processed: {nameof(PositionDelete)}");
+                        Logger.Info(Session.Info.TerminalName, LoggerTag.CT_Task, $"Ticket {task.Ticket} is being processed: {nameof(PositionDelete)}");
                         // Closing uses the position's own full volume, not the task's volume.
                         PositionDelete(position.Id, position.Volume, client);
                         break;
                     default:
-                        Logger.Error(Session.Info.TerminalName, LoggerTag.Receiver, "Position is not null, Task skipped!");
+                        Logger.Error(Session.Info.TerminalName, LoggerTag.CT_Task, "Position is not null, Task skipped!");
                         break;
                 }
 
@@ -89,7 +89,7 @@ namespace CTrader.Lib.v2.Interaction.Receiver
             // A market task with no matching position opens a new one.
             if (task.IsMarket())
             {
-                Logger.Info(Session.Info.TerminalName, LoggerTag.Receiver, $"Ticket {task.Ticket} is being processed: {nameof(PositionCreate)}, symbol = {task.SymbolName} type = {task.Operation}, volume = {task.Volume}, sl = {task.StopLoss}, tp = {task.TakeProfit}");
+                Logger.Info(Session.Info.TerminalName, LoggerTag.CT_Task, $"Ticket {task.Ticket} is being processed: {nameof(PositionCreate)}, symbol = {task.SymbolName} type = {task.Operation}, volume = {task.Volume}, sl = {task.StopLoss}, tp = {task.TakeProfit}");
                 PositionCreate(task, client);
 
                 return Task.CompletedTask;
@@ -106,10 +106,10 @@ namespace CTrader.Lib.v2.Interaction.Receiver
                     case TaskType.Modify:
                         if (task.BeforeModify(pendingOrder.StopLossInPrice, pendingOrder.TakeProfitInPrice, out string before_modify_message))
                         {
-                            Logger.Warning(Session.Info.TerminalName, LoggerTag.Validation, before_modify_message);
+                            Logger.Warning(Session.Info.TerminalName, LoggerTag.CT_Modifying, before_modify_message);
                         }
 
-                        Logger.Info(Session.Info.TerminalName, LoggerTag.Receiver, $"Ticket {task.Ticket} is being processed: {nameof(OrderModify)}, type = {task.Operation}, price = {task.Price}, volume = {task.Volume}, sl = {task.StopLoss}, tp = {task.TakeProfit}");
+                        Logger.Info(Session.Info.TerminalName, LoggerTag.CT_Task, $"Ticket {task.Ticket} is being processed: {nameof(OrderModify)}, type = {task.Operation}, price = {task.Price}, volume = {task.Volume}, sl = {task.StopLoss}, tp = {task.TakeProfit}");
                         // The operation text is rebuilt from the live order so OrderModify's
                         // IsStop and IsLimit checks pick the price field matching the order's real
                         // type.
@@ -134,18 +134,18 @@ namespace CTrader.Lib.v2.Interaction.Receiver
                         // no amend request is sent.
                         if (string.IsNullOrEmpty(task.Operation))
                         {
-                            Logger.Error(Session.Info.TerminalName, LoggerTag.Receiver, $"Error: side = {pendingOrder.TradeData.TradeSide}, type = {pendingOrder.Type}, Task skipped!");
+                            Logger.Error(Session.Info.TerminalName, LoggerTag.CT_Task, $"Error: side = {pendingOrder.TradeData.TradeSide}, type = {pendingOrder.Type}, Task skipped!");
                             break;
                         }
 
                         OrderModify(task, pendingOrder.Id, volume, client);
                         break;
                     case TaskType.Delete:
-                        Logger.Info(Session.Info.TerminalName, LoggerTag.Receiver, $"Ticket {task.Ticket} is being processed: {nameof(OrderDelete)}");
+                        Logger.Info(Session.Info.TerminalName, LoggerTag.CT_Task, $"Ticket {task.Ticket} is being processed: {nameof(OrderDelete)}");
                         OrderDelete(pendingOrder.Id, client);
                         break;
                     default:
-                        Logger.Error(Session.Info.TerminalName, LoggerTag.Receiver, "Order is not null, Task skipped!");
+                        Logger.Error(Session.Info.TerminalName, LoggerTag.CT_Task, "Order is not null, Task skipped!");
                         break;
                 }
 
@@ -155,13 +155,13 @@ namespace CTrader.Lib.v2.Interaction.Receiver
             // Reached only when neither a position nor a pending order carries this ticket.
             if (task.IsPending())
             {
-                Logger.Info(Session.Info.TerminalName, LoggerTag.Receiver, $"Ticket {task.Ticket} is being processed: {nameof(OrderCreate)}, symbol = {task.SymbolName}, type = {task.Operation}, price = {task.Price}, volume = {task.Volume}, sl = {task.StopLoss}, tp = {task.TakeProfit}, expire = {DateTimeOffset.FromUnixTimeSeconds(task.ExpirationTime)}");
+                Logger.Info(Session.Info.TerminalName, LoggerTag.CT_Task, $"Ticket {task.Ticket} is being processed: {nameof(OrderCreate)}, symbol = {task.SymbolName}, type = {task.Operation}, price = {task.Price}, volume = {task.Volume}, sl = {task.StopLoss}, tp = {task.TakeProfit}, expire = {DateTimeOffset.FromUnixTimeSeconds(task.ExpirationTime)}");
                 OrderCreate(task);
 
                 return Task.CompletedTask;
             }
 
-            Logger.Warning(Session.Info.TerminalName, LoggerTag.Receiver, $"Ticket {task.Ticket} not found, Task skipped!");
+            Logger.Warning(Session.Info.TerminalName, LoggerTag.CT_Task, $"Ticket {task.Ticket} not found, Task skipped!");
 
             return Task.CompletedTask;
         }

@@ -23,7 +23,7 @@ namespace CTrader.Lib.v2.Pipelines.Common
             };
 
             if (!allowed)
-                Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_WARNING, $"{_Order.Operation} is not allowed to execute");
+                Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Filtering, $"{_Order.Operation} is not allowed to execute");
 
             return allowed;
         }

@@ -17,7 +17,7 @@ namespace CTrader.Lib.v2.Pipelines.Common
             var allowed = new TimeFilteringService().CheckCopying(_Data, default(DateTime));
 
             if (!allowed)
-                Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_WARNING, $"Copying is not allowed at this time");
+                Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Filtering, $"Copying is not allowed at this time");
 
             return allowed;
         }

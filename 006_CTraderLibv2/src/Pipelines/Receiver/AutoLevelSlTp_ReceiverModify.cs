@@ -43,7 +43,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             {
                 _Order.Price = sourcePrice;
 
-                Logger.Error($"{_Data.NameInScheme}", LoggerTag.Processing, $"AutoLevelSlTp: Actual price not found for {_Order.SymbolName}");
+                Logger.Error($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"AutoLevelSlTp: Actual price not found for {_Order.SymbolName}");
                 return true;
             }
 
@@ -55,7 +55,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
                 return true;
             }
 
-            Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"Actual price has been changed: from {sourcePrice} to {_Order.Price}");
+            Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"Actual price has been changed: from {sourcePrice} to {_Order.Price}");
 
             if (_Order.StopLoss != 0)
             {
@@ -66,7 +66,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
                 distance = side == ProtoOATradeSide.Buy ? sourcePrice - _Order.StopLoss : _Order.StopLoss - sourcePrice;
                 _Order.StopLoss = side == ProtoOATradeSide.Buy ? _Order.Price - distance : _Order.Price + distance;
 
-                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"SL corrected: from {original} to {_Order.StopLoss}");
+                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"SL corrected: from {original} to {_Order.StopLoss}");
             }
 
             if (_Order.TakeProfit != 0)
@@ -76,7 +76,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
                 distance = side == ProtoOATradeSide.Buy ? _Order.TakeProfit - sourcePrice : sourcePrice - _Order.TakeProfit;
                 _Order.TakeProfit = side == ProtoOATradeSide.Buy ? _Order.Price + distance : _Order.Price - distance;
 
-                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"TP corrected: from {original} to {_Order.TakeProfit}");
+                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"TP corrected: from {original} to {_Order.TakeProfit}");
             }
 
             return true;

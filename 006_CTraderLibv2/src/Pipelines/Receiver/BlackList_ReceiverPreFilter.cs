@@ -21,7 +21,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             var allowed = (list.Length <= 0) || !InArray(list, _Order.Comment);
 
             if (!allowed)
-                Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_WARNING, $"Blacklist: Comment \"{_Order.Comment}\" is not allowed");
+                Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Filtering, $"Blacklist: Comment \"{_Order.Comment}\" is not allowed");
 
             return allowed;
         }

@@ -18,7 +18,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             var allowed = _Informer.GetOrderCountByDirection("BUY") < _Data.IgnoreNewOrderBuyCount;
 
             if (!allowed)
-                Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_WARNING, $"The number of buy orders is limited to {_Data.IgnoreNewOrderBuyCount}");
+                Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Filtering, $"The number of buy orders is limited to {_Data.IgnoreNewOrderBuyCount}");
 
             return allowed;
         }

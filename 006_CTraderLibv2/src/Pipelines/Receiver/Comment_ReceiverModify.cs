@@ -35,7 +35,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
 
             if (original != _Order.Comment)
             {
-                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"Comment changed: {original} to {_Order.Comment}");
+                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"Comment changed: {original} to {_Order.Comment}");
             }
 
             return true;

@@ -33,7 +33,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             _Order.Volume *= volumeMultiplier;
             _Order.PreviousVolume *= volumeMultiplier;
 
-            Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"Consider provider's leverage applied. Source leverage: {_Order.Leverage}; Current leverage: {leverage}; Result lot: {_Order.Volume}");
+            Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"Consider provider's leverage applied. Source leverage: {_Order.Leverage}; Current leverage: {leverage}; Result lot: {_Order.Volume}");
 
             return true;
         }

@@ -25,7 +25,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             }
 
             if (!flag)
-                Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_WARNING, $"{_Order.SymbolName} is not allowed to copy");
+                Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Filtering, $"{_Order.SymbolName} is not allowed to copy");
 
             return flag;
         }

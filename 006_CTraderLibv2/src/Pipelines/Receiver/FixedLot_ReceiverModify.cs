@@ -28,7 +28,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
 
             _Order.Volume = (double)_Data.LotSize;
 
-            Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"Lot fixed applied: {original} to {_Order.Volume}");
+            Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"Lot fixed applied: {original} to {_Order.Volume}");
 
             return true;
         }

@@ -40,7 +40,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
 
                     if (original != _Order.StopLoss)
                     {
-                        Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"Fixed SL applied, SL: {original} to {_Order.StopLoss}");
+                        Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"Fixed SL applied, SL: {original} to {_Order.StopLoss}");
                     }
                 }
                 else
@@ -60,7 +60,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
 
                     if (original != _Order.TakeProfit)
                     {
-                        Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"Fixed TP applied, TP: {original} to {_Order.TakeProfit}");
+                        Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"Fixed TP applied, TP: {original} to {_Order.TakeProfit}");
                     }
                 }
                 else

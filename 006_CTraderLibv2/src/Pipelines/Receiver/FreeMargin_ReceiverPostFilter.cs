@@ -21,11 +21,11 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             // If margin cannot be calculated, the order is allowed rather than blocked.
             if (!freeMarginInfo.IsSuccess)
             {
-                Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_WARNING, $"Free margin calculation is not supported for this symbol: {_Order.SymbolName}");
+                Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Filtering, $"Free margin calculation is not supported for this symbol: {_Order.SymbolName}");
 
                 if (freeMarginInfo.FreeMargin != 0d)
                 {
-                    Logger.Info(_Data.NameInScheme, LoggerTag.HANDLER_WARNING, $"Free margin on account: {freeMarginInfo.FreeMargin}");
+                    Logger.Info(_Data.NameInScheme, LoggerTag.CT_Filtering, $"Free margin on account: {freeMarginInfo.FreeMargin}");
                 }
 
                 return true;
@@ -35,7 +35,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             // through.
             if (freeMarginInfo.FreeMargin <= 0d)
             {
-                Logger.Info(_Data.NameInScheme, LoggerTag.HANDLER_WARNING, "Error get free margin or free margin is less than 0");
+                Logger.Info(_Data.NameInScheme, LoggerTag.CT_Filtering, "Error get free margin or free margin is less than 0");
                 return true;
             }
 
@@ -45,7 +45,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             var freeMarginAfterSubtraction = freeMarginInfo.FreeMargin > predictedUsedMargin;
 
             if (!freeMarginAfterSubtraction)
-                Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_WARNING, $"Insufficient free margin, current: {freeMarginInfo.FreeMargin} < predicted: {predictedUsedMargin}");
+                Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Filtering, $"Insufficient free margin, current: {freeMarginInfo.FreeMargin} < predicted: {predictedUsedMargin}");
 
             return freeMarginAfterSubtraction;
         }

@@ -29,7 +29,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
 
             _Order.Volume *= (double)_Data.LotMultiplier;
 
-            Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"Lot multiplier applied: {original} * {_Data.LotMultiplier} = {_Order.Volume}");
+            Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"Lot multiplier applied: {original} * {_Data.LotMultiplier} = {_Order.Volume}");
 
             return true;
         }

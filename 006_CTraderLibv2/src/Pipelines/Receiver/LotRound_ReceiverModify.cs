@@ -25,7 +25,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             var symbol = _Informer.GetSymbolCollection().FirstOrDefault(x => x.Name == _Order.SymbolName);
             if (symbol == null)
             {
-                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"Lot round did not find a matching symbol, original symbol: {_Order.SymbolName}");
+                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"Lot round did not find a matching symbol, original symbol: {_Order.SymbolName}");
                 return false;
             }
 
@@ -44,7 +44,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             _Order.Volume = Math.Round(_Order.Volume / volumeStep) * volumeStep;
             if (volume != _Order.Volume)
             {
-                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"Lot rounded: {volume} to {_Order.Volume}; {_Order.SymbolName} step: {volumeStep:f2}");
+                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"Lot rounded: {volume} to {_Order.Volume}; {_Order.SymbolName} step: {volumeStep:f2}");
             }
 
             if (_Order.Volume >= minLot)
@@ -62,7 +62,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
                     return true;
                 }
 
-                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"Min lot volume is {minLot}: {_Order.Volume} return to previous: {currentVolume}");
+                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"Min lot volume is {minLot}: {_Order.Volume} return to previous: {currentVolume}");
 
                 _Order.Volume = currentVolume;
                 return true;
@@ -79,7 +79,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
 
             _Order.Volume = minLot;
 
-            Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"Lot correction: {volume} to min {minLot}");
+            Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"Lot correction: {volume} to min {minLot}");
 
             return true;
         }

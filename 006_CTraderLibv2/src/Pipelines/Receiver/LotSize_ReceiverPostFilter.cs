@@ -20,13 +20,13 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             // tasks.
             if (isOpenTaskFile && _Data.MinLotSize != 0 && _Order.Volume < (double)_Data.MinLotSize)
             {
-                Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_WARNING, $"Lot size: {_Order.Volume} is less than min lot size: {_Data.MinLotSize}");
+                Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Filtering, $"Lot size: {_Order.Volume} is less than min lot size: {_Data.MinLotSize}");
                 return false;
             }
 
             if (isOpenTaskFile && _Data.MaxLotSize != 0 && _Order.Volume > (double)_Data.MaxLotSize)
             {
-                Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_WARNING, $"Lot size: {_Order.Volume} is greater than max lot size: {_Data.MaxLotSize}");
+                Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Filtering, $"Lot size: {_Order.Volume} is greater than max lot size: {_Data.MaxLotSize}");
                 return false;
             }
 
@@ -42,7 +42,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             if (predictedLotSum <= (double)_Data.MaxLotSum)
                 return true;
 
-            Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_WARNING, $"Lots sum predict: {predictedLotSum} more than the maximum allowed: {_Data.MaxLotSum}");
+            Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Filtering, $"Lots sum predict: {predictedLotSum} more than the maximum allowed: {_Data.MaxLotSum}");
 
             // Open tasks over the sum are rejected. Pending modifications instead keep their
             // current volume and still pass.
@@ -56,7 +56,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             if (currentLotVolume == 0d)
                 return true;
 
-            Logger.Info(_Data.NameInScheme, LoggerTag.HANDLER_WARNING, $"Lot: {_Order.Volume} return to previous: {currentLotVolume}");
+            Logger.Info(_Data.NameInScheme, LoggerTag.CT_Filtering, $"Lot: {_Order.Volume} return to previous: {currentLotVolume}");
             _Order.Volume = currentLotVolume;
 
             return true;

@@ -34,7 +34,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             var volume = _Order.Volume;
             _Order.Volume = Math.Round((double)_Data.MaximumOrderSize, 8);
 
-            Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"Enabled maximum order size: {_Data.MaximumOrderSize}, Lot: {volume} reduced to {_Order.Volume}");
+            Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"Enabled maximum order size: {_Data.MaximumOrderSize}, Lot: {volume} reduced to {_Order.Volume}");
 
             return true;
         }

@@ -45,14 +45,14 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             var pars = size.Split(':');
             if (pars.Length != 2 || !double.TryParse(pars[1], NumberStyles.Any, CultureInfo.InvariantCulture, out var multiplier))
             {
-                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"Lot multiplier for symbol {_Order.SymbolName} is not valid");
+                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"Lot multiplier for symbol {_Order.SymbolName} is not valid");
                 return true;
             }
 
             var original = _Order.Volume;
             _Order.Volume *= multiplier;
 
-            Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"Symbol {pars[0]} lot multiplier applied: {original} * {multiplier} = {_Order.Volume}");
+            Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"Symbol {pars[0]} lot multiplier applied: {original} * {multiplier} = {_Order.Volume}");
 
             return true;
         }

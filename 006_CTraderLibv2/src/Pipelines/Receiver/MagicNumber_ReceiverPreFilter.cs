@@ -24,7 +24,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             }
 
             if (!flag)
-                Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_WARNING, $"Magic number: {_Order.MagicNumber} is not allowed to copy");
+                Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Filtering, $"Magic number: {_Order.MagicNumber} is not allowed to copy");
 
             return flag;
         }

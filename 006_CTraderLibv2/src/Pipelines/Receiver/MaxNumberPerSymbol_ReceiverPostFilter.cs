@@ -20,7 +20,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             var allowed = _Informer.GetOrderCountBySymbol(_Order.SymbolName) < _Data.MaxNumberOfOrdersPerSymbol;
 
             if (!allowed)
-                Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_WARNING, $"Max number of orders per symbol: {_Data.MaxNumberOfOrdersPerSymbol} reached");
+                Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Filtering, $"Max number of orders per symbol: {_Data.MaxNumberOfOrdersPerSymbol} reached");
 
             return allowed;
         }

@@ -19,7 +19,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             var allowed = _Informer.GetOrderCount() < _Data.MaxNumberOfOrders;
 
             if (!allowed)
-                Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_WARNING, $"The number of orders is limited to {_Data.MaxNumberOfOrders}");
+                Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Filtering, $"The number of orders is limited to {_Data.MaxNumberOfOrders}");
 
             return allowed;
         }

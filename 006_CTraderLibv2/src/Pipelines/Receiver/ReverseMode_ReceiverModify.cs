@@ -40,7 +40,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
                 _ => _Order.Operation,
             };
 
-            Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"Reverse mode applied, Operation: {old} to {_Order.Operation}");
+            Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"Reverse mode applied, Operation: {old} to {_Order.Operation}");
 
             // Swapping SL and TP keeps the original levels, so the old stop becomes the new target
             // and the old target becomes the new stop.
@@ -50,7 +50,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
 
                 (_Order.StopLoss, _Order.TakeProfit) = (_Order.TakeProfit, _Order.StopLoss);
 
-                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"Reverse mode applied, SL/TP: {SL}/{TP} to {_Order.StopLoss}/{_Order.TakeProfit}");
+                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"Reverse mode applied, SL/TP: {SL}/{TP} to {_Order.StopLoss}/{_Order.TakeProfit}");
             }
 
             return true;

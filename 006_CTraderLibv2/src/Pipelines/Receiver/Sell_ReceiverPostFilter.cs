@@ -19,7 +19,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             var allowed = _Informer.GetOrderCountByDirection("SELL") < _Data.IgnoreNewOrderSellCount;
 
             if (!allowed)
-                Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_WARNING, $"The number of sell orders is limited to {_Data.IgnoreNewOrderSellCount}");
+                Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Filtering, $"The number of sell orders is limited to {_Data.IgnoreNewOrderSellCount}");
 
             return allowed;
         }

@@ -38,7 +38,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
                 {
                     _Order.StopLoss = _Order.TakeProfit = 0d;
 
-                    Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"SL/TP reset to 0 for market order");
+                    Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"SL/TP reset to 0 for market order");
                 }
             }
 
@@ -49,7 +49,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
                 {
                     _Order.StopLoss = _Order.TakeProfit = 0d;
 
-                    Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"SL/TP reset to 0 for pending order");
+                    Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"SL/TP reset to 0 for pending order");
                 }
             }
 

@@ -24,7 +24,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
                 // by the order's flag. Either one is enough to drop the modification.
                 if (_Informer.HasPosition(_Order.Ticket) || _Order.CtFlags.HasFlag(CtFlags.IS_MARKET_BASE))
                 {
-                    Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_WARNING, "SL/TP ignored for market order");
+                    Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Filtering, "SL/TP ignored for market order");
                     return false;
                 }
             }
@@ -35,7 +35,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
                 // lookup and the pending flag.
                 if (_Informer.HasPendingOrder(_Order.Ticket) || _Order.CtFlags.HasFlag(CtFlags.IS_PENDING_BASE))
                 {
-                    Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_WARNING, "SL/TP ignored for pending order");
+                    Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Filtering, "SL/TP ignored for pending order");
                     return false;
                 }
             }

@@ -4,7 +4,6 @@ using CTrader.Lib.v2.Tasks.File;
 using CTrader.Lib.v2.Trading;
 using Common.Logger;
 using WelroTor.Lib.Data.Expert.Receiver;
-using WelroTor.Lib.Utils;
 
 namespace CTrader.Lib.v2.Pipelines.Receiver
 {
@@ -46,7 +45,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
                     }
                     else if (potentialAdjustedSymbol == null)
                     {
-                        Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_MODIFY, $"Symbol {_Order.SymbolName} not found");
+                        Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Modifying, $"Symbol {_Order.SymbolName} not found");
                         // A missing symbol is logged but the order still goes on unchanged.
                         return true;
                     }
@@ -75,7 +74,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
 
             var originalSymbol = _Order.SymbolName;
             _Order.SymbolName = symbol;
-            Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_MODIFY, $"{symbolAdjustedTag}, Symbol: {originalSymbol} to {symbol}");
+            Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Modifying, $"{symbolAdjustedTag}, Symbol: {originalSymbol} to {symbol}");
 
             return true;
         }

@@ -49,12 +49,12 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
 
             if (symbol.Equals(originalSymbol))
             {
-                Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_MODIFY, $"Symbol {_Order.SymbolName} not found");
+                Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Modifying, $"Symbol {_Order.SymbolName} not found");
                 return true;
             }
 
             _Order.SymbolName = symbol;
-            Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_MODIFY, $"Symbol name mapping applied, Symbol: {originalSymbol} to {symbol}");
+            Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Modifying, $"Symbol name mapping applied, Symbol: {originalSymbol} to {symbol}");
 
             return true;
         }

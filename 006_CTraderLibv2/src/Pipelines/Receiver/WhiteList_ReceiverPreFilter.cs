@@ -14,7 +14,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             // The empty comment rule applies even when no whitelist is set.
             if (string.IsNullOrWhiteSpace(_Order.Comment) && _Data.DoNotCopyEmptyComment)
             {
-                Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_WARNING, "Whitelist: Empty comment is not allowed");
+                Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Filtering, "Whitelist: Empty comment is not allowed");
                 return false;
             }
 
@@ -28,7 +28,7 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             var allowed = (list.Length <= 0) || InArray(list, _Order.Comment);
 
             if (!allowed)
-                Logger.Warning(_Data.NameInScheme, LoggerTag.HANDLER_WARNING, $"Whitelist: Comment \"{_Order.Comment}\" is not allowed");
+                Logger.Warning(_Data.NameInScheme, LoggerTag.CT_Filtering, $"Whitelist: Comment \"{_Order.Comment}\" is not allowed");
 
             return allowed;
         }

@@ -20,7 +20,7 @@ namespace CTrader.Lib.v2.Pipelines.Source
             // A null, empty or whitespace-only setting leaves the source comment as it is.
             if (!string.IsNullOrWhiteSpace(_Data.CustomCommentAllReceiver))
             {
-                Common.Logger.Logger.Warning($"{_Data.NameInScheme}", Common.Logger.LoggerTag.Processing, $"Comment modified, Comment: {_Order.Comment} to {_Data.CustomCommentAllReceiver}");
+                global::Common.Logger.Logger.Warning($"{_Data.NameInScheme}", global::Common.Logger.LoggerTag.CT_Modifying, $"Comment modified, Comment: {_Order.Comment} to {_Data.CustomCommentAllReceiver}");
                 _Order.Comment = _Data.CustomCommentAllReceiver;
             }
 

@@ -39,7 +39,7 @@ namespace CTrader.Lib.v2.Pipelines.Source
 
             var msg = string.Format("Lot multiplier applied: {0} * {1} = {2}", original, lotMultiplier, order.Volume);
 
-            Logger.Warning($"{logKey}", LoggerTag.Processing, msg);
+            Logger.Warning($"{logKey}", LoggerTag.CT_Modifying, msg);
 
             return true;
         }

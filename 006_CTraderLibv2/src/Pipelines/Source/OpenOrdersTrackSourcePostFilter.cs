@@ -50,7 +50,7 @@ namespace CTrader.Lib.v2.Pipelines.Source
             if (_Data.IsOpenOrdersTrackAutoDecrement)
             {
                 result = false;
-                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CommentarySending, $"Track the number of open orders before opening an order: {_Order.SymbolName}:{tracks[_Order.SymbolName]}");
+                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Filtering, $"Track the number of open orders before opening an order: {_Order.SymbolName}:{tracks[_Order.SymbolName]}");
             }
             else
             {
@@ -60,7 +60,7 @@ namespace CTrader.Lib.v2.Pipelines.Source
 
                 if (!result)
                 {
-                    Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CommentarySending, $"Track the number of open orders before opening an order: {_Order.SymbolName}:{tracks[_Order.SymbolName]}, current {current}");
+                    Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Filtering, $"Track the number of open orders before opening an order: {_Order.SymbolName}:{tracks[_Order.SymbolName]}, current {current}");
                 }
             }
 

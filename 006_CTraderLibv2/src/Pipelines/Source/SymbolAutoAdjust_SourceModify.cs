@@ -31,7 +31,7 @@ namespace CTrader.Lib.v2.Pipelines.Source
 
                 symbol = symbol.Substring(prefix.Length, symbol.Length - prefix.Length);
 
-                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"Prefix removed, Symbol: {old} to {symbol}");
+                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"Prefix removed, Symbol: {old} to {symbol}");
             }
 
             // remove suffix
@@ -44,7 +44,7 @@ namespace CTrader.Lib.v2.Pipelines.Source
 
                 symbol = symbol.Substring(0, symbol.Length - suffix.Length);
 
-                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.Processing, $"Suffix removed, Symbol: {old} to {symbol}");
+                Logger.Warning($"{_Data.NameInScheme}", LoggerTag.CT_Modifying, $"Suffix removed, Symbol: {old} to {symbol}");
             }
 
             _Order.SymbolName = symbol;

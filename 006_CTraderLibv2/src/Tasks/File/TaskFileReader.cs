@@ -56,7 +56,7 @@ namespace CTrader.Lib.v2.Tasks.File
                 // drained before watching resumes, so no file is left unread.
                 _fileWatcher.Error += async (o, e) =>
                 {
-                    Logger.Error(_settings?.TerminalName, LoggerTag.CTrader, e.GetException(), "FileWatcher error");
+                    Logger.Error(_settings?.TerminalName, LoggerTag.CT_Task, e.GetException(), "FileWatcher error");
                     await Stop();
                     ProcessThenStartAsync();
                 };
@@ -110,7 +110,7 @@ namespace CTrader.Lib.v2.Tasks.File
 
                         if (data != null)
                         {
-                            Logger.Info(_settings.TerminalName, LoggerTag.CTrader, new[]
+                            Logger.Info(_settings.TerminalName, LoggerTag.CT_Task, new[]
                             {
                                 $"Task : {Path.GetFileNameWithoutExtension(filePath)}\n >R {data.Task}" ,
                             });
@@ -123,11 +123,11 @@ namespace CTrader.Lib.v2.Tasks.File
                 {
                     if (attempt == _settings.Attempts - 1)
                     {
-                        Logger.Error(_settings.TerminalName, LoggerTag.CTrader, ex, $"Task file was not read, path: {Path.GetFileNameWithoutExtension(filePath)}");
+                        Logger.Error(_settings.TerminalName, LoggerTag.CT_Task, ex, $"Task file was not read, path: {Path.GetFileNameWithoutExtension(filePath)}");
                     }
                 }
             }
-            Logger.Warning(_settings.TerminalName, LoggerTag.CTrader, new[] { "Failed to read file: " + filePath });
+            Logger.Warning(_settings.TerminalName, LoggerTag.CT_Task, new[] { "Failed to read file: " + filePath });
             
             return null;
         }
@@ -364,7 +364,7 @@ namespace CTrader.Lib.v2.Tasks.File
                 {
                     if (attempt == _settings.Attempts - 1)
                     {
-                        Logger.Error(_settings.TerminalName, LoggerTag.CTrader, ex,
+                        Logger.Error(_settings.TerminalName, LoggerTag.CT_Task, ex,
                             $"Task file was not read or delete, path: {Path.GetFileNameWithoutExtension(filePath)}");
                     }
 
@@ -376,7 +376,7 @@ namespace CTrader.Lib.v2.Tasks.File
 
             var order = new ReceiverTaskFileModel(text);
             
-            Logger.Info(_settings.TerminalName, LoggerTag.CTrader, new[]
+            Logger.Info(_settings.TerminalName, LoggerTag.CT_Task, new[]
             {
                 $"Task : {Path.GetFileNameWithoutExtension(filePath)}\n >R {order}" ,
             });
@@ -401,7 +401,7 @@ namespace CTrader.Lib.v2.Tasks.File
                               TimeSpan.FromMinutes(_settings.ExpirationMinutes);
     
             if (ignoreOrder) 
-                Logger.Warning(_settings.TerminalName, LoggerTag.CTrader, new[]{ $"Order created more than {_settings.ExpirationMinutes} minutes ago!" });
+                Logger.Warning(_settings.TerminalName, LoggerTag.CT_Task, new[]{ $"Order created more than {_settings.ExpirationMinutes} minutes ago!" });
             
             return ignoreOrder;
         }

@@ -49,14 +49,14 @@ namespace CTrader.Lib.v2.Tasks.File
                 // threw.
                 if (attemptCount == 0)
                 {
-                    Logger.Error(order.SourceTerminal, LoggerTag.CTrader, new[]
+                    Logger.Error(order.SourceTerminal, LoggerTag.CT_Task, new[]
                     {
                         "All attempts to write the file have been exhausted!"
                     });
                     return;
                 }
 
-                Logger.Info(order.SourceTerminal, LoggerTag.CTrader, new[]
+                Logger.Info(order.SourceTerminal, LoggerTag.CT_Task, new[]
                 {
                     $"Task : {Path.GetFileNameWithoutExtension(filePath)}\n S> {order.Stringify(receiverTerminalName, false)}"
                 });

@@ -1,5 +1,4 @@
 using System;
-using Common.Dependency.Trade;
 using CTrader.Api.v2.Protocol;
 using CTrader.Api.v2.Protocol.Messages;
 

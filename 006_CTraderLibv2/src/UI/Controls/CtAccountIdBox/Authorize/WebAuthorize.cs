@@ -16,7 +16,7 @@ public class WebAuthorize
 
     public async Task<Token?> Authorize()
     {
-        Logger.Info(LoggerTag.CTraderAuthorize, "Start authorize in CTrader");
+        Logger.Info(LoggerTag.CT_WebAuthorize, "Start authorize in CTrader");
 
         try
         {
@@ -63,7 +63,7 @@ public class WebAuthorize
         }
         catch (Exception exception)
         {
-            Logger.Error(LoggerTag.CTraderAuthorize, exception, "Error http listener");
+            Logger.Error(LoggerTag.CT_WebAuthorize, exception, "Error http listener");
             StopListener();
             return null;
         }
@@ -89,27 +89,27 @@ public class WebAuthorize
             task =>
             {
                 responseOutput.Close();
-                Logger.Info(LoggerTag.CTraderAuthorize, "End get response from authorize service CTrader");
+                Logger.Info(LoggerTag.CT_WebAuthorize, "End get response from authorize service CTrader");
                 StopListener();
             });
         
         var queryStrings = context.Request.QueryString.AllKeys;
-        Logger.Info(LoggerTag.CTraderAuthorize, "All query strings:");
+        Logger.Info(LoggerTag.CT_WebAuthorize, "All query strings:");
         foreach (var query in queryStrings)
         {
-            Logger.Info(LoggerTag.CTraderAuthorize, "Key: " + query);
+            Logger.Info(LoggerTag.CT_WebAuthorize, "Key: " + query);
         }
         
         if (context.Request.QueryString.Get("error") != null)
         {
-            Logger.Info(LoggerTag.CTraderAuthorize, "Error response authorize service " + string.Join(", ", context.Request.QueryString.GetValues("error") ?? Array.Empty<string>()));
+            Logger.Info(LoggerTag.CT_WebAuthorize, "Error response authorize service " + string.Join(", ", context.Request.QueryString.GetValues("error") ?? Array.Empty<string>()));
             StopListener();
             return null;
         }
 
         if (context.Request.QueryString.Get("code") == null)
         {
-            Logger.Info(LoggerTag.CTraderAuthorize, "Error code response authorize service is null");
+            Logger.Info(LoggerTag.CT_WebAuthorize, "Error code response authorize service is null");
             StopListener();
             return null;
         }
@@ -119,11 +119,11 @@ public class WebAuthorize
         {
             var code = context.Request.QueryString.Get("code");
             token = await TokenFactory.GetToken(code, app, "https://openapi.ctrader.com/apps/");
-            Logger.Info(LoggerTag.CTraderAuthorize, $"Response token received: {token != null}");
+            Logger.Info(LoggerTag.CT_WebAuthorize, $"Response token received: {token != null}");
         }
         catch (Exception exception)
         {
-            Logger.Error(LoggerTag.CTraderAuthorize, exception, "Failed get token");
+            Logger.Error(LoggerTag.CT_WebAuthorize, exception, "Failed get token");
         }
         StopListener();
         SetDataEvent?.Invoke(token!);
