@@ -586,7 +586,7 @@ namespace CTrader.Lib.v2.Interaction
                 {
                     AccessToken = result.AccessToken,
                     RefreshToken = result.RefreshToken,
-                    ExpiresIn = result.ExpiresIn.Millisecond
+                    ExpiresIn = (long)(result.ExpiresIn - DateTimeOffset.UtcNow).TotalSeconds
                 };
 
                 NotificationEvent?.Invoke(new Exception("Account access check"));

@@ -66,7 +66,7 @@ public class SessionService : IDisposable
     private bool IsNeedRefresh()
     {
         TimeSpan timePass = DateTime.Now - StartTime;
-        TimeSpan needInterval = TimeSpan.FromMilliseconds(Info.ExpiresIn).Add(TimeSpan.FromMinutes(-2));
+        TimeSpan needInterval = TimeSpan.FromSeconds(Info.ExpiresIn).Add(TimeSpan.FromMinutes(-2));
         var isNeed = timePass >= needInterval;
         if (isNeed)
         {

@@ -123,8 +123,8 @@ namespace CTrader.Lib.v2.Interaction.Receiver
                             },
                             ProtoOATradeSide.Sell => pendingOrder.Type switch
                             {
-                                PendingOrderType.Limit => "BUY_LIMIT",
-                                PendingOrderType.Stop => "BUY_STOP",
+                                PendingOrderType.Limit => "SELL_LIMIT",
+                                PendingOrderType.Stop => "SELL_STOP",
                                 _ => string.Empty
                             },
                             _ => string.Empty
