@@ -1,6 +1,7 @@
 using System.Windows;
 using Common.Constants;
 using Common.Logger;
+using CTrader.Lib.v2;
 using WelroTor.Lib;
 
 namespace WelroTor.App
@@ -17,6 +18,7 @@ namespace WelroTor.App
 
             var host = Microsoft.Extensions.Hosting.Host.CreateDefaultBuilder(e.Args)
                 .ConfigureServices(WtHostExtensions.ConfigureServices)
+                .ConfigureServices(CtHostExtensions.ConfigureServices)
                 .Build();
 
             Common.Dependency.Host.Init(host);
