@@ -41,6 +41,12 @@ namespace CTrader.Api.v2.Helpers
 
             foreach (Tuple<ProtoOAAsset, ProtoOAAsset, double> step in chain)
             {
+                // Converted once the deposit asset is reached (a symbol quoted in it is its own chain).
+                if (asset == depositAsset.AssetId)
+                {
+                    break;
+                }
+
                 if (step.Item1.AssetId == asset)
                 {
                     value *= step.Item3;
