@@ -222,18 +222,19 @@ namespace CTrader.Lib.v2.Tasks.File
                     if (partialLots.Count > 1)
                     {
                         var openPartialTask = partialLots.First().Task;
-                        
-                        openPartialTask.Operation = "DELETE";
-                        openPartialTask.CtFlags = CtFlags.EMPTY;
 
                         var needIgnore = false;
                         
-                        // Flags were reset just above, so this test is always false and the first
-                        // partial always counts as a close. Example: previous 1.0, volume 0.3
-                        // gives sum 0.7.
+                        // Example: previous 1.0, volume 0.3 gives sum 1.3 for a partial open and
+                        // 0.7 for a partial close.
                         var sum = (openPartialTask.CtFlags.HasFlag(CtFlags.IS_PARTIAL_OPEN)) ? 
                             openPartialTask.PreviousVolume + openPartialTask.Volume : 
                             openPartialTask.PreviousVolume - openPartialTask.Volume;
+                        // Taken before the merged task is reset to a close.
+                        var openOperation = partialLots.FirstOrDefault(t => t.Task.CtFlags.HasFlag(CtFlags.IS_PARTIAL_OPEN))?.Task.Operation;
+                        
+                        openPartialTask.Operation = "DELETE";
+                        openPartialTask.CtFlags = CtFlags.EMPTY;
                         
                         foreach (var partial in partialLots.Skip(1))
                         {
@@ -264,7 +265,7 @@ namespace CTrader.Lib.v2.Tasks.File
                             }
                             else if (sum > openPartialTask.PreviousVolume)
                             {
-                                openPartialTask.Operation = partialLots.First(t => t.Task.CtFlags.HasFlag(CtFlags.IS_PARTIAL_OPEN)).Task.Operation;
+                                openPartialTask.Operation = openOperation;
                                 openPartialTask.CtFlags |= CtFlags.IS_PARTIAL_OPEN;
                             }
 
