@@ -42,14 +42,21 @@ namespace WelroTor.Tests.CTrader
     internal static class Ct
     {
         /// <summary>
-        /// Waits up to 5 s for the condition.
+        /// Waits up to 5 s for the condition; it reads lists the client's worker changes, so a
+        /// read that fails counts as not yet.
         /// </summary>
         public static async Task Until(Func<bool> condition)
         {
-            for (var i = 0; i < 100 && !condition(); i++)
+            bool Check()
+            {
+                try { return condition(); }
+                catch (Exception) { return false; }
+            }
+
+            for (var i = 0; i < 100 && !Check(); i++)
                 await Task.Delay(50);
 
-            Assert.True(condition());
+            Assert.True(Check());
         }
     }
 }
