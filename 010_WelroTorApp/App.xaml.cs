@@ -4,6 +4,7 @@ using Common.Dependency.Configs;
 using Common.Logger;
 using Updater.Lib;
 using Updater.Lib.UI.Windows.Update;
+using CTrader.Lib.v2;
 using WelroTor.Lib;
 using MetaTrader.Lib;
 
@@ -23,6 +24,7 @@ namespace WelroTor.App
             var host = Microsoft.Extensions.Hosting.Host.CreateDefaultBuilder(e.Args)
                 .ConfigureServices(WtHostExtensions.ConfigureServices)
                 .ConfigureServices(MtHostExtensions.ConfigureServices)
+                .ConfigureServices(CtHostExtensions.ConfigureServices)
                 .Build();
 
             Common.Dependency.Host.Init(host);

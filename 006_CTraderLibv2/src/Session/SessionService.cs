@@ -66,11 +66,11 @@ public class SessionService : IDisposable
     private bool IsNeedRefresh()
     {
         TimeSpan timePass = DateTime.Now - StartTime;
-        TimeSpan needInterval = TimeSpan.FromMilliseconds(Info.ExpiresIn).Add(TimeSpan.FromMinutes(-2));
+        TimeSpan needInterval = TimeSpan.FromSeconds(Info.ExpiresIn).Add(TimeSpan.FromMinutes(-2));
         var isNeed = timePass >= needInterval;
         if (isNeed)
         {
-            Logger.Info(Info.TerminalName, LoggerTag.CTraderSession, "Time to refresh tokens");
+            Logger.Info(Info.TerminalName, LoggerTag.CT_RefreshToken, "Time to refresh tokens");
         }
         return isNeed;
     }

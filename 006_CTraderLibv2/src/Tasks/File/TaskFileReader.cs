@@ -56,7 +56,7 @@ namespace CTrader.Lib.v2.Tasks.File
                 // drained before watching resumes, so no file is left unread.
                 _fileWatcher.Error += async (o, e) =>
                 {
-                    Logger.Error(_settings?.TerminalName, LoggerTag.CTrader, e.GetException(), "FileWatcher error");
+                    Logger.Error(_settings?.TerminalName, LoggerTag.CT_Task, e.GetException(), "FileWatcher error");
                     await Stop();
                     ProcessThenStartAsync();
                 };
@@ -110,7 +110,7 @@ namespace CTrader.Lib.v2.Tasks.File
 
                         if (data != null)
                         {
-                            Logger.Info(_settings.TerminalName, LoggerTag.CTrader, new[]
+                            Logger.Info(_settings.TerminalName, LoggerTag.CT_Task, new[]
                             {
                                 $"Task : {Path.GetFileNameWithoutExtension(filePath)}\n >R {data.Task}" ,
                             });
@@ -123,11 +123,11 @@ namespace CTrader.Lib.v2.Tasks.File
                 {
                     if (attempt == _settings.Attempts - 1)
                     {
-                        Logger.Error(_settings.TerminalName, LoggerTag.CTrader, ex, $"Task file was not read, path: {Path.GetFileNameWithoutExtension(filePath)}");
+                        Logger.Error(_settings.TerminalName, LoggerTag.CT_Task, ex, $"Task file was not read, path: {Path.GetFileNameWithoutExtension(filePath)}");
                     }
                 }
             }
-            Logger.Warning(_settings.TerminalName, LoggerTag.CTrader, new[] { "Failed to read file: " + filePath });
+            Logger.Warning(_settings.TerminalName, LoggerTag.CT_Task, new[] { "Failed to read file: " + filePath });
             
             return null;
         }
@@ -222,18 +222,19 @@ namespace CTrader.Lib.v2.Tasks.File
                     if (partialLots.Count > 1)
                     {
                         var openPartialTask = partialLots.First().Task;
-                        
-                        openPartialTask.Operation = "DELETE";
-                        openPartialTask.CtFlags = CtFlags.EMPTY;
 
                         var needIgnore = false;
                         
-                        // Flags were reset just above, so this test is always false and the first
-                        // partial always counts as a close. Example: previous 1.0, volume 0.3
-                        // gives sum 0.7.
+                        // Example: previous 1.0, volume 0.3 gives sum 1.3 for a partial open and
+                        // 0.7 for a partial close.
                         var sum = (openPartialTask.CtFlags.HasFlag(CtFlags.IS_PARTIAL_OPEN)) ? 
                             openPartialTask.PreviousVolume + openPartialTask.Volume : 
                             openPartialTask.PreviousVolume - openPartialTask.Volume;
+                        // Taken before the merged task is reset to a close.
+                        var openOperation = partialLots.FirstOrDefault(t => t.Task.CtFlags.HasFlag(CtFlags.IS_PARTIAL_OPEN))?.Task.Operation;
+                        
+                        openPartialTask.Operation = "DELETE";
+                        openPartialTask.CtFlags = CtFlags.EMPTY;
                         
                         foreach (var partial in partialLots.Skip(1))
                         {
@@ -264,7 +265,7 @@ namespace CTrader.Lib.v2.Tasks.File
                             }
                             else if (sum > openPartialTask.PreviousVolume)
                             {
-                                openPartialTask.Operation = partialLots.First(t => t.Task.CtFlags.HasFlag(CtFlags.IS_PARTIAL_OPEN)).Task.Operation;
+                                openPartialTask.Operation = openOperation;
                                 openPartialTask.CtFlags |= CtFlags.IS_PARTIAL_OPEN;
                             }
 
@@ -364,7 +365,7 @@ namespace CTrader.Lib.v2.Tasks.File
                 {
                     if (attempt == _settings.Attempts - 1)
                     {
-                        Logger.Error(_settings.TerminalName, LoggerTag.CTrader, ex,
+                        Logger.Error(_settings.TerminalName, LoggerTag.CT_Task, ex,
                             $"Task file was not read or delete, path: {Path.GetFileNameWithoutExtension(filePath)}");
                     }
 
@@ -376,7 +377,7 @@ namespace CTrader.Lib.v2.Tasks.File
 
             var order = new ReceiverTaskFileModel(text);
             
-            Logger.Info(_settings.TerminalName, LoggerTag.CTrader, new[]
+            Logger.Info(_settings.TerminalName, LoggerTag.CT_Task, new[]
             {
                 $"Task : {Path.GetFileNameWithoutExtension(filePath)}\n >R {order}" ,
             });
@@ -401,7 +402,7 @@ namespace CTrader.Lib.v2.Tasks.File
                               TimeSpan.FromMinutes(_settings.ExpirationMinutes);
     
             if (ignoreOrder) 
-                Logger.Warning(_settings.TerminalName, LoggerTag.CTrader, new[]{ $"Order created more than {_settings.ExpirationMinutes} minutes ago!" });
+                Logger.Warning(_settings.TerminalName, LoggerTag.CT_Task, new[]{ $"Order created more than {_settings.ExpirationMinutes} minutes ago!" });
             
             return ignoreOrder;
         }
