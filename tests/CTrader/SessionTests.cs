@@ -19,7 +19,7 @@ namespace WelroTor.Tests.CTrader
         public async Task SignInListsTheTokensLiveAndDemoAccountsAsTheBuilderNamesThem()
         {
             TestHost.Init();
-            var token = await TokenFactory.GetToken("code", new App("id", "secret", "http://localhost:8585/"), "http://localhost:8585/apps/");
+            var token = await TokenFactory.GetToken("code", new global::CTrader.Api.v2.Auth.App("id", "secret", "http://localhost:8585/"), "http://localhost:8585/apps/");
             var service = Host.GetService<ITradingService>();
             service.SetApi(Host.GetService<IApiService>());
             await service.Connect();
