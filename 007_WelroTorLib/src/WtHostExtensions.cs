@@ -2,6 +2,7 @@ using Common.Dependency.Configs;
 using Common.Dependency.LogDatabase;
 using Common.Dependency.Registration;
 using Common.Dependency.Registry;
+using Common.Dependency.Settings;
 using Common.Dependency.Templates;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
@@ -10,6 +11,8 @@ using WelroTor.Lib.Services.Configs.SettingsTemplate;
 using WelroTor.Lib.Services.LogDatabase;
 using WelroTor.Lib.Services.Registration;
 using WelroTor.Lib.Services.Registry;
+using WelroTor.Lib.UI.Controls.Builder.Pages.Main.Controls.TemplateSupport;
+using WelroTor.Lib.UI.Controls.Settings;
 
 namespace WelroTor.Lib
 {
@@ -24,6 +27,9 @@ namespace WelroTor.Lib
             services.AddSingleton<IRegistrationService, RegistrationService>();
             services.AddSingleton<ISettingsTemplateService, SettingsTemplateService>();
             services.AddSingleton<ILogDbService, LogDbService>();
+            // A new view (and input) for each window that shows one.
+            services.AddTransient<ISettingsWindow, SettingsWindow>();
+            services.AddTransient<TemplateSupportService>();
         }
     }
 }

@@ -67,6 +67,10 @@ namespace WelroTor.Lib.UI.Converters
 
         public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo c)
         {
+            // An unchecked radio leaves the selection to the one that was checked.
+            if (value is false)
+                return Binding.DoNothing;
+
             if (parameter == null)
             {
                 return false;

@@ -19,7 +19,7 @@ namespace WelroTor.Lib.UI.Controls.AccountName
     {
         private bool _contentLoaded;
 
-        public static List<SearchItem> GetTags(RoleType a = RoleType.Scheme) => Helpers.ParseTags(new[] { MethodBase.GetCurrentMethod()?.DeclaringType });
+        public static List<SearchItem> GetTags(RoleType a = RoleType.None) => Helpers.ParseTags(new[] { MethodBase.GetCurrentMethod()?.DeclaringType });
 
         public static LocalizationItem Title = new LocalizationItem("Edit the account name:", "Title");
         public static LocalizationItem HelpQuestion = new LocalizationItem("Enter the account name that will be helpful to you. It will be displayed at this particular account icon.", "HelpQuestion");

@@ -51,7 +51,7 @@ namespace WelroTor.Lib.UI.Controls.ConfirmationBox
         {
             control.Loaded += (s,e) => modal.SizeToContent = SizeToContent.WidthAndHeight;
             // The caller's title wins. The localized "Confirm" is only a fallback.
-            modal.Title ??= Title;
+            if (string.IsNullOrEmpty(modal.Title)) modal.Title = Title;
             modal.Context.BorderColorProperty.Color = Colors.Transparent;
         }
     }

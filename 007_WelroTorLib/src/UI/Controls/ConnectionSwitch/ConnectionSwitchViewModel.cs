@@ -42,7 +42,7 @@ namespace WelroTor.Lib.UI.Controls.ConnectionSwitch
 
                     if (mainWindow != null && schema != null)
                     {
-                        mainWindow.Buttons[NavButtonType.ApplySettingButton].IsEnabled = schema.IsAnyTerminalAwaitingApplySetting;
+                        mainWindow.Buttons[NavButtonType.ApplyAllSettings].IsEnabled = schema.IsAnyTerminalAwaitingApplySetting;
                         // The owner's apply button stays visible while any of its connections is
                         // still waiting to be applied, not only this one.
                         Owner.ApplyButtonVisibilityProperty = Owner.ConnectionList.Any(c => c.Context.IsAwaitingApplySetting) ? Visibility.Visible : Visibility.Collapsed;

@@ -28,7 +28,7 @@ namespace WelroTor.Lib.UI.Controls.InfoBox
             // Sizing to content waits until the control has loaded, so its measured size is used.
             control.Loaded += (s,e) => modal.SizeToContent = SizeToContent.WidthAndHeight;
             // Sets the default title only when the caller has not given one.
-            modal.Title ??= Title;
+            if (string.IsNullOrEmpty(modal.Title)) modal.Title = Title;
             modal.Context.BorderColorProperty.Color = Colors.Transparent;
         }
     }

@@ -57,7 +57,7 @@ namespace WelroTor.Lib.UI.Controls.InfoBoxWithCheckbox
             control.Loaded += (s, e) => { modal.SizeToContent = SizeToContent.WidthAndHeight; };
 
             // A title already set by the caller is kept; the localized "Info" is only a fallback.
-            modal.Title = modal.Title ?? Title;
+            if (string.IsNullOrEmpty(modal.Title)) modal.Title = Title;
             modal.Context.BorderColorProperty.Color = Colors.Transparent;
         }
 

@@ -5,12 +5,10 @@ using System.Windows.Controls;
 using Common.Dependency.Terminal;
 using Common.Localization;
 using Common.Primitives.Enums;
-using WelroTor.Lib.UI.Controls.Builder.Pages.Main.Builders.Interfaces;
 using WelroTor.Lib.UI.Controls.Fields.ComboBoxField.ComboBoxWithButton;
 using WelroTor.Lib.UI.Controls.PathsBox.Services;
 using WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls;
 using WelroTor.Lib.UI.Controls.Settings.Models;
-using WelroTor.Lib.UI.Controls.Settings.Models.Interfaces;
 using WelroTor.Lib.UI.Controls.Terminal;
 
 namespace WelroTor.Lib.UI.Controls.PathsBox
@@ -24,7 +22,7 @@ namespace WelroTor.Lib.UI.Controls.PathsBox
         /// The role argument is not passed on, so every role gets the same tag list, parsed from
         /// this control, its view model and its service.
         /// </summary>
-        public static List<SearchItem> GetTags(RoleType a = RoleType.All) =>
+        public static List<SearchItem> GetTags(RoleType a = RoleType.None) =>
             Helpers.ParseTags(
                 MethodBase.GetCurrentMethod()?.DeclaringType,
                 typeof(PathsBoxViewModel),

@@ -9,7 +9,6 @@ using Common.Logger;
 using WelroTor.Lib.UI.Commands.Base;
 using WelroTor.Lib.UI.Controls.PathsBox.Models;
 using WelroTor.Lib.UI.Controls.PathsBox.Services;
-using WelroTor.Lib.UI.Helpers;
 using WelroTor.Lib.UI.Windows.Modal;
 
 namespace WelroTor.Lib.UI.Controls.PathsBox

@@ -1,5 +1,4 @@
 using WelroTor.Lib.UI.Commands.Base;
-using WelroTor.Lib.UI.Controls.Fields.BaseBoxField;
 using System.Collections.Generic;
 using System.Collections;
 using System.Windows;

@@ -24,7 +24,7 @@ namespace WelroTor.Lib.UI.Controls.Fields.TextBoxField
         /// </summary>
         public TextBoxField()
         {
-            InitControl(new TextBoxControl(), isFieldSizeToControl: true);
+            InitControl(new TextBoxControl(), isAttachDefaultContext: true);
         }
         
         /// <summary>
@@ -32,7 +32,7 @@ namespace WelroTor.Lib.UI.Controls.Fields.TextBoxField
         /// </summary>
         public TextBoxField(UserControl? control)
         {
-            InitControl(control ?? new TextBoxControl(), isFieldSizeToControl: true);
+            InitControl(control ?? new TextBoxControl(), isAttachDefaultContext: true);
         }
         
         public string Text

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Controls;
-using WelroTor.Lib.Extensions;
 using WelroTor.Lib.UI.Commands.Base;
 using System.Windows;
 using System.Windows.Media;

@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using Common.Localization;
 using Common.Logger;
-using WelroTor.Lib.UI.Controls.Base.Enums;
-using WelroTor.Lib.UI.Controls.Base.Models;
 using WelroTor.Lib.UI.Controls.PathsBox.Models;
 using WelroTor.Lib.UI.Controls.Terminal;
 using WelroTor.Lib.UI.Windows.Modal;
@@ -86,21 +84,21 @@ namespace WelroTor.Lib.UI.Controls.PathsBox.Services
 
             if (path == null)
             {
-                Logger.Info(LoggerTag.Configurator, "Selected terminal is empty");
+                Logger.Info(LoggerTag.FC_Builder, "Selected terminal is empty");
                 ModalWindow.ShowInfo(Errors.Path.Select);
                 return false;
             }
 
             if (!FindTerminalExe(path))
             {
-                Logger.Info(LoggerTag.Configurator, "Wrong directory path");
+                Logger.Info(LoggerTag.FC_Builder, "Wrong directory path");
                 ModalWindow.ShowInfo(Errors.Path.Select);
                 return false;
             }
 
             if (TerminalPathExistsInScheme(path))
             {
-                Logger.Info(LoggerTag.Configurator, "Exists terminal in scheme");
+                Logger.Info(LoggerTag.FC_Builder, "Exists terminal in scheme");
                 ModalWindow.ShowInfo(Errors.Path.Exist);
                 return false;
             }
@@ -140,7 +138,7 @@ namespace WelroTor.Lib.UI.Controls.PathsBox.Services
             }
             catch (Exception ex)
             {
-                Logger.Error(LoggerTag.Configurator, ex, $"Error find terminal exe in directory: {path}");
+                Logger.Error(LoggerTag.FC_Builder, ex, $"Error find terminal exe in directory: {path}");
             }
 
             return false;

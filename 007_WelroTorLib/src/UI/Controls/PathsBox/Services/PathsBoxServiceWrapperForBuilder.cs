@@ -1,4 +1,3 @@
-using WelroTor.Lib.UI.Controls.Base.Models;
 using WelroTor.Lib.UI.Controls.Builder.Pages.Main.Services;
 using WelroTor.Lib.UI.Controls.Terminal;
 

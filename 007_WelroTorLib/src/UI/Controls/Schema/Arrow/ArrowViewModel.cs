@@ -121,8 +121,8 @@ namespace WelroTor.Lib.UI.Controls.Schema.Arrow
                 // waited, normal otherwise.
                 if (this.Set(ref _isWaited, value))
                     SourceArrowLineType = value
-                        ? ArrowLineType.Dots
-                        : ArrowLineType.Normal;
+                        ? ArrowLineType.Dashed
+                        : ArrowLineType.Solid;
             }
         }
 

@@ -20,7 +20,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Models
 		/// Finds a public static GetTags on the type by reflection. Returns null when no such
 		/// method exists, and the parameters must match its signature or Invoke throws.
 		/// </summary>
-		public static List<SearchItem> GetTagsByType(Type type, object[] parameters)
+		public static List<SearchItem> GetTagsByType(Type type, params object[] parameters)
 		{
 			MethodInfo method = type.GetMethod("GetTags", BindingFlags.Static | BindingFlags.Public);
 			return (List<SearchItem>) method?.Invoke(null, parameters);
@@ -32,7 +32,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Models
 			otherSets.ForEach(thisSet.AddRange);
 		}
 
-		public static void AddRangesMore(this List<SearchItem> thisSet, List<SearchItem>[][] otherSets)
+		public static void AddRangesMore(this List<SearchItem> thisSet, params List<SearchItem>[][] otherSets)
 		{
 			otherSets.ForEach(arr => arr.ForEach(thisSet.AddRange));
 		}
@@ -63,7 +63,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Models
 			return items;
 		}
 
-		public static T GetData<T>(ITerminalViewModel terminal) where T : ExpertData
+		public static T GetData<T>(this ITerminalViewModel terminal) where T : ExpertData
 		{
 			// Throws rather than returning null, so callers never have to check for a terminal
 			// whose data is of another kind.

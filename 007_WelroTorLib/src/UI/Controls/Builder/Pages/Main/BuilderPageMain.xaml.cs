@@ -38,17 +38,19 @@ namespace WelroTor.Lib.UI.Controls.Builder.Pages.Main
         }
 
         /// <summary>
-        /// Builder step that returns this so calls can chain; only MasterEA and SlaveEA are
+        /// Builder step that returns this so calls can chain; only MetaTrader and CTrader are
         /// accepted, and any other platform throws NotSupportedException.
         /// </summary>
         public BuilderPageMain WithAccountName()
         {
             switch (TargetPlatform)
             {
-                case PlatformType.MasterEA:
-                case PlatformType.SlaveEA:
+                case PlatformType.MetaTrader:
+                case PlatformType.CTrader:
                     var accountName = new AccountName.AccountName();
                     MainPanelInsert(accountName);
+                    // Saved with the page, so the name typed (or set by an input) reaches the data.
+                    Context.Settings.Add(accountName);
                     break;
 
                 default:
@@ -59,14 +61,14 @@ namespace WelroTor.Lib.UI.Controls.Builder.Pages.Main
         }
 
         /// <summary>
-        /// Only MasterEA gets the copying-settings choice; SlaveEA is listed with default so that
+        /// Only MetaTrader gets the copying-settings choice; CTrader is listed with default so that
         /// it also throws NotSupportedException.
         /// </summary>
         public BuilderPageMain WithRadioButtonTemplate()
         {
             switch (TargetPlatform)
             {
-                case PlatformType.MasterEA:
+                case PlatformType.MetaTrader:
                     var templateSupportService = Host.GetService<TemplateSupportService>();
                     // The service is registered with the view model as well as set as the
                     // control's DataContext, so the page's Context keeps hold of it.
@@ -74,7 +76,7 @@ namespace WelroTor.Lib.UI.Controls.Builder.Pages.Main
                     RadioButtonPanel.Children.Add(new TemplateSupport() { DataContext = templateSupportService });
                     break;
 
-                case PlatformType.SlaveEA:
+                case PlatformType.CTrader:
                 default:
                     throw new NotSupportedException($"{nameof(WithRadioButtonTemplate)} : {TargetPlatform}");
             }

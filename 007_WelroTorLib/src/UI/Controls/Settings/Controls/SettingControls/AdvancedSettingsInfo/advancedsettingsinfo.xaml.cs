@@ -4,7 +4,6 @@ using Common.Dependency.Terminal;
 using Common.Localization;
 using Common.Primitives.Enums;
 using WelroTor.Lib.UI.Commands.Base;
-using WelroTor.Lib.UI.Controls.Settings.Interface;
 using WelroTor.Lib.UI.Controls.Settings.Models;
 using WelroTor.Lib.UI.Controls.WarningPanel;
 

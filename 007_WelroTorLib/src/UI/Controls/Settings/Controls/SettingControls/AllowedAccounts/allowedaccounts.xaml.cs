@@ -9,7 +9,6 @@ using WelroTor.Lib.UI.Controls.Checkbox;
 using WelroTor.Lib.UI.Controls.Fields.TextBoxField.TextBoxFieldWithButton;
 using WelroTor.Lib.UI.Controls.ListViewer;
 using WelroTor.Lib.UI.Controls.ListViewer.ViewModels;
-using WelroTor.Lib.UI.Controls.Settings.Interface;
 using WelroTor.Lib.UI.Controls.Settings.Models;
 using WelroTor.Lib.UI.Controls.SettingSwitcher;
 using WelroTor.Lib.UI.Windows.Modal;

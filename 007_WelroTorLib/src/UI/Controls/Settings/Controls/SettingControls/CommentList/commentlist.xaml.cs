@@ -8,7 +8,6 @@ using WelroTor.Lib.UI.Commands.Base;
 using WelroTor.Lib.UI.Controls.Checkbox;
 using WelroTor.Lib.UI.Controls.ListViewer;
 using WelroTor.Lib.UI.Controls.ListViewer.ViewModels;
-using WelroTor.Lib.UI.Controls.Settings.Interface;
 using WelroTor.Lib.UI.Controls.Settings.Models;
 using WelroTor.Lib.UI.Controls.InfoField;
 using WelroTor.Lib.UI.Windows.Modal;

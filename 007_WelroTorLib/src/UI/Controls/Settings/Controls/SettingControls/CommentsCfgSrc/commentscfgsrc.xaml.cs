@@ -8,7 +8,6 @@ using WelroTor.Lib.Data.Expert.Source;
 using WelroTor.Lib.UI.Commands.Base;
 using WelroTor.Lib.UI.Controls.Checkbox;
 using WelroTor.Lib.UI.Controls.Fields.TextBoxField.Context;
-using WelroTor.Lib.UI.Controls.Settings.Interface;
 using WelroTor.Lib.UI.Controls.Settings.Models;
 using WelroTor.Lib.UI.Windows.Modal;
 using Common.Constants;

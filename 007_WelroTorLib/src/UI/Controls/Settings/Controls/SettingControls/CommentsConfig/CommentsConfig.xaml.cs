@@ -6,6 +6,7 @@ using Common.Dependency.Terminal;
 using Common.Localization;
 using Common.Primitives.Enums;
 using WelroTor.Lib.Data.Expert.Receiver;
+using WelroTor.Lib.UI.Commands.Base;
 using WelroTor.Lib.UI.Controls.Fields.TextBoxField.Context;
 using WelroTor.Lib.UI.Controls.Settings.Models;
 
@@ -45,7 +46,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.CommentsCon
                       "This will help you understand which order was copied by our software.");
         }
 
-        public static List<SearchItem> GetTags(RoleType type = RoleType.none) => Helpers.ParseTags(typeof(CommentsConfig));
+        public static List<SearchItem> GetTags(RoleType type = RoleType.None) => Helpers.ParseTags(typeof(CommentsConfig));
 
         public CommentsConfigViewModel Context => DataContext as CommentsConfigViewModel;
 

@@ -14,7 +14,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.ConsiderLev
     public partial class ConsiderLeverage : UserControl, ISettingControl
     {
         public static LocalizationItem Label = new LocalizationItem("Consider Provider’s leverage");
-        public static List<SearchItem> GetTags(RoleType type = RoleType.none) => Helpers.ParseTags(typeof(ConsiderLeverage));
+        public static List<SearchItem> GetTags(RoleType type = RoleType.None) => Helpers.ParseTags(typeof(ConsiderLeverage));
 
         public ConsiderLeverageViewModel Context => DataContext as ConsiderLeverageViewModel;
 

@@ -44,7 +44,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.CopyAtSpeci
         /// <summary>
         /// The view model type is passed too, so its localized texts become search tags as well.
         /// </summary>
-        public static List<SearchItem> GetTags(RoleType role = RoleType.Sender) => 
+        public static List<SearchItem> GetTags(RoleType role = RoleType.Source) => 
             Helpers.ParseTags(MethodBase.GetCurrentMethod()?.DeclaringType, typeof(CopyAtSpecificTimeViewModel));
 
         /// <summary>

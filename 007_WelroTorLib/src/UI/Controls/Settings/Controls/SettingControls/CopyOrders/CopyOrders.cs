@@ -37,7 +37,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.CopyOrders
         /// The tags are read from this declaring type by reflection, so the role argument has no
         /// effect here.
         /// </summary>
-        public static List<SearchItem> GetTags(RoleType role = RoleType.Sender) => Helpers.ParseTags(MethodBase.GetCurrentMethod()?.DeclaringType);
+        public static List<SearchItem> GetTags(RoleType role = RoleType.Source) => Helpers.ParseTags(MethodBase.GetCurrentMethod()?.DeclaringType);
 
         /// <summary>
         /// Data context for the calendar field

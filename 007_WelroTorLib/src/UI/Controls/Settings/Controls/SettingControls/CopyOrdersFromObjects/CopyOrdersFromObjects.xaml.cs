@@ -26,7 +26,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.CopyOrdersF
         /// <summary>
         /// Search tags come from this type by reflection; the role argument is not used.
         /// </summary>
-        public static List<SearchItem> GetTags(RoleType role = RoleType.Sender) => Helpers.ParseTags(MethodBase.GetCurrentMethod()?.DeclaringType);
+        public static List<SearchItem> GetTags(RoleType role = RoleType.Source) => Helpers.ParseTags(MethodBase.GetCurrentMethod()?.DeclaringType);
 
         /// <summary>
         /// Data context binding for label

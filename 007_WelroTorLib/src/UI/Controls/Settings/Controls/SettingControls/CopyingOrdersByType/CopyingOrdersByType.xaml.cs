@@ -28,7 +28,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.CopyingOrde
         /// Tags come from both the control and its view model, so the checkbox labels can be
         /// searched too.
         /// </summary>
-        public static List<SearchItem> GetTags(RoleType role = RoleType.Sender) => 
+        public static List<SearchItem> GetTags(RoleType role = RoleType.Source) => 
             Helpers.ParseTags(MethodBase.GetCurrentMethod()?.DeclaringType, typeof(CopyingOrdersByTypeViewModel));
 
         /// <summary>

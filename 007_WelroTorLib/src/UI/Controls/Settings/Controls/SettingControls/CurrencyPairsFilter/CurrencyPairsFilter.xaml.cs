@@ -1,5 +1,4 @@
 using WelroTor.Lib.UI.Controls.Settings.Models;
-using WelroTor.Lib.UI.Controls.SettingsControl;
 
 namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.CurrencyPairsFilter
 {

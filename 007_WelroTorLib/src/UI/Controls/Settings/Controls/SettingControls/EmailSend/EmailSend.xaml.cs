@@ -1,6 +1,5 @@
 using WelroTor.Lib.UI.Commands.Base;
 using WelroTor.Lib.UI.Controls.Settings.Models;
-using WelroTor.Lib.UI.Controls.SettingsControl;
 
 namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.EmailSend
 {
@@ -81,7 +80,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.EmailSend
 
         public RelayCommand<Fields.TextBoxField.Context.TextBoxContext> EmailChangeHandler => _emailChangeHandler ??
                                                             (_emailChangeHandler = new RelayCommand<Fields.TextBoxField.Context.TextBoxContext>(
-                                                                closeCallback: tbContext => { tbContext.IsValid = EmailChecker.IsValid(tbContext.Text); }, canExecute: null));
+                                                                execute: tbContext => { tbContext.IsValid = EmailChecker.IsValid(tbContext.Text); }, canExecute: null));
 
         public EmailSendViewModel(ExpertData data)
         {

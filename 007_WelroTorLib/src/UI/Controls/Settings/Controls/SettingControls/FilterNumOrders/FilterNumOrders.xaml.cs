@@ -6,7 +6,6 @@ using Common.Primitives.Enums;
 using MoreLinq;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.Remoting.Messaging;
 using System.Windows.Controls;
 
 namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.FilterNumOrders

@@ -17,12 +17,12 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.FilteringCu
         {
             // Index 0 holds the profit threshold and index 1 the loss threshold; a filter whose
             // flag is off contributes 0, so 0 means "not filtering" on that side.
-            NumericValues = new[]
+            NumericValues = new double[]
                 {data.CopyOnlyProfitableTrades ? data.MinimumProfitPips : 0, data.CopyOnlyLosingTrades ? data.MinimumLosingPips : 0};
             var isOn = NumericValues[0] > 0 || NumericValues[1] > 0;
             // When both thresholds are positive, profit wins, e.g. {10, 5} selects
-            // ProfitableTrades. If neither is positive the selection stays at its default.
-            if (isOn) SelectedItemProperty = NumericValues[0] > 0 ? FilteringCurValueTypes.ProfitableTrades : NumericValues[1] > 0 ? FilteringCurValueTypes.LosingTrades : FilteringCurValueTypes.None;
+            // Profit. If neither is positive the selection stays at its default.
+            if (isOn) SelectedItemProperty = NumericValues[0] > 0 ? FilteringCurValueTypes.Profit : NumericValues[1] > 0 ? FilteringCurValueTypes.Loss : FilteringCurValueTypes.None;
 
             // Turning the switch off parks the current choice in _tmpSelectedItem and shows None;
             // turning it back on restores it. If the switch starts on, _tmpSelectedItem starts at

@@ -1,7 +1,6 @@
 using WelroTor.Lib.Data.Expert;
 using WelroTor.Lib.Data.Expert.Receiver;
 using WelroTor.Lib.UI.Controls.Settings.Models;
-using WelroTor.Lib.UI.Controls.TextBox_;
 using WelroTor.Lib.UI.Windows;
 using Common.Constants;
 using Common.Dependency.Terminal;

@@ -1,7 +1,6 @@
 using WelroTor.Lib.Data.Expert.Receiver;
 using WelroTor.Lib.UI.Commands.Base;
 using WelroTor.Lib.UI.Controls.ListViewer;
-using WelroTor.Lib.UI.Controls.ListViewer.Interfaces;
 using WelroTor.Lib.UI.Controls.ListViewer.ViewModels;
 using WelroTor.Lib.UI.Controls.SettingSwitcher;
 using WelroTor.Lib.UI.Controls.Fields.TextBoxField.TextBoxFieldWithButton;

@@ -83,9 +83,9 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.MaxTriesNum
 
         public MaxTriesNumberViewModel(EaType dataEaType, int numberOfTries, int intervalBetweenAttempts)
         {
-            // Volume holds three preset values chosen by EA type: {5, 25, 250} for Slave and {50,
+            // Volume holds three preset values chosen by EA type: {5, 25, 250} for the MetaTrader receiver and {50,
             // 100, 400} for every other type.
-            Volume = dataEaType == EaType.Slave ? new double[] { 5, 25, 250 } : new double[] { 50, 100, 400 };
+            Volume = dataEaType == EaType.MtReceiver ? new double[] { 5, 25, 250 } : new double[] { 50, 100, 400 };
             NumericValue = numberOfTries;
             IntervalBetweenAttempts = intervalBetweenAttempts;
         }

@@ -16,7 +16,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.UseReverseM
     /// </summary>
     public partial class UseReverseMode : ILocalizationNode, ISettingControl
     {
-        public static List<SearchItem> GetTags(RoleType a = RoleType.Slave)
+        public static List<SearchItem> GetTags(RoleType a = RoleType.Receiver)
         {
             var types = new[]
             {

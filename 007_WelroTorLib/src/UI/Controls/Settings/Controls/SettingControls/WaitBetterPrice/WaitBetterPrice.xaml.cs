@@ -44,7 +44,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.WaitBetterP
         /// Collects search tags from this control, its view model and both sub-panels, so a
         /// settings search also finds the open and close options.
         /// </summary>
-        public static List<SearchItem> GetTags(RoleType a = RoleType.Slave)
+        public static List<SearchItem> GetTags(RoleType a = RoleType.Receiver)
         {
             var types = new[]
             {
@@ -113,7 +113,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.WaitBetterP
             // immediate-execution value and the sub-panels are not asked to save.
             if (!Context.SwitcherProperty.IsOnChecked)
             {
-                d.WaitForCloseType = WaitForCloseTypes.No_waiting;
+                d.WaitForCloseType = WaitForCloseTypes.None;
                 d.TopExecutionPriceBorderLong = d.TopExecutionPriceBorderShort = 0;
                 d.BottomExecutionPriceBorderLong = d.BottomExecutionPriceBorderShort = 0;
                 d.EnableExecutionPriceBorders =

@@ -4,7 +4,6 @@ using Common.Localization;
 using Common.Primitives.Enums;
 using WelroTor.Lib.Data.Expert.Receiver;
 using WelroTor.Lib.UI.Controls.Settings.Models;
-using Common.Primitives.Extensions;
 using WelroTor.Lib.UI.Controls.ListViewer;
 
 namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.CommentList.Blacklist

@@ -6,7 +6,6 @@ using WelroTor.Lib.Data.Expert.Receiver;
 using WelroTor.Lib.UI.Controls.Checkbox;
 using WelroTor.Lib.UI.Controls.ListViewer;
 using WelroTor.Lib.UI.Controls.Settings.Models;
-using Common.Primitives.Extensions;
 
 namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.CommentList.Whitelist
 {

@@ -1,5 +1,5 @@
 namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.CopyAtSpecificTime.Models
-{    public enum SessionLocations
+{    public partial class Session { public enum Locations
     {
         /// <summary>
         /// The trading session regions that the cities below belong to.
@@ -15,7 +15,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.CopyAtSpeci
     /// Custom and None come before the cities, so Custom has the value 0. The comment on each city
     /// names its session.
     /// </summary>
-    public enum SessionСities
+    public enum Сities
     {
         Custom,
         None,
@@ -65,4 +65,5 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.CopyAtSpeci
         Chicago
     }
 
+}
 }

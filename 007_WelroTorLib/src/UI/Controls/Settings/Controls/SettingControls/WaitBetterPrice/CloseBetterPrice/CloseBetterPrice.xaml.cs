@@ -62,7 +62,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.WaitBetterP
             {
                 case CloseBetterPriceTypes.One:
 
-                    d.WaitForCloseType = WaitForCloseTypes.No_waiting;
+                    d.WaitForCloseType = WaitForCloseTypes.None;
                     d.MinProfitPipsWhileWaitForClose = 0;
                     d.MaxLosesInPipsWhileWaitForClose = 0;
                     d.CloseAnywayByMaxLoss = true;
@@ -70,7 +70,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.WaitBetterP
 
                 case CloseBetterPriceTypes.Two:
 
-                    d.WaitForCloseType = WaitForCloseTypes.Wait_for_min_profit;
+                    d.WaitForCloseType = WaitForCloseTypes.Master;
                     // The double pip values are truncated by the int cast, so 2.7 becomes 2.
                     d.MinProfitPipsWhileWaitForClose = (int)Context.NumericValues[0];
                     d.CloseAnywayByMaxLoss = Context.CheckboxContextOne.IsCheckedProperty;
@@ -83,7 +83,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.WaitBetterP
 
                 case CloseBetterPriceTypes.Three:
 
-                    d.WaitForCloseType = WaitForCloseTypes.Wait_for_min_profit_OR_any_profit_in_time;
+                    d.WaitForCloseType = WaitForCloseTypes.BreakEven;
                     // Option Three uses slots 2 and 3 and its own checkbox, so each option keeps
                     // separate values.
                     d.MinProfitPipsWhileWaitForClose = (int)Context.NumericValues[2];

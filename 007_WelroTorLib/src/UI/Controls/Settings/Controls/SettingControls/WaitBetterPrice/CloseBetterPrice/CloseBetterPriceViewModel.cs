@@ -20,11 +20,11 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.WaitBetterP
             CheckboxContextOne = new CheckboxViewModel { CheckboxTextProperty = CloseBetterPrice.Checkboxes.Checkbox_0 };
             CheckboxContextTwo = new CheckboxViewModel { CheckboxTextProperty = CloseBetterPrice.Checkboxes.Checkbox_1 };
 
-            // No_waiting and any other stored value leave the remembered choice at the enum
+            // None and any other stored value leave the remembered choice at the enum
             // default.
             switch (data.WaitForCloseType)
             {
-                case Common.Primitives.Enums.WaitForCloseTypes.Wait_for_min_profit:
+                case Common.Primitives.Enums.WaitForCloseTypes.Master:
                     {
                         _tmpSelectedItem = CloseBetterPriceTypes.Two;
                         NumericValues[0] = data.MinProfitPipsWhileWaitForClose;
@@ -35,7 +35,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.WaitBetterP
                     }
                     break;
 
-                case Common.Primitives.Enums.WaitForCloseTypes.Wait_for_min_profit_OR_any_profit_in_time:
+                case Common.Primitives.Enums.WaitForCloseTypes.BreakEven:
                     {
                         _tmpSelectedItem = CloseBetterPriceTypes.Three;
                         NumericValues[2] = data.MinProfitPipsWhileWaitForClose;
