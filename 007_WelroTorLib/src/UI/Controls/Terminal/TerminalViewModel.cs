@@ -27,6 +27,9 @@ namespace WelroTor.Lib.UI.Controls.Terminal
     /// </summary>
     public abstract class TerminalViewModel : BaseViewModel, ITerminalViewModel, ISchemaEventSupport, ILocalizationNode
     {
+        /// <summary>
+        /// Texts of the notification panel; subclasses add their own.
+        /// </summary>
         public class Notification : LocalizationNode
         {
             public static LocalizationItem Error = new("Error", nameof(Error));

@@ -49,6 +49,9 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.AdjustSltp
         }
     }
 
+    /// <summary>
+    /// The SL/TP choice and the fixed SL/TP pips, read from the receiver's data.
+    /// </summary>
     public class AdjustSltpViewModel : BaseViewModel
     {
         private AdjustSltpTypes _selectedItemProperty;
