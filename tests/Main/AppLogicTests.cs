@@ -6,6 +6,7 @@ using WelroTor.App;
 using WelroTor.App.Orders;
 using WelroTor.App.Sorting;
 using WelroTor.Lib.Copier2Common.OrdersManagement;
+using WelroTor.Lib.Data.Expert;
 using WelroTor.Lib.Data.Expert.CTrader.Source;
 using WelroTor.Lib.Data.Expert.MetaTrader.Source;
 using WelroTor.Lib.Data.Orders;
@@ -21,7 +22,7 @@ namespace WelroTor.Tests.Main
             var a = new SourceData { TradingPlatform = TradingPlatform.Mt5Terminal, NameInScheme = "beta", AccountNumber = "900", AccountBroker = "Zeta", AccountName = "Ann", InstallDate = new DateTime(2025, 1, 1), CountDeal = 5, LastSessionActiveTerminal = TimeSpan.FromHours(9) };
             var b = new CtSourceData { NameInScheme = "Alpha", AccountNumber = "1000", AccountBroker = "alpha", AccountName = "Bob", InstallDate = new DateTime(2024, 1, 1), CountDeal = 9, LastSessionActiveTerminal = TimeSpan.FromHours(1) };
             var c = new SourceData { TradingPlatform = TradingPlatform.Mt4Terminal, NameInScheme = "gamma", AccountNumber = "x", AccountBroker = "Mid", AccountName = "ann2", InstallDate = new DateTime(2026, 1, 1), CountDeal = 1, LastSessionActiveTerminal = TimeSpan.FromHours(5) };
-            var items = new WelroTor.Lib.Data.Expert.ExpertData[] { a, b, c };
+            var items = new ExpertData[] { a, b, c };
             string Names(TerminalSortType type, TerminalSortTag tag = TerminalSortTag.Disable) =>
                 string.Join(",", SortService.Sort(items, i => i, type, tag).Select(i => i.NameInScheme));
 
