@@ -44,6 +44,10 @@ namespace WelroTor.App.Sorting
 
             var schema = Host.GetService<ISchemaViewModel>();
             var terminals = isSource ? schema.Sources : schema.Receivers;
+            // The MetaTrader terminals' account and use figures are read afresh for the sort.
+            var infoReader = Host.GetService<IMtInfoReader>();
+            foreach (var terminal in terminals.Where(t => t.Context.Platform == PlatformType.MetaTrader))
+                infoReader.Update(terminal.Context.ExpertData);
             var sorted = Sort(terminals, t => t.Context.ExpertData,
                 isSource ? config.SourcesSortType : config.ReceiversSortType,
                 isSource ? config.SourcesSortTag : config.ReceiversSortTag).ToList();
