@@ -18,5 +18,8 @@ namespace Common.Primitives.Enums
     AutoTradingDllEnabled = 1 << 5,
     CopyingOrders = 1 << 6,
     Settings = 1 << 7,
+    CheckBrokerName = 1 << 8,
+    CheckBasketSymbol = 1 << 9,
+    CheckSymbolName = 1 << 10,
   }
 }

@@ -18,8 +18,7 @@ public static class MtHostExtensions {
 
         // One shared installation service instance for the whole host lifetime; every consumer
         // sees the same state.
-        // Registered once MtInstallationService builds: it needs 007's ConfirmationBox view.
-        // services.AddSingleton<IMtInstallationService, MtInstallationService>();
+        services.AddSingleton<IMtInstallationService, MtInstallationService>();
         services.AddTransient<IConfigRemoveAction, ConfigRemoveAction>();
         services.AddTransient<IConfigSourceWriter, ConfigSourceWriter>();
 

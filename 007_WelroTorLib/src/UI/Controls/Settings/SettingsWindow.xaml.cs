@@ -43,6 +43,12 @@ namespace WelroTor.Lib.UI.Controls.Settings
             typeof(PriceAdjustments), typeof(ReverseMode), typeof(StopLossTakeProfit)
         };
 
+        /// <summary>
+        /// The tabs of a platform whose library sets its own (by the terminal); other platforms get
+        /// the lists above.
+        /// </summary>
+        public static readonly Dictionary<PlatformType, Func<ITerminalViewModel, List<Type>>> PlatformTabs = new();
+
         public SettingsWindowViewModel Context => DataContext as SettingsWindowViewModel;
 
         public SettingsWindow() => InitializeComponent();
@@ -50,7 +56,8 @@ namespace WelroTor.Lib.UI.Controls.Settings
         public void Init(ITerminalViewModel terminal)
         {
             DataContext = new SettingsWindowViewModel(terminal);
-            Context.Init(terminal.Type == RoleType.Receiver ? ReceiverTabs : SourceTabs);
+            Context.Init(PlatformTabs.TryGetValue(terminal.Platform, out var tabs) ? tabs(terminal)
+                : terminal.Type == RoleType.Receiver ? ReceiverTabs : SourceTabs);
         }
 
         public void Preset(ModalWindow modal, UserControl control)

@@ -53,7 +53,7 @@ namespace MetaTrader.Lib.UI.Controls.PathsBox
         {
             var model = base.GetTerminalPathModel(path);
             model.Is64Bit = Is64Bit(path);
-            model.TradingPlatform = CheckIsMt5(path) ? TradingPlatform.Five : TradingPlatform.Four;
+            model.TradingPlatform = CheckIsMt5(path) ? TradingPlatform.Mt5Terminal : TradingPlatform.Mt4Terminal;
             return model;
         }
 
@@ -73,7 +73,7 @@ namespace MetaTrader.Lib.UI.Controls.PathsBox
         {
             // Each subfolder here stands for one installed terminal; if the folder is missing, an
             // empty list is returned.
-            var roamingFolder = Path.Combine(Const.GetPath[ConstPath.RoamingAppData], "Terminal");
+            var roamingFolder = Path.Combine(Const.GetPath[ConstPath.MetaQuote], "Terminal");
             if (!Directory.Exists(roamingFolder))
             {
                 return new List<TerminalPathModel>();
@@ -116,7 +116,7 @@ namespace MetaTrader.Lib.UI.Controls.PathsBox
                 {
                     // A failure on one folder is logged and skipped, so the others are still
                     // scanned.
-                    var originFilePath = Path.Combine(path, Const.GetFile[ConstFile.Origin]);
+                    var originFilePath = Path.Combine(path, Const.GetFile[ConstFile.Origin_TXT]);
                     if (File.Exists(originFilePath))
                     {
                         originFiles.Add(originFilePath);
@@ -124,7 +124,7 @@ namespace MetaTrader.Lib.UI.Controls.PathsBox
                 }
                 catch (Exception e)
                 {
-                    Logger.Error(LoggerTag.MetaTrader, e, $"Error when GetAllOriginFiles directory path {path}");
+                    Logger.Error(LoggerTag.MT_Utils, e, $"Error when GetAllOriginFiles directory path {path}");
                 }
             }
 
@@ -147,7 +147,7 @@ namespace MetaTrader.Lib.UI.Controls.PathsBox
             }
             catch (Exception e)
             {
-                Logger.Error(LoggerTag.MetaTrader, e, $"Error when GetMtFolderPathFromOriginFile origin file path {originFilePath}");
+                Logger.Error(LoggerTag.MT_Utils, e, $"Error when GetMtFolderPathFromOriginFile origin file path {originFilePath}");
                 return null;
             }
         }

@@ -16,8 +16,11 @@ using Common.Primitives.Enums;
 using MetaTrader.Lib.Services.Problems;
 using MetaTrader.Lib.Services.Problems.Settings;
 using WelroTor.Lib.UI.Commands.Base;
+using WelroTor.Lib.UI.Controls.Settings;
 using WelroTor.Lib.UI.Controls.Terminal;
 using WelroTor.Lib.UI.Windows.Modal;
+using MtTabs = MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs;
+using WtTabs = WelroTor.Lib.UI.Controls.Settings.Controls.Tabs;
 
 namespace MetaTrader.Lib.UI.Controls.Terminal
 {
@@ -41,6 +44,37 @@ namespace MetaTrader.Lib.UI.Controls.Terminal
                                                   }));
 
         public IMultipleProblemManager ProblemManager { get; set; }
+
+        static MtTerminalViewModel()
+        {
+            // The settings window of a MetaTrader terminal shows the MetaTrader tabs.
+            SettingsWindow.PlatformTabs[PlatformType.MetaTrader] = GetSettingsTabs;
+        }
+
+        /// <summary>
+        /// The shared tabs with the MetaTrader view models, the receiver-only tabs for a receiver,
+        /// emergency stop and event sounds (receiver) for MT4 only, as those tabs and their sound
+        /// paths take only MT4, and the problem settings.
+        /// </summary>
+        private static List<Type> GetSettingsTabs(ITerminalViewModel terminal)
+        {
+            var isReceiver = terminal.Type == RoleType.Receiver;
+            var isMt4 = terminal.ExpertData.TradingPlatform == TradingPlatform.Mt4Terminal;
+            var tabs = new List<Type>
+            {
+                typeof(MtTabs.GeneralSettings.MtGeneralSettings), typeof(MtTabs.LotRisk.MtLotRisk),
+                typeof(MtTabs.FilteringOrders.MtFilteringOrders), typeof(WtTabs.Comments.Comments),
+                typeof(MtTabs.AdvancedSettings.MtAdvancedSettings)
+            };
+            if (isReceiver)
+                tabs.AddRange(new[] { typeof(WtTabs.PriceAdjustments.PriceAdjustments), typeof(WtTabs.ReverseMode.ReverseMode), typeof(WtTabs.StopLossTakeProfit.StopLossTakeProfit) });
+            if (isMt4)
+                tabs.Add(typeof(MtTabs.EmergencyStop.EmergencyStop));
+            if (isMt4 && isReceiver)
+                tabs.Add(typeof(MtTabs.EventSounds.EventSounds));
+            tabs.Add(typeof(MtTabs.Problems.Problems));
+            return tabs;
+        }
 
         public MtTerminalViewModel(IExpertData expert, Func<RoleType, IEnumerable<ITerminalViewModel>> getTerminalsByType, bool showSettings = false)
             : base(expert, getTerminalsByType, showSettings)
@@ -97,10 +131,10 @@ namespace MetaTrader.Lib.UI.Controls.Terminal
             if (string.IsNullOrEmpty(ExpertData?.MtPath) || !Directory.Exists(ExpertData.MtPath)) return;
 
             // Only Source and Receiver terminals get a manager; any other EaType leaves it null.
-            ProblemManager = ExpertData.EaType == EaType.Source
+            ProblemManager = ExpertData.EaType == EaType.MtSource
                 ? new SourceProblemManager(ExpertData)
                     .InitHelpers(GetGuidTerminal).Build()
-                : ExpertData.EaType == EaType.Receiver
+                : ExpertData.EaType == EaType.MtReceiver
                     ? new ReceiverProblemManager(ExpertData)
                         .InitHelpers(GetGuidTerminal).Build()
                     : (IMultipleProblemManager)null;
@@ -139,10 +173,10 @@ namespace MetaTrader.Lib.UI.Controls.Terminal
             {
                 switch (ProblemManager.Status)
                 {
-                    case StatusType.Init:
+                    case StatusType.Unknown:
                         NotificationPanelVisibility = Visibility.Collapsed;
                         NotificationFirstPartText = NotificationSecondPartText = string.Empty;
-                        StatusExpert = StatusExpertType.Default;
+                        StatusExpert = StatusExpertType.Ok;
                         break;
                     case StatusType.SettingsProblem:
                         NotificationFirstPartText = (string)Notification.FirstPart.Error;
@@ -159,7 +193,7 @@ namespace MetaTrader.Lib.UI.Controls.Terminal
                         IsFixVisible = true;
                         NotificationPanelVisibility = Visibility.Visible;
                         // A settings-type problem also enables the Fix navigation button.
-                        if (ProblemManager.CurrentProblems.Any(p => p.Type == ProblemManagerType.Settings)) OnNavButtonEnableChanged(NavButtonType.Fix);
+                        if (ProblemManager.CurrentProblems.Any(p => p.Type == ProblemManagerType.Settings)) OnNavButtonEnableChanged(NavButtonType.FixAllErrors);
                         break;
                     default:
                         NotificationPanelVisibility = Visibility.Collapsed;
@@ -222,7 +256,7 @@ namespace MetaTrader.Lib.UI.Controls.Terminal
 
         /// <summary>
         /// Finds the terminal of the given role whose SpecialHash matches path: the MtPath for
-        /// MetaTrader4, the Guid for NinjaTrader8. Returns Guid.Empty when none matches.
+        /// MetaTrader, the Guid for cTrader. Returns Guid.Empty when none matches.
         /// </summary>
         public Guid GetGuidTerminal(RoleType type, string path) =>
             GetTerminalsByType(type)
@@ -230,8 +264,8 @@ namespace MetaTrader.Lib.UI.Controls.Terminal
                 {
                     switch (r.Platform)
                     {
-                        case PlatformType.MetaTrader4: return WelroTor.Lib.Utils.SpecialHash(r.ExpertData.MtPath).Equals(path);
-                        case PlatformType.NinjaTrader8: return WelroTor.Lib.Utils.SpecialHash(r.ExpertData.Guid.ToString()).Equals(path);
+                        case PlatformType.MetaTrader: return WelroTor.Lib.Utils.SpecialHash(r.ExpertData.MtPath).Equals(path);
+                        case PlatformType.CTrader: return WelroTor.Lib.Utils.SpecialHash(r.ExpertData.Guid.ToString()).Equals(path);
                         default: return false;
                     }
                 })?.ExpertData.Guid ?? Guid.Empty;

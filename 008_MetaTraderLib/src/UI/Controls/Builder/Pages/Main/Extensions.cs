@@ -8,13 +8,13 @@ namespace MetaTrader.Lib.UI.Controls.Builder.Pages.Main
     public static class Extensions
     {
         /// <summary>
-        /// Only MetaTrader4 pages get a paths box; any other platform throws.
+        /// Only MetaTrader pages get a paths box; any other platform throws.
         /// </summary>
         public static BuilderPageMain WithPathsBox(this BuilderPageMain mailPage)
         {
             switch (mailPage.TargetPlatform)
             {
-                case PlatformType.MetaTrader4:
+                case PlatformType.MetaTrader:
                     var pathsBox = new WelroTor.Lib.UI.Controls.PathsBox.PathsBox(new MtPathsBoxViewModel());
                     mailPage.MainPanelInsert(pathsBox);
                     // The paths box service is registered with the page so the builder can read

@@ -55,9 +55,7 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.SettingControls.CustomLot
                     break;
                 case CustomLotSizeTypes.ProportionalBalance:
                     data.AutoAdjustLotSizeBasedOnBalance = true;
-                    // The balance mode tests IsEnabledProperty where the equity mode tests
-                    // IsCheckedProperty, so the two checkboxes are read differently.
-                    if (Context.CheckboxContextBalanceProperty.IsEnabledProperty)
+                    if (Context.CheckboxContextBalanceProperty.IsCheckedProperty)
                         data.LotMultiplier = Context.GetSelectedValue();
                     break;
                 case CustomLotSizeTypes.Always:

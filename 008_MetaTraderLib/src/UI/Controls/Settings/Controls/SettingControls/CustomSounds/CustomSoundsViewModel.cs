@@ -36,11 +36,11 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.SettingControls.CustomSou
 
         public CustomSoundsViewModel(BaseReceiverData data)
         {
-            // Only Mt4 is handled; any other EaType throws NotSupportedException from Error.
-            this._defaultPaths = data.EaType == EaType.Mt4 ? new MtDefaultEventSoundPaths() :
+            // Only MT4 terminals are handled; any other platform throws NotSupportedException from Error.
+            this._defaultPaths = data.TradingPlatform == TradingPlatform.Mt4Terminal ? new MtDefaultEventSoundPaths() :
                 (DefaultEventSoundPaths) Error(data.EaType);
 
-            this._soundsDirPath = (data.EaType == EaType.Mt4
+            this._soundsDirPath = (data.TradingPlatform == TradingPlatform.Mt4Terminal
                 ? Path.Combine(data.MtPath, "Sounds")
                 : (string) Error(data.EaType));
 
@@ -116,7 +116,7 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.SettingControls.CustomSou
                 },
                 new SoundPathsViewModel
                 {
-                    Label = Paths.Label_1,
+                    Label = Paths.Label_2,
                     ItemsSource = this._collections[1],
                     SelectedItem = this._collections[1].Contains(data.ModifyOrderSound)
                         ? data.ModifyOrderSound
@@ -124,7 +124,7 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.SettingControls.CustomSou
                 },
                 new SoundPathsViewModel
                 {
-                    Label = Paths.Label_2,
+                    Label = Paths.Label_1,
                     ItemsSource = this._collections[2],
                     SelectedItem = this._collections[2].Contains(data.OpenPendingOrderSound)
                         ? data.OpenPendingOrderSound

@@ -77,9 +77,9 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.SettingControls.Filtering
         private void OpenModal()
         {
             ListViewerViewModel vmContext = new ListViewerViewModel((values) => CreateAccount(values),
-                PipSizeList, 2, nameof(ListViewerTwoItem))
+                PipSizeList, 2, "Two")
             {
-                Placeholders = new[]
+                Placeholders = new string[]
                 {
                     PlaceholderOne,
                     PlaceholderTwo

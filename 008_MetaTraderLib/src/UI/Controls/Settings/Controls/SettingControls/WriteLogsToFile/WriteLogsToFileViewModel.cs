@@ -11,7 +11,6 @@ using WelroTor.Lib.UI.Commands.Base;
 using WelroTor.Lib.UI.Controls.ListViewer;
 using WelroTor.Lib.UI.Controls.ListViewer.Controls;
 using WelroTor.Lib.UI.Controls.SettingSwitcher;
-using WelroTor.Lib.UI.CustomActions;
 using WelroTor.Lib.UI.Windows.Modal;
 using MetaTrader.Lib.UI.Controls.Settings.Controls.SettingControls.WriteLogsToFile.Controls.LogItemSearch;
 using MetaTrader.Lib.UI.Controls.Settings.Controls.SettingControls.WriteLogsToFile.Models;

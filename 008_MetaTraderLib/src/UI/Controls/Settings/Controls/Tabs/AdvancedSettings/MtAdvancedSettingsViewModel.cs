@@ -57,7 +57,7 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.AdvancedSettings
             var i = 7;
             // Copying orders from objects is offered only for MT5 terminals, so on other platforms
             // everything after it shifts up by one.
-            if (Terminal.ExpertData.TradingPlatform == TradingPlatform.MT5)
+            if (Terminal.ExpertData.TradingPlatform == TradingPlatform.Mt5Terminal)
                 InsertItem(i++, new CopyOrdersFromObjects(Terminal.ExpertData as ExpertData));
             InsertItem(i++, new ShowInfoLabels(Terminal.ExpertData as ExpertData));
             InsertItem(i++, new WriteAdvancedLogs(Terminal.ExpertData as ExpertData));

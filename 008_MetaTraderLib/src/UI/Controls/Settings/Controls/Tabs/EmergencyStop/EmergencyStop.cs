@@ -14,7 +14,8 @@ using MetaTrader.Lib.UI.Controls.Settings.Controls.SettingControls.UseEmergencyS
 namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.EmergencyStop
 {
     /// <summary>
-    /// Emergency stop tab, only for MetaTrader4; other platforms get the error content.
+    /// Emergency stop tab, only for MetaTrader (listed for MT4 terminals); other platforms get the
+    /// error content.
     /// </summary>
     public class EmergencyStop : BaseTab, ILocalizationNode
     {
@@ -43,7 +44,7 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.EmergencyStop
 
             switch (types.Platform)
             {
-                case PlatformType.MetaTrader4:
+                case PlatformType.MetaTrader:
                     tags.AddRange(EmergencyStopViewModel.GetTags(types.Tab, types.Expert));
                     break;
                 default:
@@ -67,7 +68,7 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.EmergencyStop
         {
             switch (terminal.Platform)
             {
-                case PlatformType.MetaTrader4:
+                case PlatformType.MetaTrader:
                     DataContext = new EmergencyStopViewModel(terminal);
                     break;
                 default:
@@ -75,7 +76,7 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.EmergencyStop
                     break;
             }
 
-            // On a platform other than MetaTrader4 Context is null, because the error content is
+            // On a platform other than MetaTrader Context is null, because the error content is
             // not an EmergencyStopViewModel, so this line would throw.
             Context.TitleProperty = Title;
         }

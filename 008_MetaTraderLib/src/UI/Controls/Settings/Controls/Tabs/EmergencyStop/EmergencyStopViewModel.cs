@@ -29,14 +29,14 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.EmergencyStop
             {
                 new[]
                 {
-                    UseEmergencyStop.GetTags(RoleType.Default),
-                    StopCopying.GetTags(RoleType.Default)
+                    UseEmergencyStop.GetTags(RoleType.None),
+                    StopCopying.GetTags(RoleType.None)
                 },
                 type switch
                 {
                     RoleType.Receiver => new[]
                     {
-                        CloseAllOrders.GetTags(RoleType.Default)
+                        CloseAllOrders.GetTags(RoleType.None)
                     },
                     _ => Array.Empty<List<SearchItem>>(),
                 }

@@ -12,8 +12,8 @@ using MetaTrader.Lib.UI.Controls.Settings.Controls.SettingControls.CustomSounds;
 namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.EventSounds
 {
     /// <summary>
-    /// Event sounds tab, only for MetaTrader4; every other platform, including MetaTrader5, gets
-    /// the error content.
+    /// Event sounds tab, only for MetaTrader (listed for MT4 receivers, as the sound paths take only
+    /// MT4); every other platform gets the error content.
     /// </summary>
     public class EventSounds : BaseTab, ILocalizationNode
     {
@@ -37,7 +37,7 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.EventSounds
         }
 
         /// <summary>
-        /// Tab tags first, then view model tags for MetaTrader4 or error entries for any other
+        /// Tab tags first, then view model tags for MetaTrader or error entries for any other
         /// platform.
         /// </summary>
         public static List<SearchItem> GetTags(Types types)
@@ -46,7 +46,7 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.EventSounds
 
             switch (types.Platform)
             {
-                case PlatformType.MetaTrader4:
+                case PlatformType.MetaTrader:
                     tags.AddRange(EventSoundsViewModel.GetTags(types.Tab, types.Expert));
                     break;
                 default:
@@ -70,7 +70,7 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.EventSounds
         {
             switch (terminal.Platform)
             {
-                case PlatformType.MetaTrader4:
+                case PlatformType.MetaTrader:
                     DataContext = new EventSoundsViewModel(terminal);
                     break;
                 default:
@@ -78,7 +78,7 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.EventSounds
                     break;
             }
 
-            // On a platform other than MetaTrader4 Context is null, because the error content is
+            // On a platform other than MetaTrader Context is null, because the error content is
             // not an EventSoundsViewModel, so this line would throw.
             Context.TitleProperty = Title;
         }

@@ -32,7 +32,7 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.EventSounds
                 {
                     RoleType.Receiver => new[]
                     {
-                        CustomSounds.GetTags(RoleType.Default)
+                        CustomSounds.GetTags(RoleType.None)
                     },
                     _ => Array.Empty<List<SearchItem>>()
                 }

@@ -29,7 +29,7 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.FilteringOrders
             {
                 RoleType.Receiver => new[]
                 {
-                    FilteringRules.GetTags(RoleType.Default)
+                    FilteringRules.GetTags(RoleType.None)
                 },
                 _ => Array.Empty<List<SearchItem>>()
             });

@@ -33,17 +33,17 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.GeneralSettings
             // both together.
             Helpers.AddRanges(tags, type switch
             {
-                RoleType.Sender => new[]
+                RoleType.Source => new[]
                 {
-                    WelroTor.Lib.UI.Controls.PathsBox.PathsBox.GetTags(RoleType.Default),
-                    AllowedAccounts.GetTags(RoleType.Default),
-                    EmailSend.GetTags(RoleType.Default)
+                    WelroTor.Lib.UI.Controls.PathsBox.PathsBox.GetTags(RoleType.None),
+                    AllowedAccounts.GetTags(RoleType.None),
+                    EmailSend.GetTags(RoleType.None)
                 },
                 RoleType.Receiver => new[]
                 {
-                    WelroTor.Lib.UI.Controls.PathsBox.PathsBox.GetTags(RoleType.Default),
-                    AllowedAccounts.GetTags(RoleType.Default),
-                    EmailSend.GetTags(RoleType.Default)
+                    WelroTor.Lib.UI.Controls.PathsBox.PathsBox.GetTags(RoleType.None),
+                    AllowedAccounts.GetTags(RoleType.None),
+                    EmailSend.GetTags(RoleType.None)
                 },
                 _ => Array.Empty<List<SearchItem>>()
             });

@@ -34,7 +34,7 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.LotRisk
             {
                 RoleType.Receiver => new[]
                 {
-                    CustomLotSize.GetTags(RoleType.Default)
+                    CustomLotSize.GetTags(RoleType.None)
                 },
                 _ => Array.Empty<List<SearchItem>>()
             });

@@ -51,10 +51,8 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.Problems
 
             switch (types.Platform)
             {
-                // Both MetaTrader platforms share one view model, so they fall through to the same
-                // branch.
-                case PlatformType.MetaTrader4:
-                case PlatformType.MetaTrader5:
+                // Both MetaTrader platforms (MT4 and MT5) share one view model.
+                case PlatformType.MetaTrader:
                     tags.AddRange(ProblemsViewModel.GetTags(types.Tab, types.Expert));
                     break;
                 default:
@@ -82,8 +80,7 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.Problems
         {
             switch (terminal.Platform)
             {
-                case PlatformType.MetaTrader4:
-                case PlatformType.MetaTrader5:
+                case PlatformType.MetaTrader:
                     DataContext = new ProblemsViewModel(terminal);
                     break;
                 default:

@@ -32,7 +32,7 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.Problems
             {
                 new[]
                 {
-                    ProblemManagers.GetTags(RoleType.Default)
+                    ProblemManagers.GetTags(RoleType.None)
                 }
             });
 

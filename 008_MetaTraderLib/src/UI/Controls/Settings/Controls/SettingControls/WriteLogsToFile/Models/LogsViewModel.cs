@@ -2,18 +2,10 @@ using System;
 using System.Collections.Generic;
 using Common.Primitives;
 using WelroTor.Lib.Data;
-using WelroTor.Lib.Data.Entities;
-using WelroTor.Lib.Finders;
-using WelroTor.Lib.Finders.Mappers;
 using WelroTor.Lib.UI.Commands.Base;
-using WelroTor.Lib.UI.Controls.Notification;
 using WelroTor.Lib.UI.Controls.Settings.Models;
-using WelroTor.Lib.UI.Controls.Settings.Models.Interfaces;
 using WelroTor.Lib.UI.Controls.ListViewer;
 using WelroTor.Lib.UI.Controls.ListViewer.ViewModels;
-using WelroTor.Lib.UI.CustomActions;
-using WelroTor.Lib.UI.Policies.Mapping;
-using WelroTor.Lib.UI.Services.Finder;
 
 namespace MetaTrader.Lib.UI.Controls.Settings.Controls.SettingControls.WriteLogsToFile.Models
 {

@@ -16,7 +16,7 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.SettingControls.WriteLogs
         public TerminalErrorСollector(string mtPath, TradingPlatform platform)
         {
             if(string.IsNullOrWhiteSpace(mtPath)) return;
-            var terminalDataFolder = MtUtils.GetPathOfTerminalDataFolderByType(mtPath, TerminalDataFolderType.Main);
+            var terminalDataFolder = MtUtils.GetPathOfTerminalDataFolderByType(mtPath, TerminalDataFolderType.Roaming);
 
             if (string.IsNullOrWhiteSpace(terminalDataFolder) ||
                 !Directory.Exists(terminalDataFolder))
@@ -37,14 +37,14 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.SettingControls.WriteLogs
             // path itself.
             var corPath = platform switch
             {
-                TradingPlatform.MT4 => existsMql4 ? terminalDataFolder: mtPath,
-                TradingPlatform.MT5 => existsMql5 ? terminalDataFolder : mtPath,
+                TradingPlatform.Mt4Terminal => existsMql4 ? terminalDataFolder: mtPath,
+                TradingPlatform.Mt5Terminal => existsMql5 ? terminalDataFolder : mtPath,
                 _ => terminalDataFolder
             };
             var mqlString = platform switch
             {
-                TradingPlatform.MT4 => "MQL4",
-                TradingPlatform.MT5 => "MQL5",
+                TradingPlatform.Mt4Terminal => "MQL4",
+                TradingPlatform.Mt5Terminal => "MQL5",
                 _ => string.Empty
             };
             terminalDataFolder = Path.Combine(corPath, mqlString, "Files");

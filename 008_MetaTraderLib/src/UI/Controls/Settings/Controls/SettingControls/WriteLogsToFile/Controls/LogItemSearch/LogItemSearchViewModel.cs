@@ -8,12 +8,10 @@ using Common.Primitives.Enums;
 using WelroTor.Lib.Data.ListViewerModels;
 using WelroTor.Lib.UI;
 using WelroTor.Lib.UI.Commands.Base;
-using WelroTor.Lib.UI.Controls.Fields.Features;
 using WelroTor.Lib.UI.Controls.Fields.TextBoxField.Context;
 using WelroTor.Lib.UI.Controls.ListViewer;
 using WelroTor.Lib.UI.Controls.ListViewer.Controls;
 using MetaTrader.Lib.UI.Controls.Settings.Controls.SettingControls.WriteLogsToFile.Models;
-using Newtonsoft.Json.Linq;
 
 
 namespace MetaTrader.Lib.UI.Controls.Settings.Controls.SettingControls.WriteLogsToFile.Controls.LogItemSearch

@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using System.Windows.Media;
+using Common.Localization;
+using WelroTor.Lib.UI.Controls.Settings.Controls.Tabs;
+using WelroTor.Lib.UI.Controls.Settings.Models;
+using WelroTor.Lib.UI.Controls.Terminal;
+using MetaTrader.Lib.UI.Controls.Terminal;
+using Shared = WelroTor.Lib.UI.Controls.Settings.Controls.Tabs.FilteringOrders.FilteringOrders;
+
+namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.FilteringOrders
+{
+    /// <summary>
+    /// The order filtering tab of a MetaTrader terminal: the shared tab's title and icon, with the MetaTrader
+    /// view model.
+    /// </summary>
+    public class MtFilteringOrders : BaseTab, ILocalizationNode
+    {
+        public static LocalizationItem TabButtonText => Shared.Title;
+
+        public static ImageSource TabButtonIcon => Shared.TabButtonIcon;
+
+        public static List<SearchItem> GetTags(Types types)
+        {
+            var tags = GetTags(types.Tab);
+            tags.AddRange(MtFilteringOrdersViewModel.GetTags(types.Tab, types.Expert));
+            return tags;
+        }
+
+        public MtFilteringOrdersViewModel Context => DataContext as MtFilteringOrdersViewModel;
+
+        public MtFilteringOrders(TerminalViewModel terminal)
+        {
+            DataContext = new MtFilteringOrdersViewModel((MtTerminalViewModel)terminal);
+            Context.TitleProperty = Shared.Title;
+        }
+    }
+}
