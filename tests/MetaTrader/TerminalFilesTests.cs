@@ -4,6 +4,7 @@ using System.Text;
 using Common.Primitives.Enums;
 using MetaTrader.Lib.Data;
 using MetaTrader.Lib.Services.Installation.Actions.Config;
+using MetaTrader.Lib.UI.Controls.Settings.Controls.SettingControls.WriteLogsToFile.Models;
 using WelroTor.Lib.Data.Expert.MetaTrader.Receiver;
 using WelroTor.Lib.Data.Expert.MetaTrader.Source;
 using Xunit;
@@ -30,6 +31,18 @@ namespace WelroTor.Tests.MetaTrader
             MtFixture.Write(info, "Name:Jane\r\nSignal:many\r\nBroker:Other", Encoding.Unicode);
             new MtInfoReader().Update(data);
             Assert.Equal(("Jane", "Demo Ltd", 7), (data.AccountName, data.AccountBroker, data.CountDeal));
+        }
+
+        [Fact]
+        public void TerminalProblemsAreTakenOnceFromTheDataFolder()
+        {
+            var (mtPath, dataFolder) = MtFixture.Terminal(mt5: true, roaming: true);
+            var log = MtFixture.Write(Path.Combine(dataFolder, "MQL5", "Files", "TerminalProblems.csv"), "1700000000;2;Order failed\n1700000060\t0\tStarted");
+
+            Assert.Equal(new[] { "1700000000;2;Order failed", "1700000060\t0\tStarted" },
+                new TerminalErrorСollector(mtPath, TradingPlatform.Mt5Terminal).ErrorCollection);
+            Assert.False(File.Exists(log));
+            Assert.Null(new TerminalErrorСollector(mtPath, TradingPlatform.Mt5Terminal).ErrorCollection);
         }
 
         [Fact]
