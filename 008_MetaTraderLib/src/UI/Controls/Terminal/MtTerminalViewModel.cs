@@ -54,7 +54,7 @@ namespace MetaTrader.Lib.UI.Controls.Terminal
         /// <summary>
         /// The shared tabs with the MetaTrader view models, the receiver-only tabs for a receiver,
         /// emergency stop and event sounds (receiver) for MT4 only, as those tabs and their sound
-        /// paths take only MT4, and the problem settings.
+        /// paths take only MT4, and the problem settings when there is a problem manager.
         /// </summary>
         private static List<Type> GetSettingsTabs(ITerminalViewModel terminal)
         {
@@ -72,7 +72,10 @@ namespace MetaTrader.Lib.UI.Controls.Terminal
                 tabs.Add(typeof(MtTabs.EmergencyStop.EmergencyStop));
             if (isMt4 && isReceiver)
                 tabs.Add(typeof(MtTabs.EventSounds.EventSounds));
-            tabs.Add(typeof(MtTabs.Problems.Problems));
+            // The problem settings show the terminal's problem manager, which a terminal has only
+            // with an existing folder (a new one gets it when the builder adds it).
+            if (((IMtTerminalViewModel)terminal).ProblemManager != null)
+                tabs.Add(typeof(MtTabs.Problems.Problems));
             return tabs;
         }
 
