@@ -69,7 +69,7 @@ namespace CTrader.Lib.v2.UI.Controls.Terminal
             {
                 Logger.Error(
                     ExpertData.NameInScheme,
-                    LoggerTag.ConnectionIsLost,
+                    LoggerTag.CT_Connection,
                     $"Source not found! Task skipped: {task}"
                 );
                 return;
@@ -112,7 +112,7 @@ namespace CTrader.Lib.v2.UI.Controls.Terminal
 
             Logger.Info(
                 ExpertData.NameInScheme,
-                LoggerTag.SettingsSaved,
+                LoggerTag.CT_Event,
                 $"Task folder: {ExpertData.TerminalHash}"
             );
             // Settings are refreshed on every start, so changed receiver options reach the reader

@@ -11,6 +11,7 @@ using CTrader.Lib.v2.Tasks;
 using CTrader.Lib.v2.Tasks.File;
 using CTrader.Lib.v2.Pipelines;
 using CTrader.Lib.v2.Pipelines.Source;
+using WelroTor.Lib.Data.Expert.CTrader;
 using WelroTor.Lib.Data.Expert.CTrader.Source;
 using WelroTor.Lib.Data.Expert.Source;
 using WelroTor.Lib.Data.Expert.Receiver;

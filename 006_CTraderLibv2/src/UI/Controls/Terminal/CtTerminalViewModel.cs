@@ -20,7 +20,7 @@ using CTrader.Lib.v2.Interaction.Receiver;
 using CTrader.Lib.v2.Interaction.Source;
 using CTrader.Lib.v2.Session;
 using CTrader.Lib.v2.Trading;
-using CTrader.Lib.v2.UI.Windows.Settings;
+using WelroTor.Lib.Data.Expert;
 using WelroTor.Lib.Data.Expert.CTrader;
 using WelroTor.Lib.UI.Commands.Base;
 using WelroTor.Lib.UI.Controls.Terminal;
@@ -195,21 +195,21 @@ namespace CTrader.Lib.v2.UI.Controls.Terminal
 
             NotificationFirstPartColor.Color = Color.FromRgb(235, 235, 235);
             StartStopButtonTextProperty = CtNotification.Button.Stop;
-            StatusExpert = StatusExpertType.Connected;
+            StatusExpert = StatusExpertType.Ok;
             break;
           }
           case StatusType.Wait:
           {
             NotificationFirstPartColor.Color = Color.FromRgb(33, 150, 243);
             StartStopButtonTextProperty = CtNotification.Button.Wait;
-            StatusExpert = StatusExpertType.Disabled;
+            StatusExpert = StatusExpertType.Notification;
             break;
           }
           case StatusType.Disconnected:
           {
             NotificationFirstPartColor.Color = Color.FromRgb(248, 45, 58);
             StartStopButtonTextProperty = CtNotification.Button.Start;
-            StatusExpert = StatusExpertType.Stopped;
+            StatusExpert = StatusExpertType.Error;
             break;
           }
         }
@@ -233,7 +233,7 @@ namespace CTrader.Lib.v2.UI.Controls.Terminal
       {
         ClearNotification();
 
-        Logger.Info(ExpertData.NameInScheme, LoggerTag.TerminalStatus, "Starting");
+        Logger.Info(ExpertData.NameInScheme, LoggerTag.CT_Start, "Starting");
 
         // Wait status and event hookup come before the interactor start so status and errors
         // raised during it reach the view.
@@ -264,7 +264,7 @@ namespace CTrader.Lib.v2.UI.Controls.Terminal
           return false;
         }
 
-        Logger.Info(ExpertData.NameInScheme, LoggerTag.TerminalStatus, "Started");
+        Logger.Info(ExpertData.NameInScheme, LoggerTag.CT_Start, "Started");
         return true;
       }
       catch (OperationCanceledException)
@@ -273,7 +273,7 @@ namespace CTrader.Lib.v2.UI.Controls.Terminal
       }
       catch (Exception ex)
       {
-        Logger.Error(ExpertData.NameInScheme, LoggerTag.TerminalException, ex.Message);
+        Logger.Error(ExpertData.NameInScheme, LoggerTag.CT_Error, ex.Message);
         Stop(ex.Message);
       }
       finally
@@ -337,7 +337,7 @@ namespace CTrader.Lib.v2.UI.Controls.Terminal
         DetachEvents();
         BaseInteractor.Stop();
         OnUpdateStatus(StatusType.Disconnected);
-        Logger.Info(ExpertData.NameInScheme, LoggerTag.TerminalStatus, Notification.Stop.Stopped);
+        Logger.Info(ExpertData.NameInScheme, LoggerTag.CT_Stop, Notification.Stop.Stopped);
         // Cleared last so a Stop call arriving during teardown is still treated as a repeat.
         _inStop = false;
       }

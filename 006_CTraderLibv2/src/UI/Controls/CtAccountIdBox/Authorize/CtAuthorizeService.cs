@@ -104,7 +104,7 @@ namespace CTrader.Lib.v2.UI.Controls.CtAccountIdBox.Authorize
                     accounts = task.Result;
                     break;
                 }
-                Logger.Warning(LoggerTag.User, $"[{attempts}] Error when trying to get accounts from the server");
+                Logger.Warning(LoggerTag.CT_WebAuthorize, $"[{attempts}] Error when trying to get accounts from the server");
             }
             // The service is only needed to list accounts, so it is released before the list is
             // used.
@@ -113,7 +113,7 @@ namespace CTrader.Lib.v2.UI.Controls.CtAccountIdBox.Authorize
             // changed.
             if (accounts == null)
             {
-                Logger.Error(LoggerTag.User, "Failed to get list of accounts");
+                Logger.Error(LoggerTag.CT_WebAuthorize, "Failed to get list of accounts");
                 return;
             }
             _accounts = accounts.Select(acc => new AccountInfo
