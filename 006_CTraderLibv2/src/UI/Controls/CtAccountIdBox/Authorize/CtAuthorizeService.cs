@@ -79,7 +79,7 @@ namespace CTrader.Lib.v2.UI.Controls.CtAccountIdBox.Authorize
         private async Task SetData(Token tokens)
         {
             // On an error code, the login flow is simply started again, with no retry limit here.
-            _isValid = tokens.ErrorCode == null;
+            _isValid = tokens != null && tokens.ErrorCode == null;
             if (!_isValid)
             {
                 _authorize.Authorize();
@@ -131,7 +131,7 @@ namespace CTrader.Lib.v2.UI.Controls.CtAccountIdBox.Authorize
         {
             this.CtExpertData.CtAccessToken = tokens.AccessToken;
             this.CtExpertData.CtRefreshToken = tokens.RefreshToken;
-            this.CtExpertData.CtExpiry = tokens.ExpiresIn.Millisecond;
+            this.CtExpertData.CtExpiry = (long)(tokens.ExpiresIn - DateTimeOffset.UtcNow).TotalSeconds;
             // The live flag comes from the current trading mode; SetAccountName later replaces it
             // with the chosen account's flag.
             CtExpertData.CtIsLive = TradingMode == Mode.Live;
