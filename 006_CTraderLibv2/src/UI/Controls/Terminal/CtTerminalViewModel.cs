@@ -20,6 +20,7 @@ using CTrader.Lib.v2.Interaction.Receiver;
 using CTrader.Lib.v2.Interaction.Source;
 using CTrader.Lib.v2.Session;
 using CTrader.Lib.v2.Trading;
+using CTrader.Lib.v2.UI.Windows.Settings;
 using WelroTor.Lib.Data.Expert;
 using WelroTor.Lib.Data.Expert.CTrader;
 using WelroTor.Lib.UI.Commands.Base;
@@ -472,6 +473,8 @@ namespace CTrader.Lib.v2.UI.Controls.Terminal
       SettingsIsOpened = false;
       return true;
     }
+
+    public override List<Type> SettingTabs(List<Type> tabs) => CtSettingsTabs.Get(tabs);
 
     protected virtual void ApplyCtSettings(IExpertData oldData)
     { }

@@ -50,7 +50,7 @@ namespace WelroTor.Lib.UI.Controls.Settings
         public void Init(ITerminalViewModel terminal)
         {
             DataContext = new SettingsWindowViewModel(terminal);
-            Context.Init(terminal.Type == RoleType.Receiver ? ReceiverTabs : SourceTabs);
+            Context.Init(((Terminal.TerminalViewModel)terminal).SettingTabs(terminal.Type == RoleType.Receiver ? ReceiverTabs : SourceTabs));
         }
 
         public void Preset(ModalWindow modal, UserControl control)

@@ -253,6 +253,12 @@ namespace WelroTor.Lib.UI.Controls.Terminal
 
         public abstract bool ShowSettingsAndFillData();
 
+        /// <summary>
+        /// The settings window's tabs for this terminal, given the common ones; a platform may put
+        /// its own tabs in their place.
+        /// </summary>
+        public virtual List<Type> SettingTabs(List<Type> tabs) => tabs;
+
         protected virtual void InitDefaultPropertiesValue()
         {
             NotificationPanelVisibility = Visibility.Collapsed;
