@@ -55,7 +55,7 @@ namespace CTrader.Lib.v2.UI.Controls.Terminal
             {
                 Logger.Info(
                     ExpertData.NameInScheme,
-                    LoggerTag.Information,
+                    LoggerTag.CT_Task,
                     "Receivers not found!"
                 );
                 return;
@@ -130,7 +130,7 @@ namespace CTrader.Lib.v2.UI.Controls.Terminal
             {
                 Logger.Warning(
                     ExpertData.NameInScheme,
-                    LoggerTag.CopyingError,
+                    LoggerTag.CT_Error,
                     "MetaTrader does not support lot increase!"
                 );
                 return;
