@@ -11,6 +11,7 @@ using CTrader.Lib.v2.Tasks;
 using CTrader.Lib.v2.Tasks.File;
 using CTrader.Lib.v2.Pipelines;
 using CTrader.Lib.v2.Pipelines.Source;
+using WelroTor.Lib.Data.Expert.CTrader;
 using WelroTor.Lib.Data.Expert.CTrader.Source;
 using WelroTor.Lib.Data.Expert.Source;
 using WelroTor.Lib.Data.Expert.Receiver;
@@ -54,7 +55,7 @@ namespace CTrader.Lib.v2.UI.Controls.Terminal
             {
                 Logger.Info(
                     ExpertData.NameInScheme,
-                    LoggerTag.Information,
+                    LoggerTag.CT_Task,
                     "Receivers not found!"
                 );
                 return;
@@ -129,7 +130,7 @@ namespace CTrader.Lib.v2.UI.Controls.Terminal
             {
                 Logger.Warning(
                     ExpertData.NameInScheme,
-                    LoggerTag.CopyingError,
+                    LoggerTag.CT_Error,
                     "MetaTrader does not support lot increase!"
                 );
                 return;

@@ -43,12 +43,6 @@ namespace WelroTor.Lib.UI.Controls.Settings
             typeof(PriceAdjustments), typeof(ReverseMode), typeof(StopLossTakeProfit)
         };
 
-        /// <summary>
-        /// The tabs of a platform whose library sets its own (by the terminal); other platforms get
-        /// the lists above.
-        /// </summary>
-        public static readonly Dictionary<PlatformType, Func<ITerminalViewModel, List<Type>>> PlatformTabs = new();
-
         public SettingsWindowViewModel Context => DataContext as SettingsWindowViewModel;
 
         public SettingsWindow() => InitializeComponent();
@@ -56,8 +50,7 @@ namespace WelroTor.Lib.UI.Controls.Settings
         public void Init(ITerminalViewModel terminal)
         {
             DataContext = new SettingsWindowViewModel(terminal);
-            Context.Init(PlatformTabs.TryGetValue(terminal.Platform, out var tabs) ? tabs(terminal)
-                : terminal.Type == RoleType.Receiver ? ReceiverTabs : SourceTabs);
+            Context.Init(((Terminal.TerminalViewModel)terminal).SettingTabs(terminal.Type == RoleType.Receiver ? ReceiverTabs : SourceTabs));
         }
 
         public void Preset(ModalWindow modal, UserControl control)

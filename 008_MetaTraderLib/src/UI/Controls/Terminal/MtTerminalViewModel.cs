@@ -16,7 +16,6 @@ using Common.Primitives.Enums;
 using MetaTrader.Lib.Services.Problems;
 using MetaTrader.Lib.Services.Problems.Settings;
 using WelroTor.Lib.UI.Commands.Base;
-using WelroTor.Lib.UI.Controls.Settings;
 using WelroTor.Lib.UI.Controls.Terminal;
 using WelroTor.Lib.UI.Windows.Modal;
 using MtTabs = MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs;
@@ -45,21 +44,15 @@ namespace MetaTrader.Lib.UI.Controls.Terminal
 
         public IMultipleProblemManager ProblemManager { get; set; }
 
-        static MtTerminalViewModel()
-        {
-            // The settings window of a MetaTrader terminal shows the MetaTrader tabs.
-            SettingsWindow.PlatformTabs[PlatformType.MetaTrader] = GetSettingsTabs;
-        }
-
         /// <summary>
         /// The shared tabs with the MetaTrader view models, the receiver-only tabs for a receiver,
         /// emergency stop and event sounds (receiver) for MT4 only, as those tabs and their sound
         /// paths take only MT4, and the problem settings when there is a problem manager.
         /// </summary>
-        private static List<Type> GetSettingsTabs(ITerminalViewModel terminal)
+        public override List<Type> SettingTabs(List<Type> commonTabs)
         {
-            var isReceiver = terminal.Type == RoleType.Receiver;
-            var isMt4 = terminal.ExpertData.TradingPlatform == TradingPlatform.Mt4Terminal;
+            var isReceiver = Type == RoleType.Receiver;
+            var isMt4 = ExpertData.TradingPlatform == TradingPlatform.Mt4Terminal;
             var tabs = new List<Type>
             {
                 typeof(MtTabs.GeneralSettings.MtGeneralSettings), typeof(MtTabs.LotRisk.MtLotRisk),
@@ -74,7 +67,7 @@ namespace MetaTrader.Lib.UI.Controls.Terminal
                 tabs.Add(typeof(MtTabs.EventSounds.EventSounds));
             // The problem settings show the terminal's problem manager, which a terminal has only
             // with an existing folder (a new one gets it when the builder adds it).
-            if (((IMtTerminalViewModel)terminal).ProblemManager != null)
+            if (ProblemManager != null)
                 tabs.Add(typeof(MtTabs.Problems.Problems));
             return tabs;
         }
