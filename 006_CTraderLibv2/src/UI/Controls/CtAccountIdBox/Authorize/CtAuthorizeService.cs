@@ -79,7 +79,7 @@ namespace CTrader.Lib.v2.UI.Controls.CtAccountIdBox.Authorize
         private async Task SetData(Token tokens)
         {
             // On an error code, the login flow is simply started again, with no retry limit here.
-            _isValid = tokens.ErrorCode == null;
+            _isValid = tokens != null && tokens.ErrorCode == null;
             if (!_isValid)
             {
                 _authorize.Authorize();
@@ -104,7 +104,7 @@ namespace CTrader.Lib.v2.UI.Controls.CtAccountIdBox.Authorize
                     accounts = task.Result;
                     break;
                 }
-                Logger.Warning(LoggerTag.User, $"[{attempts}] Error when trying to get accounts from the server");
+                Logger.Warning(LoggerTag.CT_WebAuthorize, $"[{attempts}] Error when trying to get accounts from the server");
             }
             // The service is only needed to list accounts, so it is released before the list is
             // used.
@@ -113,7 +113,7 @@ namespace CTrader.Lib.v2.UI.Controls.CtAccountIdBox.Authorize
             // changed.
             if (accounts == null)
             {
-                Logger.Error(LoggerTag.User, "Failed to get list of accounts");
+                Logger.Error(LoggerTag.CT_WebAuthorize, "Failed to get list of accounts");
                 return;
             }
             _accounts = accounts.Select(acc => new AccountInfo
@@ -131,7 +131,7 @@ namespace CTrader.Lib.v2.UI.Controls.CtAccountIdBox.Authorize
         {
             this.CtExpertData.CtAccessToken = tokens.AccessToken;
             this.CtExpertData.CtRefreshToken = tokens.RefreshToken;
-            this.CtExpertData.CtExpiry = tokens.ExpiresIn.Millisecond;
+            this.CtExpertData.CtExpiry = (long)(tokens.ExpiresIn - DateTimeOffset.UtcNow).TotalSeconds;
             // The live flag comes from the current trading mode; SetAccountName later replaces it
             // with the chosen account's flag.
             CtExpertData.CtIsLive = TradingMode == Mode.Live;
