@@ -10,6 +10,7 @@ using Common.Dependency.Data;
 using Common.Dependency.Schema;
 using Common.Dependency.Sorting;
 using Common.Dependency.Terminal;
+using Common.Localization;
 using Common.Primitives.Enums;
 using CTrader.Lib.v2.UI.Controls.Builder;
 using CTrader.Lib.v2.UI.Controls.Schema;
@@ -135,6 +136,7 @@ namespace WelroTor.App.Schema
                 events.DeleteTerminalEvent += OnDeleteTerminal;
                 events.NavButtonEnableChangedEvent += OnNavButtonEnableChanged;
             }
+            (context as ILocalizationChangeEventSupport)?.AttachLocalizationEvent();
             (context.Type == RoleType.Source ? Sources : Receivers).Add(terminal);
             context.RefreshConnectedTerminals();
             foreach (var other in GetAllTerminalByType(context.AnotherType))
@@ -154,6 +156,7 @@ namespace WelroTor.App.Schema
                 events.DeleteTerminalEvent -= OnDeleteTerminal;
                 events.NavButtonEnableChangedEvent -= OnNavButtonEnableChanged;
             }
+            (context as ILocalizationChangeEventSupport)?.DetachLocalizationEvent();
             var list = context.Type == RoleType.Source ? Sources : Receivers;
             list.Remove(list.First(t => t.Context == context));
             foreach (var other in GetAllTerminalByType(context.AnotherType))

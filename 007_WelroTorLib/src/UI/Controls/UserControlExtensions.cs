@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Baml2006;
 using System.Windows.Controls;
@@ -34,8 +35,15 @@ namespace WelroTor.Lib.UI.Controls
             var uri = new Uri($"/WelroTor.Lib;component/{path}/{type.Name}.xaml".ToLowerInvariant(), UriKind.Relative);
             using var stream = Application.GetResourceStream(uri).Stream;
             var reader = new Baml2006Reader(stream, new XamlReaderSettings { LocalAssembly = type.Assembly });
-            var writer = new XamlObjectWriter(reader.SchemaContext, new XamlObjectWriterSettings { RootObjectInstance = control });
+            var names = new NameScope();
+            NameScope.SetNameScope(control, names);
+            var writer = new XamlObjectWriter(reader.SchemaContext, new XamlObjectWriterSettings { RootObjectInstance = control, ExternalNameScope = names, RegisterNamesOnExternalNamescope = true });
             XamlServices.Transform(reader, writer);
+
+            // The named elements' fields are filled by name, as the generated loader would.
+            foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (names.FindName(field.Name) is object element && field.FieldType.IsInstanceOfType(element))
+                    field.SetValue(control, element);
         }
     }
 }
