@@ -173,8 +173,8 @@ namespace WelroTor.App.Schema
             Remove(terminal);
             if (terminal.Platform == PlatformType.MetaTrader)
                 Host.GetService<IConfigRemoveAction>().RemoveSettings(terminal.ExpertData);
-            foreach (var source in GetAllExpertData<BaseSourceData>().Where(s => s.Receivers.RemoveAll(r => r.Guid == terminal.ExpertData.Guid) > 0))
-                if (source is SourceData mtSource)
+            foreach (var source in GetAllExpertData<BaseSourceData>())
+                if (source.Receivers.RemoveAll(r => r.Guid == terminal.ExpertData.Guid) > 0 && source is SourceData mtSource)
                     Host.GetService<IConfigSourceWriter>().WithSourceExpert(mtSource).PerformAction();
             if (saveScheme)
                 SaveSchema(SchemaSaveLoadMode.Auto);
@@ -223,11 +223,10 @@ namespace WelroTor.App.Schema
 
         /// <summary>
         /// Writes the switched connections into the sources' receiver lists and shows them as
-        /// applied. Returns whether any source changed.
+        /// applied.
         /// </summary>
-        public bool ApplyConnections()
+        public void ApplyConnections()
         {
-            var changed = false;
             foreach (var source in GetAllTerminalByType(RoleType.Source))
             {
                 var data = (BaseSourceData)source.ExpertData;
@@ -238,7 +237,6 @@ namespace WelroTor.App.Schema
                         .FirstOrDefault(c => c.IsAwaitingApplySetting && c.Source == source && c.Receiver == receiver);
                     if (pending == null)
                         continue;
-                    changed = true;
                     data.Receivers.RemoveAll(r => r.Guid == receiver.ExpertData.Guid);
                     if (pending.IsChecked)
                         data.Receivers.Add(new ReceiverInfo
@@ -254,7 +252,6 @@ namespace WelroTor.App.Schema
             foreach (var terminal in GetAllTerminals())
                 terminal.RefreshConnectedTerminals();
             ArrowService.RedrawArrow();
-            return changed;
         }
 
         #endregion
