@@ -116,13 +116,12 @@ namespace WelroTor.App
         /// Applies the switched connections, saves the scheme and installs it into every
         /// MetaTrader terminal.
         /// </summary>
-        private async void OnApplyAllSettings(object sender, RoutedEventArgs e)
+        private void OnApplyAllSettings(object sender, RoutedEventArgs e)
         {
             ((SchemaViewModel)_schema).ApplyConnections();
             _schema.SaveSchema(SchemaSaveLoadMode.Auto);
-            ApplyAllSettingsButton.IsEnabled = false;
-            await Task.Run(() => Host.GetService<IMtInstallationService>().ApplyScheme(null, false, true));
-            ApplyAllSettingsButton.IsEnabled = true;
+            // On the UI thread: a running terminal that must restart is asked about in a ConfirmationBox.
+            Host.GetService<IMtInstallationService>().ApplyScheme(null, false, true);
         }
 
         /// <summary>

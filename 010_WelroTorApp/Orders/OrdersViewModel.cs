@@ -25,17 +25,52 @@ namespace WelroTor.App.Orders
 
         public void SaveOrders(ITerminalOrders orders)
         {
-            _terminals[orders.TerminalHash ?? string.Empty] = orders;
+            Show(Keep(orders));
+            // A cTrader order that reaches history leaves the open grid, as a closed MetaTrader
+            // order leaves its terminal's next open set.
+            if (orders.TerminalHash == null && this is IHistoryOrdersViewModel && Host.GetService<IOpenOrdersViewModel>() is OrdersViewModel open)
+                open.Show(open.Keep(orders, true));
+        }
+
+        private void Show(IReadOnlyCollection<ITerminalOrders> terminals)
+        {
             var sources = Host.GetService<ISchemaViewModel>().GetAllExpertData()
                 .Where(e => e.EaType is EaType.MtSource or EaType.CtSource)
                 .Select(e => e.TerminalHash)
                 .ToHashSet(StringComparer.OrdinalIgnoreCase);
-            var rows = Group(_terminals.Values.ToList(), sources.Contains);
+            var rows = Group(terminals, sources.Contains);
             Host.Dispatcher.Invoke(() =>
             {
                 Rows.Clear();
                 rows.ForEach(Rows.Add);
             });
+        }
+
+        /// <summary>
+        /// A list with a terminal hash is that terminal's whole set (MetaTrader) and replaces it. A
+        /// list without one (cTrader) holds single orders: each updates, or with remove leaves, its
+        /// own terminal's set by ticket. Returns every terminal's set.
+        /// </summary>
+        public IReadOnlyCollection<ITerminalOrders> Keep(ITerminalOrders orders, bool remove = false)
+        {
+            if (orders.TerminalHash != null)
+                _terminals[orders.TerminalHash] = orders;
+            else
+                foreach (var order in orders)
+                    _terminals.AddOrUpdate(order.TerminalHash ?? string.Empty, _ => Update(null, order, remove), (_, set) => Update(set, order, remove));
+            return _terminals.Values.ToList();
+        }
+
+        private static ITerminalOrders Update(ITerminalOrders set, IOrder order, bool remove)
+        {
+            var updated = new TerminalOrders { TerminalHash = order.TerminalHash };
+            updated.AddRange(set ?? Enumerable.Empty<IOrder>());
+            var index = updated.FindIndex(o => o.Ticket == order.Ticket);
+            if (index >= 0)
+                updated.RemoveAt(index);
+            if (!remove)
+                updated.Insert(index >= 0 ? index : updated.Count, order);
+            return updated;
         }
 
         /// <summary>

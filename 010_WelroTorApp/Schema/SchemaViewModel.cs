@@ -68,12 +68,15 @@ namespace WelroTor.App.Schema
 
         #region Queries
 
-        public IEnumerable<ITerminalViewModel> GetAllTerminals() => Sources.Concat(Receivers).Select(t => t.Context);
+        // The queries build their lists on the UI thread: a tile's Context is its DataContext, and
+        // the EA listener, the order grids and the installation ask from other threads.
+        public IEnumerable<ITerminalViewModel> GetAllTerminals() =>
+            Host.Dispatcher.Invoke(() => Sources.Concat(Receivers).Select(t => t.Context).ToList());
 
         public IEnumerable<T> GetAllTerminals<T>() => GetAllTerminals().OfType<T>();
 
         public IEnumerable<ITerminalViewModel> GetAllTerminalByType(RoleType type) =>
-            (type == RoleType.Source ? Sources : type == RoleType.Receiver ? Receivers : Enumerable.Empty<ITerminal>()).Select(t => t.Context);
+            Host.Dispatcher.Invoke(() => (type == RoleType.Source ? Sources : type == RoleType.Receiver ? Receivers : Enumerable.Empty<ITerminal>()).Select(t => t.Context).ToList());
 
         public IEnumerable<ITerminalViewModel> GetAllTerminalByPlatform(PlatformType type) => GetAllTerminals().Where(t => t.Platform == type);
 

@@ -63,6 +63,26 @@ namespace WelroTor.Tests.Main
         }
 
         [Fact]
+        public void CTraderSingleOrderUpdatesGroupByTheirOwnTerminalAndTicket()
+        {
+            var grid = new OpenOrdersViewModel();
+            TerminalOrders One(string hash, long ticket, long parent, double profit = 0) =>
+                new TerminalOrders { new Order { TerminalHash = hash, Ticket = ticket, FirstParentTicket = parent, CurrentProfit = profit, Symbol = "EURUSD" } };
+            grid.Keep(One("s1", 11, 11));
+            grid.Keep(One("r1", 501, 11));
+            grid.Keep(One("s1", 12, 12));
+            var rows = OrdersViewModel.Group(grid.Keep(One("s1", 11, 11, 5)), hash => hash.StartsWith("s"));
+
+            Assert.Equal(new[] { (11L, 5.0), (12L, 0.0) }, rows.Select(r => (r.Ticket, r.CurrentProfit)));
+            Assert.Equal(("r1", 501L), (Assert.Single(rows[0].ReceiverOrders).TerminalHash, rows[0].ReceiverOrders[0].Ticket));
+            Assert.Empty(rows[1].ReceiverOrders);
+
+            // The source order reaches history: it leaves the open grid, its copy stays unmatched.
+            rows = OrdersViewModel.Group(grid.Keep(One("s1", 11, 11), true), hash => hash.StartsWith("s"));
+            Assert.Equal(12, Assert.Single(rows).Ticket);
+        }
+
+        [Fact]
         public void TrialCountsDaysFromTheKeptDateAndLimitsTerminals()
         {
             var today = new DateTime(2026, 12, 13);
