@@ -246,7 +246,8 @@ namespace WelroTor.App.Schema
                         {
                             Guid = receiver.ExpertData.Guid,
                             Name = receiver.ExpertData.NameInScheme,
-                            Path = receiver.ExpertData.MtPath,
+                            // A cTrader receiver's path is its Guid, as its source's settings file holds it.
+                            Path = receiver.Platform == PlatformType.CTrader ? receiver.ExpertData.Guid.ToString() : receiver.ExpertData.MtPath,
                             TaskFolder = receiver.ExpertData.TerminalHash,
                             Type = receiver.Platform == PlatformType.CTrader ? ReceiverType.CtReceiver : ReceiverType.MtReceiver
                         });

@@ -62,13 +62,14 @@ namespace WelroTor.Tests.MetaTrader
                 DrawdownResetTime = new DateTime(2026, 3, 5, 9, 30, 0), StopTradingOnDrawdownValue = 150.75m
             };
             source.Receivers.Add(new ReceiverInfo { Name = "Receiver 1", Path = @"C:\MT5", Type = ReceiverType.MtReceiver, ReceiverLotMultiplier = 1.5 });
-            source.Receivers.Add(new ReceiverInfo { Name = "cTrader 1", Guid = Guid.NewGuid(), Type = ReceiverType.CtReceiver });
+            // A cTrader receiver as the schema keeps it: its path is its Guid, as the file holds it.
+            var ctGuid = Guid.NewGuid();
+            source.Receivers.Add(new ReceiverInfo { Name = "cTrader 1", Guid = ctGuid, Path = ctGuid.ToString(), Type = ReceiverType.CtReceiver });
             var file = Path.Combine(MtFixture.Temp, Guid.NewGuid() + ".xml");
             new SourceWriter(source).Write(file);
 
             var read = new ConfigExpertReader(null).ReadXmlSettings(file, EaType.MtSource);
-            // A cTrader receiver is written by its Guid as the path; read back, it keeps that text.
-            source.Receivers[1].Path = source.Receivers[1].Guid.ToString();
+            // The Guid is read back from the task folder, which this receiver has none of.
             source.Receivers[1].Guid = Guid.Empty;
             Assert.True(source.EqualsSettings(read));
             Assert.Equal(source.Guid, read.Guid);

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Common.Dependency;
+using Common.Dependency.Configs;
 using Common.Dependency.ConnectionSwitch;
 using Common.Dependency.Data;
 using Common.Dependency.Templates;
@@ -175,10 +176,17 @@ namespace WelroTor.Lib.UI.Controls.Terminal
             protected set => Set(ref _settingsIsOpened, value);
         }
 
+        /// <summary>
+        /// The tile's ConnectionSwitch follows it.
+        /// </summary>
         public ITerminalViewModel AnotherTypeSelectedTerminal
         {
             get => _anotherTypeSelectedTerminal;
-            set => Set(ref _anotherTypeSelectedTerminal, value);
+            set
+            {
+                Set(ref _anotherTypeSelectedTerminal, value);
+                SelectConnectionSwitch();
+            }
         }
 
         /// <summary>
@@ -190,6 +198,10 @@ namespace WelroTor.Lib.UI.Controls.Terminal
             set => Set(ref _connectionList, value);
         }
 
+        /// <summary>
+        /// The switch the tile shows: the one in ConnectionList to AnotherTypeSelectedTerminal, so
+        /// its pending state stays in one place.
+        /// </summary>
         public IConnectionSwitchViewModel ConnectionSwitch
         {
             get => _connectionSwitch;
@@ -271,13 +283,15 @@ namespace WelroTor.Lib.UI.Controls.Terminal
         public void UpdateView(Action action) => Host.Dispatcher.Invoke(action);
 
         /// <summary>
-        /// Shows the saved settings: the name, the icon and the connections.
+        /// Shows the saved settings: the name, the icon and the connections; the scheme file keeps
+        /// them. Both platforms call it after an accepted settings window.
         /// </summary>
         public void UpdateInfo()
         {
             Name = ExpertData.NameInScheme;
             UpdateIcon();
             RefreshConnectedState();
+            Host.GetService<IConfigurationService>().SchemaConfig.Serialize(ExpertData);
         }
 
         /// <summary>
@@ -364,8 +378,12 @@ namespace WelroTor.Lib.UI.Controls.Terminal
                 ConnectionList.Add(new Controls.ConnectionSwitch.ConnectionSwitch(new ConnectionSwitchViewModel(this, terminal, true)));
             }
 
+            SelectConnectionSwitch();
             RefreshConnectedState();
         }
+
+        private void SelectConnectionSwitch() =>
+            ConnectionSwitch = ConnectionList.Select(c => c.Context).FirstOrDefault(c => c.Target == AnotherTypeSelectedTerminal);
 
         public void RefreshConnectedState()
         {
