@@ -24,9 +24,9 @@ namespace WelroTor.App
 {
     /// <summary>
     /// The program's start: builds the host with every library's services and the program's own,
-    /// hands it to Common.Dependency.Host, starts the logger, applies the language, loads the
-    /// scheme, opens the main window, starts the EA message listener, checks the trial, then clears
-    /// a previous update's leftover and offers a newer version.
+    /// hands it to Common.Dependency.Host, starts the logger, applies the language, opens the main
+    /// window, checks the trial, loads the scheme, starts the EA message listener, then clears a
+    /// previous update's leftover and offers a newer version.
     /// </summary>
     public partial class App : Application
     {
@@ -49,15 +49,20 @@ namespace WelroTor.App
 
             var configuration = Common.Dependency.Host.GetService<IConfigurationService>();
             LocalizationResource.UpdateView(configuration.AppConfig.Language);
-            Common.Dependency.Host.GetService<ISchemaViewModel>().LoadSchema(Common.Primitives.Enums.SchemaSaveLoadMode.Auto);
 
             var mainWindow = Common.Dependency.Host.GetService<MainWindow>();
             MainWindow = mainWindow;
             MainWindow.Show();
 
+            // The trial check runs before the scheme loads, so that a trial's limits hold for it.
+            mainWindow.CheckTrial();
+            if (mainWindow.IsTrialOver)
+                return;
+            Common.Dependency.Host.GetService<ISchemaViewModel>().LoadSchema(Common.Primitives.Enums.SchemaSaveLoadMode.Auto);
+            mainWindow.SelectSortChoices();
+
             Common.Dependency.Host.GetService<MtOrdersService>().Start();
             _ = Common.Dependency.Host.GetService<IMtConnect>().Start();
-            mainWindow.CheckTrial();
 
             UpdateCleaner.Clear();
             var update = await WelroTor.Lib.Extensions.TryFuncNotNullAsync(UpdateChecker.CheckAsync, "Update check failed");

@@ -52,6 +52,11 @@ namespace WelroTor.App
 
         public Dictionary<NavButtonType, Button> Buttons { get; set; }
 
+        /// <summary>
+        /// Set by CheckTrial when the trial is over and the program closes.
+        /// </summary>
+        public bool IsTrialOver { get; private set; }
+
         public MainWindow(ISchemaViewModel schema, ISortService sortService, IOpenOrdersViewModel openOrders, IHistoryOrdersViewModel historyOrders)
         {
             InitializeComponent();
@@ -71,11 +76,19 @@ namespace WelroTor.App
             };
             schema.ChangeEnableNavButtonEvent += (type, isEnabled) => Buttons[type].IsEnabled = isEnabled;
 
-            var sortConfig = Host.GetService<IConfigurationService>().SchemaConfig.SortConfig;
             var sortTypes = Enum.GetValues<TerminalSortType>().Where(t => t != TerminalSortType.None).ToArray();
             SourcesSortType.ItemsSource = ReceiversSortType.ItemsSource = sortTypes;
             SourcesSortTag.ItemsSource = SortService.SourcesTerminalSortTagCollection;
             ReceiversSortTag.ItemsSource = SortService.ReceiversTerminalSortTagCollection;
+            SelectSortChoices();
+        }
+
+        /// <summary>
+        /// Shows the scheme's sort choices; the program's start calls it again once the scheme has loaded.
+        /// </summary>
+        public void SelectSortChoices()
+        {
+            var sortConfig = Host.GetService<IConfigurationService>().SchemaConfig.SortConfig;
             SourcesSortType.SelectedItem = sortConfig.SourcesSortType;
             SourcesSortTag.SelectedItem = sortConfig.SourcesSortTag;
             ReceiversSortType.SelectedItem = sortConfig.ReceiversSortType;
@@ -99,6 +112,7 @@ namespace WelroTor.App
             if (daysLeft <= 0)
             {
                 ModalWindow.ShowInfo(TrialExpired);
+                IsTrialOver = true;
                 Application.Current.Shutdown();
                 return;
             }

@@ -271,8 +271,18 @@ namespace WelroTor.App.Schema
             if (schemaConfig.Deserialize(_configuration.AppConfig.LastSchemaLoadPath))
             {
                 DeleteAllTerminal(true);
+                var pastTrial = false;
                 foreach (var data in schemaConfig.IExpertDataCollection)
-                    Add(data is ICtBaseExpertData ctData ? this.CreateCtTerminal(ctData) : this.CreateMtTerminal(data));
+                {
+                    // A trial adds no terminal past its limits, and says so once.
+                    var role = data is BaseSourceData ? RoleType.Source : RoleType.Receiver;
+                    if (DemoSignalEvent != null && !Trial.CanAdd(role, GetAllTerminalByType(role).Count()))
+                        pastTrial = true;
+                    else
+                        Add(data is ICtBaseExpertData ctData ? this.CreateCtTerminal(ctData) : this.CreateMtTerminal(data));
+                }
+                if (pastTrial)
+                    DemoSignalEvent();
                 ArrowService.RedrawArrow();
                 Host.GetService<ISortService>().InitSorting();
             }
