@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -32,7 +33,12 @@ namespace MetaTrader.Lib.Services.Problems
 
         protected string ExpertFile => ExpertData.GetExpertFile();
 
-        protected string TerminalExeFile => MtUtils.GetTerminalExe(MtPath);
+        /// <summary>
+        /// The terminal's program; a folder without one gives the path the platform's program would
+        /// have, so the checks are built and the terminal-path check reports it.
+        /// </summary>
+        protected string TerminalExeFile => WelroTor.Lib.Extensions.TryFunc(() => MtUtils.GetTerminalExe(MtPath), "Terminal program")
+            ?? Path.Combine(MtPath, Platform == TradingPlatform.Mt5Terminal ? "terminal64.exe" : "terminal.exe");
 
         /// <summary>
         /// Finds a terminal's Guid by its role and task-folder hash; handed to the settings check.
@@ -66,6 +72,8 @@ namespace MetaTrader.Lib.Services.Problems
                 .Where(m => m.IsEnabled && m.Status != StatusType.Ok && m.Status != StatusType.Unknown).ToList();
             CurrentProblems = problems;
             Message = problems.FirstOrDefault()?.Message;
+            // Their fixes run as one, with one restart of the terminal when any of them needs it.
+            ShouldRestart = problems.Any(p => p.ShouldRestart);
 
             if (problems.Any(p => p.Status == StatusType.TerminalPathError))
                 ChangeStatus(StatusType.SettingsProblem);

@@ -70,15 +70,28 @@ namespace MetaTrader.Lib.Services.Problems
             return Task.FromResult(ExternalFixer?.Invoke() ?? false);
         }
 
+        /// <summary>
+        /// A fix that needs a restart (ShouldRestart) closes a running terminal first, as a running
+        /// terminal writes its own charts back when it closes, and starts it again after the fix.
+        /// </summary>
         public async Task<bool> FixProblemAsync(CancellationToken ct = default)
         {
             Fixing = true;
+            var restart = ShouldRestart && WelroTor.Lib.Extensions.TryFunc(() => MtUtils.IsLaunched(MtPath), "Terminal restart check");
             try
             {
+                if (restart)
+                {
+                    MtUtils.ShutDown(MtPath);
+                    // Gives the terminal time to exit before its files are changed.
+                    await Task.Delay(2000);
+                }
                 return await FixAsync(ct);
             }
             finally
             {
+                if (restart)
+                    MtUtils.StartTerminal(MtPath);
                 Fixing = false;
             }
         }

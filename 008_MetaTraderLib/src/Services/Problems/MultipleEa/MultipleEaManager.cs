@@ -66,7 +66,7 @@ namespace MetaTrader.Lib.Services.Problems.MultipleEa
 
         public MultipleEaManager Build()
         {
-            _terminalFolder = Path.GetDirectoryName(_terminalExe);
+            MtPath = _terminalFolder = Path.GetDirectoryName(_terminalExe);
             _chartsWorker = new ChartsWorker(_terminalFolder, _platform);
             // The message embeds the expert name, so it is built here and rebuilt on a language
             // change instead of being the plain localized item.
