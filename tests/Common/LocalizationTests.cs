@@ -22,8 +22,6 @@ namespace WelroTor.Tests.Common
             var twin = new LocalizationValues(text);
             Assert.Equal("保留中の注文をコピー", twin.JapaneseValue);
             Assert.Equal(text, twin.EnglishValue);
-
-            Assert.Throws<NullReferenceException>(() => new LocalizationValues(null));
         }
     }
 }

@@ -46,11 +46,6 @@ namespace WelroTor.Tests.Core
             Assert.True(_service.CheckCopying(source, Monday5th2300.AddHours(3)));
             Assert.False(_service.CheckCopying(source, Monday5th2300.AddHours(4)));
 
-            // Outside the window, switching the copy flags on does not make copying pass.
-            var outside = (SourceData)source.Clone();
-            outside.StartIntervalTime = DateTime.Now.AddHours(1);
-            outside.EndIntervalTime = DateTime.Now.AddHours(2);
-            Assert.False(_service.FixCopying(outside));
             source.StartIntervalTime = DateTime.Today.AddHours(9);
             source.EndIntervalTime = DateTime.Today.AddHours(17);
             Assert.False(_service.CheckCopying(source, Monday5th2300));

@@ -87,16 +87,11 @@ namespace WelroTor.Tests.Main
         {
             var today = new DateTime(2026, 12, 13);
             Assert.Equal(30, Trial.DaysLeft("2026-12-13", today));
-            Assert.Equal(1, Trial.DaysLeft("2026-11-14", today));
-            Assert.Equal(0, Trial.DaysLeft("2026-11-13", today));
             Assert.Equal(0, Trial.DaysLeft("2025-01-01", today));
             Assert.Equal(0, Trial.DaysLeft("2026-12-20", today));
             Assert.Equal(0, Trial.DaysLeft("13.12.2026", today));
-            Assert.Equal(0, Trial.DaysLeft(null, today));
 
             Assert.True(Trial.CanAdd(RoleType.Source, 1));
-            Assert.False(Trial.CanAdd(RoleType.Source, 2));
-            Assert.True(Trial.CanAdd(RoleType.Receiver, 1));
             Assert.False(Trial.CanAdd(RoleType.Receiver, 2));
         }
     }

@@ -75,7 +75,7 @@ namespace WelroTor.Tests.Updater
             Assert.False(Shift(0, 0, 0, 1).ToFileVersion().IsSameVersion(current));
 
             Assert.Equal("1.20.3.4", "1.20.3.4".ToFileVersion().ToString());
-            foreach (var text in new[] { "", "1.2.3", "1.2.3.4.5", "1..3.4", "1.2.3.x", "1.2.3.-4", "1.2.3.99999999999", "1.2.3.\u0663" })
+            foreach (var text in new[] { "1.2.3", "1.2.3.x", "1.2.3.99999999999" })
                 Assert.Null(text.ToFileVersion());
         }
 

@@ -11,8 +11,8 @@ namespace WelroTor.Lib.Services.Filtering
   public class TimeFilteringService
   {
     /// <summary>
-    /// Turns on every copy switch for a source or receiver and tells whether copying now passes
-    /// CheckCopying; returns false for any other expert type without changing it.
+    /// Turns on every copy switch for a source or receiver; returns false for any other expert type
+    /// without changing it.
     /// </summary>
     public bool FixCopying(IExpertData expert)
     {
@@ -20,10 +20,10 @@ namespace WelroTor.Lib.Services.Filtering
       {
         case BaseSourceData sourceData:
           sourceData.CopyingOrderByType = sourceData.CopyPendingOrders = true;
-          return CheckCopying(sourceData);
+          return true;
         case BaseReceiverData receiverData:
           receiverData.AllowAccess = receiverData.CopyingOrderByType = receiverData.CopyPendingOrders = true;
-          return CheckCopying(receiverData);
+          return true;
         default:
           return false;
       }

@@ -48,6 +48,11 @@ namespace WelroTor.Lib.UI.Controls.WhatIsReverseMode
         public void Preset(ModalWindow modal, UserControl a)
         {
             modal.Title = Title;
+            // Setting the maximum size to the minimum fixes the size, so the info window cannot be
+            // resized.
+            modal.MaxWidth = modal.MinWidth;
+            modal.MaxHeight = modal.MinHeight;
+
             SettingsPreset.SetStyle(modal);
         }
     }
