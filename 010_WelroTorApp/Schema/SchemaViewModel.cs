@@ -96,7 +96,7 @@ namespace WelroTor.App.Schema
         /// </summary>
         public void AddNewTerminal(RoleType roleType)
         {
-            if (DemoSignalEvent != null && !Trial.CanAdd(roleType, GetAllTerminalByType(roleType).Count()))
+            if (IsPastTrial(roleType))
             {
                 DemoSignalEvent();
                 return;
@@ -127,6 +127,12 @@ namespace WelroTor.App.Schema
             if (!ModalWindow.ShowDialog(builder))
                 Remove(terminal.Context);
         }
+
+        /// <summary>
+        /// While the program runs as a trial, one more terminal of the role would pass its limits.
+        /// </summary>
+        private bool IsPastTrial(RoleType role) =>
+            DemoSignalEvent != null && !Trial.CanAdd(role, GetAllTerminalByType(role).Count());
 
         private void Add(ITerminal terminal)
         {
@@ -276,7 +282,7 @@ namespace WelroTor.App.Schema
                 {
                     // A trial adds no terminal past its limits, and says so once.
                     var role = data is BaseSourceData ? RoleType.Source : RoleType.Receiver;
-                    if (DemoSignalEvent != null && !Trial.CanAdd(role, GetAllTerminalByType(role).Count()))
+                    if (IsPastTrial(role))
                         pastTrial = true;
                     else
                         Add(data is ICtBaseExpertData ctData ? this.CreateCtTerminal(ctData) : this.CreateMtTerminal(data));
