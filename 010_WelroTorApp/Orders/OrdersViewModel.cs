@@ -49,14 +49,15 @@ namespace WelroTor.App.Orders
         /// <summary>
         /// A list with a terminal hash is that terminal's whole set (MetaTrader) and replaces it. A
         /// list without one (cTrader) holds single orders: each updates, or with remove leaves, its
-        /// own terminal's set by ticket. Returns every terminal's set.
+        /// own terminal's set by ticket; an entry without an order is passed over. Returns every
+        /// terminal's set.
         /// </summary>
         public IReadOnlyCollection<ITerminalOrders> Keep(ITerminalOrders orders, bool remove = false)
         {
             if (orders.TerminalHash != null)
                 _terminals[orders.TerminalHash] = orders;
             else
-                foreach (var order in orders)
+                foreach (var order in orders.OfType<IOrder>())
                     _terminals.AddOrUpdate(order.TerminalHash ?? string.Empty, _ => Update(null, order, remove), (_, set) => Update(set, order, remove));
             return _terminals.Values.ToList();
         }

@@ -71,6 +71,7 @@ namespace WelroTor.Tests.Main
             grid.Keep(One("s1", 11, 11));
             grid.Keep(One("r1", 501, 11));
             grid.Keep(One("s1", 12, 12));
+            grid.Keep(new TerminalOrders { null });
             var rows = OrdersViewModel.Group(grid.Keep(One("s1", 11, 11, 5)), hash => hash.StartsWith("s"));
 
             Assert.Equal(new[] { (11L, 5.0), (12L, 0.0) }, rows.Select(r => (r.Ticket, r.CurrentProfit)));
