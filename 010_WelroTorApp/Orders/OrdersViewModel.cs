@@ -75,7 +75,8 @@ namespace WelroTor.App.Orders
         }
 
         /// <summary>
-        /// A receiver's order is a copy of the source order whose ticket is its FirstParentTicket.
+        /// A receiver's order is a copy of the source order whose FirstParentTicket it carries, or
+        /// whose ticket where the source order has no FirstParentTicket (0).
         /// </summary>
         public static List<SourceGridOrder> Group(IReadOnlyCollection<ITerminalOrders> terminals, Func<string, bool> isSource)
         {
@@ -86,7 +87,8 @@ namespace WelroTor.App.Orders
                 .SelectMany(t => t.OfType<Order>().Select(order =>
                 {
                     var row = GridOrderBase.GetGridOrder<SourceGridOrder>(order, t.TerminalHash);
-                    row.ReceiverOrders = copies.Where(c => c.Order.FirstParentTicket == order.Ticket).Select(c =>
+                    var parent = order.FirstParentTicket != 0 ? order.FirstParentTicket : order.Ticket;
+                    row.ReceiverOrders = copies.Where(c => c.Order.FirstParentTicket == parent).Select(c =>
                     {
                         var copy = GridOrderBase.GetGridOrder<ReceiverGridOrder>(c.Order, c.Hash);
                         copy.SourceOrderID = (int)order.Ticket;

@@ -50,9 +50,9 @@ namespace WelroTor.Tests.Main
         {
             var rows = OrdersViewModel.Group(new ITerminalOrders[]
             {
-                Terminal("r1", (501, 11), (502, 0)),
-                Terminal("s1", (11, 11), (12, 12)),
-                Terminal("r2", (701, 11), (702, 12)),
+                Terminal("r1", (501, 10), (502, 0)),
+                Terminal("s1", (11, 10), (12, 0)),
+                Terminal("r2", (701, 10), (702, 12)),
             }, hash => hash.StartsWith("s"));
 
             Assert.Equal(new long[] { 11, 12 }, rows.Select(r => r.Ticket));

@@ -338,7 +338,7 @@ namespace CTrader.Lib.v2.Interaction
 
             return new Order
             {
-                FirstParentTicket = (long.TryParse(position.Label, out var parentId) ? parentId : RoleType == RoleType.Source ? position.Id : 0),
+                FirstParentTicket = (long.TryParse(position.Label, out var parentId) ? parentId : RoleType == RoleType.Source ? position.OrderId : 0),
                 Ticket = position.Id,
                 Comment = position.Comment,
                 Lot = volume,
