@@ -4,30 +4,27 @@ using System.Collections.Generic;
 namespace CTrader.Lib.v2.Interaction
 {
     /// <summary>
-    /// Holds disposables by weak reference, so it never keeps them alive; anything already
-    /// collected is skipped on Dispose.
+    /// Holds disposables until Dispose, so each added item is disposed even if the caller
+    /// keeps no other reference to it.
     /// </summary>
     public class Disposer
     {
-        private readonly List<WeakReference<IDisposable>> _disposeItems;
+        private readonly List<IDisposable> _disposeItems;
 
         public Disposer()
         {
-            _disposeItems = new List<WeakReference<IDisposable>>();
+            _disposeItems = new List<IDisposable>();
         }
 
         /// <summary>
-        /// Disposes every item still reachable, then forgets all entries, so a second call disposes
+        /// Disposes every item, then forgets all entries, so a second call disposes
         /// nothing.
         /// </summary>
         public void Dispose()
         {
-            foreach (WeakReference<IDisposable> reference in _disposeItems)
+            foreach (IDisposable disposable in _disposeItems)
             {
-                if (reference.TryGetTarget(out IDisposable disposable))
-                {
-                    disposable.Dispose();
-                }
+                disposable.Dispose();
             }
 
             _disposeItems.Clear();
@@ -35,7 +32,7 @@ namespace CTrader.Lib.v2.Interaction
 
         public void Add(IDisposable item)
         {
-            _disposeItems.Add(new WeakReference<IDisposable>(item));
+            _disposeItems.Add(item);
         }
 
         public void AddRange(IEnumerable<IDisposable> collection)
