@@ -280,12 +280,12 @@ namespace CTrader.Lib.v2.Interaction.Receiver
 
             disposable = client
                 .OfType<ProtoOAExecutionEvent>()
-                .Where(@event => @event.ExecutionType == ProtoOAExecutionType.OrderFilled && @event.Order.TradeData.Label == ticket)
+                .Where(@event => (@event.ExecutionType == ProtoOAExecutionType.OrderFilled || @event.ExecutionType == ProtoOAExecutionType.OrderRejected || @event.ExecutionType == ProtoOAExecutionType.OrderCancelled) && @event.Order?.TradeData?.Label == ticket)
                 .Subscribe(async @event =>
                 {
                     // TryRemove runs first, so SendOrder calls made during the replay no longer
                     // see the ticket as queued and go through the normal path.
-                    if (_taskQueue.TryRemove(ticket, out ConcurrentQueue<ReceiverTaskFileModel> queue) && queue?.IsEmpty == false)
+                    if (_taskQueue.TryRemove(ticket, out ConcurrentQueue<ReceiverTaskFileModel> queue) && @event.ExecutionType == ProtoOAExecutionType.OrderFilled && queue?.IsEmpty == false)
                     {
                         // Short pause before replaying, giving the account's position list time to
                         // include the new position that SendOrder looks up.
@@ -297,7 +297,7 @@ namespace CTrader.Lib.v2.Interaction.Receiver
                         }
                     }
 
-                    // One-shot subscription: disposed after the first matching fill.
+                    // One-shot subscription: disposed after the first matching fill, rejection or cancellation.
                     disposable?.Dispose();
                 });
         }
