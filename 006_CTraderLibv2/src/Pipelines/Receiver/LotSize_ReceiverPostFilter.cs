@@ -39,6 +39,8 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
             // For example, existing lots of 2.0 plus an order volume of 0.5 give 2.5, which is
             // compared against MaxLotSum.
             var predictedLotSum = _Informer.GetSumLots(_Data.ConsiderPendingInMaxLotSum) + _Order.Volume;
+            if (IsConsiderAndModifyFromPending())
+                predictedLotSum -= _Informer.GetCurrentLotVolume(_Order.Ticket);
             if (predictedLotSum <= (double)_Data.MaxLotSum)
                 return true;
 
