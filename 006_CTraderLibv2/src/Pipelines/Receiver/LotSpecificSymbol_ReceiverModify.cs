@@ -34,9 +34,9 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
                 return true;
             }
 
-            // This is a prefix match on the entry, so "EUR" can match an entry for "EURUSD:2". The
+            // The entry's symbol must equal the order symbol exactly, so "EUR" does not match an entry for "EURUSD:2". The
             // first match in the list wins.
-            var size = sizes.FirstOrDefault(x => x.StartsWith(_Order.SymbolName));
+            var size = sizes.FirstOrDefault(x => x.StartsWith(_Order.SymbolName + ":", StringComparison.Ordinal));
             if (size == null)
             {
                 return true;
