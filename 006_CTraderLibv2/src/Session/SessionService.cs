@@ -48,6 +48,7 @@ public class SessionService : IDisposable
             var result = await refreshToken.TryFuncNotNullAsync("Refresh tokens error");
             if (result == null)
             {
+                if (IsOnRefreshTokenTimer) _refresher.Start();
                 return;
             }
             Info.UpdateTokens(result);
