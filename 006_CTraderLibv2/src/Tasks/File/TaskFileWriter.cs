@@ -42,11 +42,13 @@ namespace CTrader.Lib.v2.Tasks.File
                     catch
                     {
                         attemptCount--;
+                        try { System.IO.File.Delete(filePath); }
+                        catch { attemptCount = 0; }
                     }
                 } while (attemptCount > 0);
 
-                // Only failures count down attemptCount, so reaching zero means every attempt
-                // threw.
+                // Only failures count down attemptCount, so reaching zero means the file could
+                // not be written.
                 if (attemptCount == 0)
                 {
                     Logger.Error(order.SourceTerminal, LoggerTag.CT_Task, new[]
