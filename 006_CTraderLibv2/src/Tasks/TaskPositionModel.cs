@@ -37,9 +37,9 @@ namespace CTrader.Lib.v2.Tasks
                         {
                             if (model.Diff.Volume > 0)
                             {
-                                // Plain assignment drops IS_MARKET_BASE. The receiver needs
+                                // IS_MARKET_BASE is kept alongside. The receiver needs
                                 // IS_PARTIAL_OPEN together with a market operation.
-                                Task.CtFlags = CtFlags.IS_PARTIAL_OPEN;
+                                Task.CtFlags |= CtFlags.IS_PARTIAL_OPEN;
                                 Task.Operation = $"{model.New.Direction.ToUpper()}";
                             }
                             else if (model.Diff.Volume < 0)
