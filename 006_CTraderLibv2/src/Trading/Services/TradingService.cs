@@ -59,7 +59,7 @@ namespace CTrader.Lib.v2.Trading.Services
         public async Task Authorize(string accessToken)
         {
             await Api.AuthorizeAccount(_account.Id, _account.IsLive, accessToken, CancellationToken.None);
-            SubscribeSymbolsToSpot();
+            await SubscribeSymbolsToSpot();
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace CTrader.Lib.v2.Trading.Services
             // conversion symbols.
             await FillConversionSymbols();
             await FillAccountOrders();
-            SubscribeSymbolsToSpot();
+            await SubscribeSymbolsToSpot();
 
             return model;
         }
@@ -321,7 +321,8 @@ namespace CTrader.Lib.v2.Trading.Services
         #region Spot
         /// <summary>
         /// Subscribes every account symbol to spots, but only waits for those with open positions
-        /// or pending orders. With none of either, the wait returns at once.
+        /// or pending orders. With none of either, the wait returns at once. The wait is registered
+        /// before subscribing, because the first spots come right after the subscription's answer.
         /// </summary>
         public async Task SubscribeSymbolsToSpot()
         {
@@ -333,8 +334,9 @@ namespace CTrader.Lib.v2.Trading.Services
 
             var symbolIds = _account.Symbols.Select(s => s.Id).ToArray();
 
+            var spotWait = SpotWait(actualSymbolIds);
             await Api.SubscribeToSpots(_account.Id, _account.IsLive, symbolIds);
-            await SpotWait(actualSymbolIds);
+            await spotWait;
         }
 
         /// <summary>
