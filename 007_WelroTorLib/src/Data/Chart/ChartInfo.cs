@@ -21,7 +21,7 @@ namespace WelroTor.Lib.Data.Chart
         }
 
         public override int GetHashCode() {
-            return base.GetHashCode();
+            return Path is null ? 0 : StringComparer.CurrentCultureIgnoreCase.GetHashCode(Path);
         }
     }
 }
