@@ -19,7 +19,6 @@ namespace WelroTor.Lib.Services.Email
     public string ClientEmail { get; set; }
 
     [Required]
-    [EmailAddress]
     [StringLength(100)]
     public string Recipient { get; set; }
 
@@ -50,7 +49,7 @@ namespace WelroTor.Lib.Services.Email
 
       // Split always returns at least one element, so a multi-address recipient is checked address
       // by address below.
-      string[] recipientList = Recipient.Split(';');
+      string[] recipientList = Recipient?.Split(';') ?? new string[0];
       if (recipientList.Length < 1)
       {
         Logger.Error(LoggerTag.FC_Main, "No recipient");
@@ -80,7 +79,7 @@ namespace WelroTor.Lib.Services.Email
     {
       MailMessage mail = new MailMessage();
       mail.From = new MailAddress(email);
-      mail.To.Add(Recipient);
+      mail.To.Add(Recipient.Replace(';', ','));
       mail.Subject = Subject;
       mail.Body = $"From: {ClientEmail}{Env.NL}";
       mail.Body += Body;
