@@ -93,7 +93,9 @@ namespace WelroTor.Lib.UI.Controls.NumericUpDown
                                    // typing 250 gives 100.
                                    var val = result > MaxValue ? MaxValue : result < MinValue ? MinValue : result;
                                    Value = val;
-                                   tb.Text = Value.ToString(CultureInfo.InvariantCulture);
+                                   tb.Text = Value == result && text.Contains('.') && text.Last() == '0'
+                                       ? text
+                                       : Value.ToString(CultureInfo.InvariantCulture);
                                    tb.CaretIndex = text.Length;
                                }
                                else
