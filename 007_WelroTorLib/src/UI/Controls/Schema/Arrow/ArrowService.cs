@@ -181,7 +181,7 @@ namespace WelroTor.Lib.UI.Controls.Schema.Arrow
             // not duplicate it.
             ArrowList.Where(
                     a => a?.Source == source && a?.Receiver == receiver
-                ).ForEach(
+                ).ToList().ForEach(
                     a => this.ArrowList.Remove(a)
                 );
             var arrow = CreateArrow(source, receiver);
