@@ -105,11 +105,11 @@ namespace WelroTor.Lib.UI.Controls.Schema.Arrow
         }
 
         /// <summary>
-        /// Error status maps to WaitingColor, and every other status to SuccessColor.
+        /// Error status maps to ErrorColor, and every other status to SuccessColor.
         /// </summary>
         private Color ColorByStatus(StatusExpertType status) =>
             status == StatusExpertType.Error
-                ? WaitingColor
+                ? ErrorColor
                 : SuccessColor;
 
         public bool IsWaited
