@@ -44,6 +44,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Models
 		public static List<SearchItem> ParseTags(params Type[] types)
 		{
 			List<SearchItem> items = new List<SearchItem>();
+			Type owner = types.FirstOrDefault();
 			if (types.Length > 1)
 			{
 				// When the first type is a tab, its own localized strings are skipped and only the
@@ -57,7 +58,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Models
 				// padding.
 				LocalizationNode.GetItems(type)
 					.Select(i => i.ToString().ToLower().Trim())
-					.ForEach(text => items.Add(new(types[0], text)));
+					.ForEach(text => items.Add(new(owner, text)));
 			}
 
 			return items;
