@@ -57,9 +57,9 @@ namespace WelroTor.Lib.UI.Controls.Settings
             new RelayCommand<SettingsTemplateConfig>(template =>
             {
                 // The active tab is captured before the collections are cleared so the same tab
-                // can be reopened after the template is applied; Single throws unless exactly one
-                // button is active.
-                var activeTab = ButtonCollection.Single(b => b.State == TabButtonState.Active).TabType;
+                // can be reopened after the template is applied; with no active button the first
+                // tab is opened.
+                var activeTab = ButtonCollection.FirstOrDefault(b => b.State == TabButtonState.Active)?.TabType;
 
                 // Tabs and buttons are rebuilt from scratch because each tab control reads the
                 // terminal when it is constructed, so existing tabs would keep showing the old
@@ -164,8 +164,8 @@ namespace WelroTor.Lib.UI.Controls.Settings
 
                     foreach (var button in ButtonCollection)
                     {
-                        // Tag text is not lowered, so a match only happens when the tag's own text
-                        // is lowercase at the matching spot.
+                        // Tag texts are lowered when they are parsed, like the search text, so
+                        // matching ignores case.
                         var tags = button.TabTags.Where(i => Regex.IsMatch(i.Text, txt)).ToList();
 
                         // Tabs with no matching tag are hidden and deactivated.
