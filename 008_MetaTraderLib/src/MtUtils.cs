@@ -755,10 +755,11 @@ namespace MetaTrader.Lib
             {
                 if (Directory.Exists(path))
                 {
-                    // When no file exists this passes an empty string to File.GetLastWriteTime,
-                    // which throws; callers get no fallback here.
-                    return File.GetLastWriteTime(
-                        GetLastWriteTimeFile(Directory.GetFiles(path, "*.*", SearchOption.AllDirectories)));
+                    // When no file exists the default DateTime is returned below.
+                    var lastWriteTimeFile =
+                        GetLastWriteTimeFile(Directory.GetFiles(path, "*.*", SearchOption.AllDirectories));
+                    if (!string.IsNullOrEmpty(lastWriteTimeFile))
+                        return File.GetLastWriteTime(lastWriteTimeFile);
                 }
             }
 
@@ -822,18 +823,17 @@ namespace MetaTrader.Lib
                     var lines = File.ReadAllLines(destinationFile);
                     for (var j = 0; j < lines.Length; j++)
                     {
-                        // The expert block is inserted before every "<window>" line, so a chart
-                        // with several windows gets several copies.
-                        if (lines[j].Trim() == "<window>")
+                        // When the chart lacks it, the expert block is inserted before every
+                        // "<window>" line, so a chart with several windows gets several copies.
+                        if (lines[j].Trim() == "<window>" && !isAdded)
                         {
                             sb.AppendLine(GetLineToWrite(expertName));
                         }
 
-                        // Every line containing "symbol=" is preceded by the new symbol line while
-                        // the original line is still kept below it.
+                        // Every line containing "symbol=" is replaced by the new symbol line.
                         if (lines[j].Contains("symbol=") && !isSymbolEqual)
                         {
-                            sb.AppendLine("symbol=" + symbol);
+                            lines[j] = "symbol=" + symbol;
                         }
 
                         // The last line is written without a trailing newline, matching the file's
