@@ -142,9 +142,9 @@ namespace MetaTrader.Lib.Services.Charts
 
             // name, window_num and flags always come first, even when absent, in which case an
             // empty value follows the '='; the loop then skips them.
-            xmlWriter.WriteString($"name={hashtable["name"]}{nl}");
-            xmlWriter.WriteString($"window_num={hashtable["window_num"]}{nl}");
-            xmlWriter.WriteString($"flags={hashtable["flags"]}{nl}");
+            xmlWriter.WriteRaw($"name={hashtable["name"]}{nl}");
+            xmlWriter.WriteRaw($"window_num={hashtable["window_num"]}{nl}");
+            xmlWriter.WriteRaw($"flags={hashtable["flags"]}{nl}");
 
             foreach (string key in hashtable.Keys)
             {
@@ -162,13 +162,13 @@ namespace MetaTrader.Lib.Services.Charts
                     value = vDouble.ToString("G", ci);
                 }
 
-                xmlWriter.WriteString($"{key}={value}{nl}");
+                xmlWriter.WriteRaw($"{key}={value}{nl}");
             }
         }
 
         private static void WriteParamsAsXmlText(string parameters, XmlWriter xmlWriter)
         {
-            xmlWriter.WriteString(parameters);
+            xmlWriter.WriteRaw(parameters);
         }
 
         public void Dispose()
