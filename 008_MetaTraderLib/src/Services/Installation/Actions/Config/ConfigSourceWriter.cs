@@ -153,7 +153,7 @@ namespace MetaTrader.Lib.Services.Installation.Actions.Config
             AppendChildNodeToSettingsFile(document, "IsDrawdownResetAtTime", _sourceData.IsDrawdownResetAtTime);
             // Times use the fixed pattern year.month.day hour:minute:second, for example
             // 2020.03.05 14:07:09, independent of the regional date format.
-            AppendChildNodeToSettingsFile(document, "DrawdownResetTime", _sourceData.DrawdownResetTime.ToString("yyyy.MM.dd HH:mm:ss"));
+            AppendChildNodeToSettingsFile(document, "DrawdownResetTime", _sourceData.DrawdownResetTime.ToString("yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture));
             AppendChildNodeToSettingsFile(document, "StopTradingOnDrawdownValue",
                 _sourceData.StopTradingOnDrawdownValue.ToString(CultureInfo.InvariantCulture));
             AppendChildNodeToSettingsFile(document, "CloseAllPositionsOnStopTrading", _sourceData.CloseAllPositionsOnStopTrading);
@@ -168,8 +168,8 @@ namespace MetaTrader.Lib.Services.Installation.Actions.Config
             AppendChildNodeToSettingsFile(document, "GUID", _sourceData.Guid.ToString());
             AppendChildNodeToSettingsFile(document, "IsCopySpecificTime", _sourceData.IsCopySpecificTime);
             AppendChildNodeToSettingsFile(document, "IsCopyCertainHours", _sourceData.IsCopyCertainHours);
-            AppendChildNodeToSettingsFile(document, "StartIntervalTime", _sourceData.StartIntervalTime.ToString("yyyy.MM.dd HH:mm:ss"));
-            AppendChildNodeToSettingsFile(document, "EndIntervalTime", _sourceData.EndIntervalTime.ToString("yyyy.MM.dd HH:mm:ss"));
+            AppendChildNodeToSettingsFile(document, "StartIntervalTime", _sourceData.StartIntervalTime.ToString("yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture));
+            AppendChildNodeToSettingsFile(document, "EndIntervalTime", _sourceData.EndIntervalTime.ToString("yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture));
             AppendChildNodeToSettingsFile(document, "CopyWeekDay", _sourceData.CopyWeekDay);
             AppendChildNodeToSettingsFile(document, "CopyMonthDay", _sourceData.CopyMonthDay);
             // The hash is computed from the terminal path, so moving the terminal changes this
