@@ -201,8 +201,7 @@ namespace MetaTrader.Lib.Services.Installation.Models
 		}
 
 		/// <summary>
-		/// MT5 uses capitalized top-level folders; MT4 nests everything under "experts". Image
-		/// files have no case here and throw.
+		/// MT5 uses capitalized top-level folders; MT4 nests everything under "experts".
 		/// </summary>
 		private string GetMtFolderForFile(MtFile mtFile, string mqlFolder)
 		{
@@ -246,6 +245,10 @@ namespace MetaTrader.Lib.Services.Installation.Models
 					case MtFileType.OtherFiles:
 						strFullFileOutputFolderPath = IsMt5 ? Path.Combine(mqlFolder, "Files") :
 							Path.Combine(mqlFolder, "experts", "files");
+						break;
+					case MtFileType.Images:
+						strFullFileOutputFolderPath = IsMt5 ? Path.Combine(mqlFolder, "Images") :
+							Path.Combine(mqlFolder, "experts", "images");
 						break;
 					case MtFileType.Services:
 						strFullFileOutputFolderPath = IsMt5 ? Path.Combine(mqlFolder, "Services") :
