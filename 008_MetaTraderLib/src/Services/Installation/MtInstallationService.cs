@@ -265,7 +265,7 @@ namespace MetaTrader.Lib.Services.Installation
                     {
                         var names = string.Join(", ", terminalsForClose.Select(cb => cb.ExpertData.NameInScheme));
                         var i = 0;
-                        var lastIndex = 0;
+                        var lastIndex = -1;
                         var charCountInRaw = 0;
 
                         while (i < names.Length)
@@ -276,13 +276,14 @@ namespace MetaTrader.Lib.Services.Installation
                             {
                                 // Skips the break when the comma just seen would leave nothing
                                 // after it on the next line.
-                                if (i != lastIndex || i + 2 < names.Length)
+                                if (lastIndex >= 0 && (i != lastIndex || i + 2 < names.Length))
                                 {
                                     names = names.Insert(lastIndex + 2, Env.NL);
                                     // Moves i past the inserted break. The count is set to -1 so
                                     // the increment below brings it to 0 for the new line.
                                     i = lastIndex + 2;
                                     charCountInRaw = -1;
+                                    lastIndex = -1;
                                 }
                             }
 
@@ -350,8 +351,9 @@ namespace MetaTrader.Lib.Services.Installation
                     terminals.ForEach(@if => MtUtils.StartTerminal(@if.ExpertData.MtPath));
                 }
             }
-            catch
+            catch (Exception e)
             {
+                Logger.Error(LoggerTag.MT_Installation, e, "Installation failed");
             }
         }
 
