@@ -180,8 +180,13 @@ namespace MetaTrader.Lib.Services.Problems.Settings
 
             var mqlPath = Path.Combine(pathToTerminal, $"MQL{mqlVersion}", "Files");
 
-            // Creates MQLn/Files if it is absent, so a check can create folders in the terminal
-            // directory as a side effect.
+            // Without an MQLn folder the empty path counts as a match, as the settings writer skips
+            // such a folder; otherwise MQLn/Files is created if it is absent.
+            if (!Directory.Exists(Path.GetDirectoryName(mqlPath)))
+            {
+                return string.Empty;
+            }
+
             Utils.CreateDirIfNotExist(mqlPath);
 
             return Path.Combine(mqlPath, fileName);
