@@ -1,3 +1,4 @@
+using System;
 using WelroTor.Lib.UI;
 
 namespace MetaTrader.Lib.UI.Controls.Settings.Controls.SettingControls.OrdersClosedTimer;
@@ -10,15 +11,15 @@ public class OrdersClosedTimerViewModel : BaseViewModel
 
     public OrdersClosedTimerViewModel(int seconds)
     {
-        // Integer division drops leftover seconds: 90 seconds shows as 1 minute and saves back as
-        // 60.
-        ValueInMinutes = seconds / 60;
+        // Leftover seconds are kept as a fraction of a minute: 90 seconds shows as 1.5 minutes.
+        ValueInMinutes = seconds / 60.0;
     }
 
     public int GetValueInSeconds()
     {
-        // Fractions of a second are cut off, e.g. 0.01 minutes gives 0.
-        return (int)(ValueInMinutes * 60);
+        // Rounded to the nearest second, so a stored value such as 123 seconds (2.05 minutes)
+        // comes back unchanged.
+        return (int)Math.Round(ValueInMinutes * 60);
     }
 
     public double ValueInMinutes
