@@ -112,14 +112,15 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.SettingControls.WriteLogs
                 var separatedGroup = item.Split('\t', ';');
                 if (separatedGroup.Length < 3)
                     continue;
-                // The level field is parsed with Int32.Parse, so a non-numeric level throws a
-                // FormatException.
+                // A line whose level field is not numeric, such as a header row, is skipped.
+                if (!Int32.TryParse(separatedGroup[1], out var level))
+                    continue;
                 _logDb.AddLog(new LogDbMessage()
                 {
                     TerminalName = data.NameInScheme,
                     TerminalPath = data.MtPath,
                     TimeGetMessage = ToUnixTime(separatedGroup[0]),
-                    TypeMessage = Int32.Parse(separatedGroup[1]),
+                    TypeMessage = level,
                     MessageText = separatedGroup[2],
                     HelpAddress = separatedGroup.Length > 3 ? separatedGroup[3] : string.Empty
                 });
