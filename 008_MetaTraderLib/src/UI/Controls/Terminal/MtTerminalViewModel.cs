@@ -147,6 +147,7 @@ namespace MetaTrader.Lib.UI.Controls.Terminal
         /// </summary>
         protected virtual async void FixProblemAsync()
         {
+            if (ProblemManager == null) return;
             _problemManagerFixCancellation = new CancellationTokenSource();
             await ProblemManager.FixProblemAsync(_problemManagerFixCancellation.Token);
         }
