@@ -154,6 +154,7 @@ namespace Updater.Lib.UI.Windows.Update
             var readyFileNewName = Path.Combine(Const.AppPath, Const.GetFile[ConstFile.Updater_TMP_EXE]);
             try
             {
+                if (File.Exists(readyFileNewName)) File.Delete(readyFileNewName);
                 File.Move(readyFile, readyFileNewName);
                 var process = new Process
                 {
