@@ -110,7 +110,7 @@ namespace MetaTrader.Lib.Services.Installation.Actions.Config
                 // Date-times use the fixed pattern "yyyy.MM.dd HH:mm:ss". For example, 5 March
                 // 2024 at 09:30 becomes "2024.03.05 09:30:00". The same pattern is used for every
                 // date node below.
-                AppendChildNodeToSettingsFile(document, "DrawdownResetTime", _receiverData.DrawdownResetTime.ToString("yyyy.MM.dd HH:mm:ss"));
+                AppendChildNodeToSettingsFile(document, "DrawdownResetTime", _receiverData.DrawdownResetTime.ToString("yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture));
                 AppendChildNodeToSettingsFile(document, "StopTradingOnDrawdownValue", _receiverData.StopTradingOnDrawdownValue.ToString(CultureInfo.InvariantCulture));
                 AppendChildNodeToSettingsFile(document, "CloseAllPositionsOnStopTrading", _receiverData.CloseAllPositionsOnStopTrading);
 
@@ -145,7 +145,7 @@ namespace MetaTrader.Lib.Services.Installation.Actions.Config
                 // IsExpirationDate. In the same way, "WorkingHours" on the next line takes
                 // ExpirationTime in the date pattern.
                 AppendChildNodeToSettingsFile(document, "ExpirationDate", _receiverData.IsExpirationDate);
-                AppendChildNodeToSettingsFile(document, "WorkingHours", _receiverData.ExpirationTime.ToString("yyyy.MM.dd HH:mm:ss"));
+                AppendChildNodeToSettingsFile(document, "WorkingHours", _receiverData.ExpirationTime.ToString("yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture));
                 AppendChildNodeToSettingsFile(document, "CopierFolder", Common.Constants.Const.GetPath[Common.Constants.ConstPath.CopierFolder]);
                 AppendChildNodeToSettingsFile(document, "GUID", _receiverData.Guid.ToString());
                 AppendChildNodeToSettingsFile(document, "ValueAndPips", _receiverData.ValuePipsSize);
@@ -153,8 +153,8 @@ namespace MetaTrader.Lib.Services.Installation.Actions.Config
 
                 AppendChildNodeToSettingsFile(document, "IsCopySpecificTime", _receiverData.IsCopySpecificTime);
                 AppendChildNodeToSettingsFile(document, "IsCopyCertainHours", _receiverData.IsCopyCertainHours);
-                AppendChildNodeToSettingsFile(document, "StartIntervalTime", _receiverData.StartIntervalTime.ToString("yyyy.MM.dd HH:mm:ss"));
-                AppendChildNodeToSettingsFile(document, "EndIntervalTime", _receiverData.EndIntervalTime.ToString("yyyy.MM.dd HH:mm:ss"));
+                AppendChildNodeToSettingsFile(document, "StartIntervalTime", _receiverData.StartIntervalTime.ToString("yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture));
+                AppendChildNodeToSettingsFile(document, "EndIntervalTime", _receiverData.EndIntervalTime.ToString("yyyy.MM.dd HH:mm:ss", CultureInfo.InvariantCulture));
                 AppendChildNodeToSettingsFile(document, "CopyWeekDay", _receiverData.CopyWeekDay);
                 AppendChildNodeToSettingsFile(document, "CopyMonthDay", _receiverData.CopyMonthDay);
 
