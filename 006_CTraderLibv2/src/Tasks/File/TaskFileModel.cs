@@ -189,14 +189,14 @@ namespace CTrader.Lib.v2.Tasks.File
             {
                 // FromUnixTimeSeconds gives UTC. For records built by SetCommon, the value already
                 // includes the sender's hour shift.
-                Add("T_Open", DateTimeOffset.FromUnixTimeSeconds(OpenTimeSeconds).ToString("dd.MM.yyyy HH:mm:ss"));
+                Add("T_Open", DateTimeOffset.FromUnixTimeSeconds(OpenTimeSeconds).ToString("dd.MM.yyyy HH:mm:ss", provider));
             }
 
             Add("T_Diff", L_S_TimeDiffHours.ToString());
 
             if (ExpirationTime > 0)
             {
-                Add("T_Expiration", DateTimeOffset.FromUnixTimeSeconds(ExpirationTime).ToString("dd.MM.yyyy HH:mm:ss"));
+                Add("T_Expiration", DateTimeOffset.FromUnixTimeSeconds(ExpirationTime).ToString("dd.MM.yyyy HH:mm:ss", provider));
             }
 
             Add("Custom", GetCustomParameters());
