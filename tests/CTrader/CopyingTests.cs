@@ -6,6 +6,7 @@ using CTrader.Lib.v2;
 using CTrader.Lib.v2.Interaction.Receiver;
 using CTrader.Lib.v2.Interaction.Source;
 using CTrader.Lib.v2.Pipelines;
+using CTrader.Lib.v2.Pipelines.Receiver;
 using CTrader.Lib.v2.Pipelines.Source;
 using CTrader.Lib.v2.Tasks.File;
 using WelroTor.Lib.Data;
@@ -65,6 +66,16 @@ namespace WelroTor.Tests.CTrader
             Assert.False(new ReceiverPipeline(Received("BUY", "EURUSD", 20), data, receiver).Execute());
             Assert.True(new ReceiverPipeline(Received("BUY", "EURUSD", 5), data, receiver).Execute());
             Assert.Single(positions);
+
+            // With pending orders counted, a pending order's new volume replaces its old one in
+            // the lot sum: 0.1 + 0.3 - 0.3 + 0.5 is within 0.7, so 0.5 is kept.
+            await account.Client.Server.PlaceOrder(new ProtoOANewOrderReq { SymbolId = 1, OrderType = ProtoOAOrderType.Limit, TradeSide = ProtoOATradeSide.Buy, Volume = 3000000, LimitPrice = 1.07, Label = "201" });
+            await Ct.Until(() => receiver.Session.Account.PendingOrders.Any(o => o.Label == "201"));
+            (data.MaxLotSum, data.ConsiderPendingInMaxLotSum) = (0.7m, true);
+            var modify = Received("MODIFY", "EURUSD", 0.5);
+            (modify.Ticket, modify.CtFlags) = ("201", CtFlags.IS_PENDING_BASE);
+            Assert.True(new LotSize_ReceiverPostFilter(modify, data, receiver).Handle());
+            Assert.Equal(0.5, modify.Volume);
             receiver.Stop();
         }
 

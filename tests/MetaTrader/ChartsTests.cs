@@ -13,8 +13,8 @@ namespace WelroTor.Tests.MetaTrader
     {
         internal const string Mt4Chart =
             "<chart>\r\nid=130000000000000001\r\nsymbol=USDJPY\r\nperiod=60\r\n<window>\r\nheight=100\r\n<indicator>\r\nname=main\r\n" +
-            "<object>\r\ntype=1\r\nname=line1\r\n</object>\r\n</indicator>\r\n</window>\r\n<expert>\r\nname=SourceEA\r\nflags=343\r\n" +
-            "window_num=0\r\n<inputs>\r\nInfo=copier\r\n</inputs>\r\n</expert>\r\n</chart>\r\n";
+            "<object>\r\ntype=1\r\nname=line&1\r\n</object>\r\n</indicator>\r\n</window>\r\n<expert>\r\nname=SourceEA\r\nflags=343\r\n" +
+            "window_num=0\r\n<inputs>\r\nInfo=copier\r\nNote=a<b&c\r\n</inputs>\r\n</expert>\r\n</chart>\r\n";
 
         [Fact]
         public void Mt4ProfileChartsAreReadWrittenBackAddedAndRemoved()
@@ -41,6 +41,8 @@ namespace WelroTor.Tests.MetaTrader
             Assert.Single(Assert.Single(Assert.Single(again.Windows).Indicators).Objects);
             Assert.Equal("343", again.Expert.Flags);
             Assert.Equal("copier", again.Expert.Info);
+            Assert.Contains("name=line&1", File.ReadAllText(chartPath));
+            Assert.Contains("Note=a<b&c", File.ReadAllText(chartPath));
 
             Assert.True(worker.RemoveChart(Assert.Single(worker.Charts)));
             Assert.False(File.Exists(chartPath));
@@ -69,6 +71,12 @@ namespace WelroTor.Tests.MetaTrader
             Assert.Equal("5", chart.Expert.Parameters["expertmode"]);
             Assert.True(worker.IsExpertOnTheChartWithSymbol(new ReceiverEa(), new[] { "EURUSD" }));
             Assert.False(MtUtils.InstallExpertMT5(dataFolder, "ReceiverEA", "EURUSD"));
+
+            // Another symbol replaces the chart's symbol line and keeps its one expert block.
+            Assert.True(MtUtils.InstallExpertMT5(dataFolder, "ReceiverEA", "GBPUSD"));
+            var text = File.ReadAllText(Path.Combine(charts, "chart01.chr"));
+            Assert.Equal((1, 1), (text.Split("<expert>").Length - 1, text.Split("symbol=").Length - 1));
+            Assert.Equal("GBPUSD", Assert.Single(MtUtils.GetAllCharts(charts)).Symbol);
 
             // An empty profile gets a new chart carrying the expert.
             File.Delete(Path.Combine(charts, "chart01.chr"));
