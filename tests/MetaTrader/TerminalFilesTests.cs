@@ -40,9 +40,9 @@ namespace WelroTor.Tests.MetaTrader
             var log = MtFixture.Write(Path.Combine(dataFolder, "MQL5", "Files", "TerminalProblems.csv"), "1700000000;2;Order failed\n1700000060\t0\tStarted");
 
             Assert.Equal(new[] { "1700000000;2;Order failed", "1700000060\t0\tStarted" },
-                new TerminalErrorСollector(mtPath, TradingPlatform.Mt5Terminal).ErrorCollection);
+                new TerminalErrorCollector(mtPath, TradingPlatform.Mt5Terminal).ErrorCollection);
             Assert.False(File.Exists(log));
-            Assert.Null(new TerminalErrorСollector(mtPath, TradingPlatform.Mt5Terminal).ErrorCollection);
+            Assert.Null(new TerminalErrorCollector(mtPath, TradingPlatform.Mt5Terminal).ErrorCollection);
         }
 
         [Fact]

@@ -98,7 +98,7 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.SettingControls.WriteLogs
         {
             if(string.IsNullOrWhiteSpace(data.MtPath))
                 return;
-            var collector = new TerminalErrorСollector(data.MtPath, data.TradingPlatform);
+            var collector = new TerminalErrorCollector(data.MtPath, data.TradingPlatform);
             
 
 

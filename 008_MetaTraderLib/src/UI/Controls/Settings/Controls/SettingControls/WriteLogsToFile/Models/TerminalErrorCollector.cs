@@ -7,13 +7,13 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.SettingControls.WriteLogs
     /// Locates the terminal's TerminalProblems.csv and reads its lines; ErrorCollection stays null
     /// when no folder or file is found.
     /// </summary>
-    public class TerminalErrorСollector
+    public class TerminalErrorCollector
     {
         private const string TerminalProblemLogFile = "TerminalProblems.csv";
 
         public string[] ErrorCollection { get; set; }
 
-        public TerminalErrorСollector(string mtPath, TradingPlatform platform)
+        public TerminalErrorCollector(string mtPath, TradingPlatform platform)
         {
             if(string.IsNullOrWhiteSpace(mtPath)) return;
             var terminalDataFolder = MtUtils.GetPathOfTerminalDataFolderByType(mtPath, TerminalDataFolderType.Roaming);
