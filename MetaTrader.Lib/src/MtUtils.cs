@@ -739,14 +739,14 @@ namespace MetaTrader.Lib
             if (string.IsNullOrWhiteSpace(roamingPath) || !Directory.Exists(roamingPath))
                 return ProfilePath(terminalPath);
 
-            var t1 = LastModifyPath(Path.Combine(terminalPath, Const.GetPath[ConstPath.Mt5ConfigCommon]), TradingPlatform.Mt5Terminal);
-            var t2 = LastModifyPath(roamingPath, TradingPlatform.Mt5Terminal);
+            var configWriteTime = LastModifyPath(Path.Combine(terminalPath, Const.GetPath[ConstPath.Mt5ConfigCommon]), TradingPlatform.Mt5Terminal);
+            var roamingWriteTime = LastModifyPath(roamingPath, TradingPlatform.Mt5Terminal);
 
             Logger.Info(LoggerTag.MT_Utils,
                 $"GetLastProfileMt5Path terminalPath: {terminalPath}, roamingPath: {roamingPath}");
             // A tie, including both sides having no files (default DateTime), picks the roaming
             // folder.
-            return ProfilePath(t1 > t2 ? terminalPath : roamingPath);
+            return ProfilePath(configWriteTime > roamingWriteTime ? terminalPath : roamingPath);
         }
 
         private static DateTime LastModifyPath(string path, TradingPlatform platform = TradingPlatform.Mt5Terminal)

@@ -71,13 +71,13 @@ namespace MetaTrader.Lib.Services.Charts
 
                         WriteParamsAsXmlText(indicator.ParametersInString, xmlWriter);
 
-                        foreach (var objec in indicator.Objects)
+                        foreach (var chartObject in indicator.Objects)
                         {
                             xmlWriter.WriteString(Env.NL);
 
                             xmlWriter.WriteStartElement("object");
 
-                            WriteParamsAsXmlText(objec.ParametersInString, xmlWriter);
+                            WriteParamsAsXmlText(chartObject.ParametersInString, xmlWriter);
 
                             //End object
                             xmlWriter.WriteEndElement();

@@ -348,7 +348,7 @@ namespace MetaTrader.Lib.Services.Installation
 
                 void StartTerminalsAgain(IEnumerable<MtInstaller> terminals)
                 {
-                    terminals.ForEach(@if => MtUtils.StartTerminal(@if.ExpertData.MtPath));
+                    terminals.ForEach(installer => MtUtils.StartTerminal(installer.ExpertData.MtPath));
                 }
             }
             catch (Exception e)

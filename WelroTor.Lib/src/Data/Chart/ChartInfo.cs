@@ -14,10 +14,10 @@ namespace WelroTor.Lib.Data.Chart
         /// equal.
         /// </summary>
         public override bool Equals(object? obj) {
-            if (obj is not ChartInfo @else) {
+            if (obj is not ChartInfo other) {
                 return false;
             }
-            return Path?.Equals(@else.Path, StringComparison.CurrentCultureIgnoreCase) ?? @else.Path is null;
+            return Path?.Equals(other.Path, StringComparison.CurrentCultureIgnoreCase) ?? other.Path is null;
         }
 
         public override int GetHashCode() {

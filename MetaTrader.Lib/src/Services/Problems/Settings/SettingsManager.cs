@@ -108,12 +108,12 @@ namespace MetaTrader.Lib.Services.Problems.Settings
             var fileName = _expert.EaType == EaType.MtSource ? Const.GetFile[ConstFile.SourceConfig_XML] : Const.GetFile[ConstFile.ReceiverConfig_XML];
 
             // сравниваем данные с файлами конфигураций провайдера/получателя
-            var confingFilePath = GetPathToFileInMql(mqlVersion, MtPath, fileName);
+            var configFilePath = GetPathToFileInMql(mqlVersion, MtPath, fileName);
             // The same settings file is checked in both the terminal folder and its hash-keyed
             // data folder; both copies must match for the check to pass.
-            var confingMql4FilePath = GetPathToFileInMql(mqlVersion, _terminalDataFolder, fileName);
+            var dataFolderConfigFilePath = GetPathToFileInMql(mqlVersion, _terminalDataFolder, fileName);
 
-            return EqualFile(confingFilePath) && EqualFile(confingMql4FilePath);
+            return EqualFile(configFilePath) && EqualFile(dataFolderConfigFilePath);
         }
 
         private bool EqualFile(string path)

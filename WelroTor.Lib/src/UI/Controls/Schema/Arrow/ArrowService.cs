@@ -144,7 +144,7 @@ namespace WelroTor.Lib.UI.Controls.Schema.Arrow
                             // that an arrow whose points are updated here is the one re-added
                             // there.
                             var lists = new[] { _waitingexisted, isNotRemoveWaitArrow ? _changingWaitedStroke : null, isNotRemoveWaitArrow ? _changingWaitedFill : null, _waiting, _changingExistedStroke, isNotRemoveWaitArrow ? _changingStroke : null, isNotRemoveWaitArrow ? _changingFill : null };
-                            bool _L(List<IArrowViewModel> l)
+                            bool _UpdatePoints(List<IArrowViewModel> l)
                             {
                                 var arrow = l?.FirstOrDefault(a => a.Source == _source && a.Receiver == receiver);
                                 if (arrow == null) return false;
@@ -158,7 +158,7 @@ namespace WelroTor.Lib.UI.Controls.Schema.Arrow
                             }
                             // Any returns on the first bucket holding this pair with valid points.
                             // Only when none does is a fresh arrow created.
-                            if (!lists.Any(_L))
+                            if (!lists.Any(_UpdatePoints))
                             {
                                 var arrow = CreateArrow(_source, receiver);
                                 if (arrow != null)
