@@ -101,10 +101,9 @@ namespace Common.Localization
         /// </summary>
         public static string GetResource(ILocalizationItem key, Language lang = None)
         {
-            var res = lang == None ? 
+            return lang == None ? 
                 (string)_dictionaries[_currentLanguage][key] : 
                 (string)_dictionaries[lang][key];
-            return res;
         }
     }
 }

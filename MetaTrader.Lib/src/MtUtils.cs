@@ -915,8 +915,7 @@ namespace MetaTrader.Lib
             }
 
             // Lines are returned as stored, including blank ones; null means no folder or no file.
-            var symbols = File.ReadAllLines(pathForm);
-            return symbols;
+            return File.ReadAllLines(pathForm);
         }
 
         public static string GetMqlFilesFolder(string dataFolder, TradingPlatform platform)

@@ -155,9 +155,8 @@ namespace MetaTrader.Lib.Services.Charts
 
                 string value = hashtable[key].ToString();
                 // Doubles use en-US formatting so 0.5 is written as "0.5" and never "0,5".
-                if (hashtable[key] is double)
+                if (hashtable[key] is double vDouble)
                 {
-                    double vDouble = (double)hashtable[key];
                     var ci = new CultureInfo("en-US");
                     value = vDouble.ToString("G", ci);
                 }

@@ -19,7 +19,7 @@ namespace MetaTrader.Lib.UI.Controls.Builder.Pages.Main
                     mailPage.MainPanelInsert(pathsBox);
                     // The paths box service is registered with the page so the builder can read
                     // the chosen path.
-                    mailPage.Context.Services.Add((BuilderPageMainService)pathsBox.GetServiceForBuilder());
+                    mailPage.Context.Services.Add(pathsBox.GetServiceForBuilder());
                     break;
                 default:
                     throw new System.NotSupportedException($"{nameof(WithPathsBox)} : {mailPage.TargetPlatform}");

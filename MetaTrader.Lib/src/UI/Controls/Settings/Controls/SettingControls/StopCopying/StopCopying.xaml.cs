@@ -181,9 +181,9 @@ public class StopCopyingViewModel : BaseViewModel
         EnabledList = Helpers.GetEnabledList(CheckboxContext.Take(4).ToArray(), OnPropertyChanged, nameof(EnabledList));
         DrawdownResetInit(data);
 
-        if (data is ReceiverData)
+        if (data is ReceiverData receiverData)
         {
-            ReceiverInit((ReceiverData)data);
+            ReceiverInit(receiverData);
         }
     }
 

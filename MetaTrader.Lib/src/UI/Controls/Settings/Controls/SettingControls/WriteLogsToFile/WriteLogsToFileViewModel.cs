@@ -133,8 +133,7 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.SettingControls.WriteLogs
         /// </summary>
         private DateTime ToUnixTime(string dateTimeString)
         {
-            var dt = long.TryParse(dateTimeString, out var timeStamp) ? DateTimeOffset.FromUnixTimeSeconds(timeStamp).LocalDateTime : DateTime.Now;
-            return dt;
+            return long.TryParse(dateTimeString, out var timeStamp) ? DateTimeOffset.FromUnixTimeSeconds(timeStamp).LocalDateTime : DateTime.Now;
         }
         private LogItem CreateHandler(string[] values) => new LogItem(values);
         /// <summary>
