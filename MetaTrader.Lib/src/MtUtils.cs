@@ -257,17 +257,17 @@ namespace MetaTrader.Lib
                 return string.Empty;
             }
 
-            var mql5 = Path.Combine(dirPath, "MQL");
+            var mqlPrefix = Path.Combine(dirPath, "MQL");
             // Appending the integer yields "MQL5" or "MQL4"; MQL5 is checked first, so a folder
             // holding both resolves to MQL5.
-            if (Directory.Exists(mql5 + 5))
+            if (Directory.Exists(mqlPrefix + 5))
             {
-                return mql5 + 5;
+                return mqlPrefix + 5;
             }
 
-            if (Directory.Exists(mql5 + 4))
+            if (Directory.Exists(mqlPrefix + 4))
             {
-                return mql5 + 4;
+                return mqlPrefix + 4;
             }
 
             return string.Empty;

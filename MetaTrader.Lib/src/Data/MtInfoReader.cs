@@ -81,11 +81,11 @@ public class MtInfoReader : IMtInfoReader
         try
         {
             string configFile;
-            using (var mqlVersion = new StreamReader(fullNamePath, Encoding.Unicode, true))
+            using (var reader = new StreamReader(fullNamePath, Encoding.Unicode, true))
             {
                 // The reader detects a byte order mark, else assumes UTF-16; trailing and leading
                 // NUL characters are trimmed before splitting.
-                configFile = mqlVersion.ReadToEnd().Trim('\0');
+                configFile = reader.ReadToEnd().Trim('\0');
             }
 
             // Entries are separated by either CRLF or comma, so "Name:A,Number:1" yields two

@@ -314,9 +314,9 @@ namespace MetaTrader.Lib.Services.Installation
                 var terminalsForClose = GetTerminalsForRestart(allTerminalInstallers);
 
                 // True means the user refused to close the listed terminals.
-                var shouldExitDueToNoTerminalToBeClosed = CloseTerminalsIfUserAllows(terminalsForClose);
+                var userRefusedClose = CloseTerminalsIfUserAllows(terminalsForClose);
 
-                if (shouldExitDueToNoTerminalToBeClosed) return;
+                if (userRefusedClose) return;
 
                 PerformAllInstallActions(allTerminalInstallers);
 

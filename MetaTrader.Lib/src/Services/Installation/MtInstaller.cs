@@ -139,17 +139,17 @@ namespace MetaTrader.Lib.Services.Installation
                 if (Directory.Exists(Path.Combine(terminalDataFolderPath, "MQL5")))
                 {
                     string exePath;
-                    string terminalExeFilePath = Path.Combine(terminalDataFolderPath, Const.GetFile[ConstFile.Origin_TXT]);
+                    string originFilePath = Path.Combine(terminalDataFolderPath, Const.GetFile[ConstFile.Origin_TXT]);
                     // Without the pointer file, the terminal executable is looked for under MtPath
                     // itself. Otherwise the first line of that file is used as the executable
                     // folder.
-                    if (!File.Exists(terminalExeFilePath))
+                    if (!File.Exists(originFilePath))
                     {
                         exePath = ExpertData.MtPath;
                     }
                     else
                     {
-                        using (StreamReader streamReader = new StreamReader(terminalExeFilePath))
+                        using (StreamReader streamReader = new StreamReader(originFilePath))
                         {
                             exePath = streamReader.ReadLine();
                         }

@@ -26,7 +26,7 @@ namespace MetaTrader.Lib.Services.Installation.Models
         /// Resolved lazily and cached; a null or empty result is looked up again on the next
         /// access.
         /// </summary>
-        private string MtFolderInRoamingInRoaming
+        private string MtFolderInRoaming
         {
             get
             {
@@ -37,8 +37,8 @@ namespace MetaTrader.Lib.Services.Installation.Models
         }
 
         private string MqFolderInRoaming =>
-            !string.IsNullOrEmpty(MtFolderInRoamingInRoaming)
-                ? Path.Combine(MtFolderInRoamingInRoaming, IsMt5 ? "MQL5" : "MQL4")
+            !string.IsNullOrEmpty(MtFolderInRoaming)
+                ? Path.Combine(MtFolderInRoaming, IsMt5 ? "MQL5" : "MQL4")
                 : null;
 
         public string MtFolder { get; set; }

@@ -154,7 +154,7 @@ namespace MetaTrader.Lib.Services.Problems.EaVersion
             {
                 Logger.Info(LoggerTag.MT_EaVersionProblems, "EaVersionProblemManager try to fix problem");
 
-                var focus = false;
+                var copied = false;
 
                 if (File.Exists(_expert) && File.Exists(_dll))
                 {
@@ -164,7 +164,7 @@ namespace MetaTrader.Lib.Services.Problems.EaVersion
                         {
                             CopyEaFiles();
                             CopyDllFiles();
-                            focus = true;
+                            copied = true;
                         }
                         catch (System.Exception e)
                         {
@@ -183,7 +183,7 @@ namespace MetaTrader.Lib.Services.Problems.EaVersion
 
                 CheckProblem(null, null);
 
-                return focus;
+                return copied;
             });
         }
 

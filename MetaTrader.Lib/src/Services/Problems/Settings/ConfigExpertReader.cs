@@ -266,21 +266,21 @@ namespace MetaTrader.Lib.Services.Problems.Settings
             {
                 // Each <receiver> element adds one ReceiverInfo, even when all of its children are
                 // empty. Children with other names are ignored.
-                foreach (XmlElement n2 in node.ChildNodes)
+                foreach (XmlElement receiverNode in node.ChildNodes)
                 {
-                    if (n2.Name != "receiver") continue;
+                    if (receiverNode.Name != "receiver") continue;
 
                     // The Type defaults to MetaTrader. A "Type" child only overrides it when
                     // Enum.TryParse accepts the text, which is case-sensitive here.
                     var receiver = new ReceiverInfo { Type = ReceiverType.MtReceiver };
-                    foreach (XmlElement p in n2.ChildNodes)
+                    foreach (XmlElement field in receiverNode.ChildNodes)
                     {
-                        var childNodeValue = p.Value ?? p.FirstChild?.Value;
+                        var childNodeValue = field.Value ?? field.FirstChild?.Value;
                         // Blank or whitespace-only children are skipped, so the matching receiver
                         // fields keep their defaults.
                         if (string.IsNullOrWhiteSpace(childNodeValue)) continue;
 
-                        switch (p.Name)
+                        switch (field.Name)
                         {
                             case "name":
                                 receiver.Name = childNodeValue;

@@ -14,9 +14,8 @@ namespace MetaTrader.Lib.Services.Installation.Actions.Config
 
         public void RemoveSettings(IExpertData expertData)
         {
-            // The extension length passed on is 5 for Mt5 and 4 otherwise, matching the longer
-            // MQL5 folder and extension names.
-            int exeLength = (expertData.TradingPlatform == TradingPlatform.Mt5Terminal) ? 5 : 4;
+            // The MQL version passed on is 5 for Mt5 and 4 otherwise.
+            int mqlVersion = (expertData.TradingPlatform == TradingPlatform.Mt5Terminal) ? 5 : 4;
 
             string[] dataFolders = { MtUtils.GetPathOfTerminalDataFolderByType(expertData.MtPath, TerminalDataFolderType.Root_Terminal), MtUtils.GetPathOfTerminalDataFolderByType(expertData.MtPath, TerminalDataFolderType.Roaming) };
             foreach (string dataFolder in dataFolders)
@@ -27,7 +26,7 @@ namespace MetaTrader.Lib.Services.Installation.Actions.Config
                 {
                     // Both the compiled and the source settings file names are tried in each data
                     // folder; a missing or blank path is skipped rather than treated as an error.
-                    string configFilePath = GetPathToFileInMqlFolder(exeLength, dataFolder, eaType == EaType.MtReceiver ? Const.GetFile[ConstFile.ReceiverConfig_XML] : Const.GetFile[ConstFile.SourceConfig_XML]);
+                    string configFilePath = GetPathToFileInMqlFolder(mqlVersion, dataFolder, eaType == EaType.MtReceiver ? Const.GetFile[ConstFile.ReceiverConfig_XML] : Const.GetFile[ConstFile.SourceConfig_XML]);
                     if (!string.IsNullOrWhiteSpace(configFilePath) && File.Exists(configFilePath))
                     {
                         File.Delete(configFilePath);

@@ -27,14 +27,14 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.SettingControls.ProblemMa
 
             var disabled = MtUtils.ParseProblemTypes(data.ProblemTypesDisabled);
             var autofix = MtUtils.ParseProblemTypes(data.ProblemTypesAutoFix);
-            var customerTiners = MtUtils.ParseProblemTypesCustomTimer(data.ProblemTypesCustomTimer);
+            var customTimers = MtUtils.ParseProblemTypesCustomTimer(data.ProblemTypesCustomTimer);
 
             foreach (var manager in managers)
             {
                 // A custom timer from the settings wins; otherwise the default step in
                 // milliseconds is turned into whole seconds, e.g. 2500 ms / 1000 = 2.5, rounded to
                 // 2 (banker's rounding).
-                var timerStep = customerTiners.FirstOrDefault(pair => pair.Item1 == manager.Type).Item2 ??
+                var timerStep = customTimers.FirstOrDefault(pair => pair.Item1 == manager.Type).Item2 ??
                                 System.Math.Round(Const.GetDefaultTimerStep[manager.Type] / 1000d, 0);
                 
                 ManagerCollection.Add(new ProblemManagerPanel(new ProblemManagerPanelViewModel(
