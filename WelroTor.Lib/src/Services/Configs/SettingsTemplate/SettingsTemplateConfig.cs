@@ -40,14 +40,12 @@ namespace WelroTor.Lib.Services.Configs.SettingsTemplate
       get => ExpertData;
       set
       {
-        ExpertData safeExpertData = value switch
+        ExpertData = value switch
         {   
           null => null,
           ExpertData data => data,
           _ => throw new NotSupportedException($"{value.GetType()} is not {nameof(ExpertData)}")
         };
-
-        ExpertData = safeExpertData;
       }
     }
 

@@ -61,9 +61,9 @@ namespace WelroTor.Lib.UI.Controls.ListViewer
         {
             // Inputs that implement IListViewerInput are linked to the view model before they are
             // shown.
-            if (control is IListViewerInput)
+            if (control is IListViewerInput input)
             {
-                ((IListViewerInput)control).Connect(Context);
+                input.Connect(Context);
             }
 
             Inputs.Children.Add(control);

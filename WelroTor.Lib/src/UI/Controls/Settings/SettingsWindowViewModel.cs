@@ -380,9 +380,9 @@ namespace WelroTor.Lib.UI.Controls.Settings
         /// </summary>
         private Action<TabButtonState> LoadCommand(Type type)
         {
-            var control = (ISettingTab)Convert.ChangeType(type.GetConstructors().First(c =>
+            var control = (ISettingTab)type.GetConstructors().First(c =>
                 c.GetParameters().Any(p => p.ParameterType == typeof(TerminalViewModel)))
-                .Invoke(new object[] { Terminal }), type);
+                .Invoke(new object[] { Terminal });
 
             TabCollection.Add(control);
             return control.BaseContext.StateChangedHandler;

@@ -73,7 +73,7 @@ namespace WelroTor.Lib.Data.Expert.CTrader.Receiver
 
         public override bool Equals(object? obj)
         {
-            return obj is CtReceiverData && EqualsBasic(obj as CtReceiverData) && EqualsValues((CtReceiverData)obj);
+            return obj is CtReceiverData data && EqualsBasic(data) && EqualsValues(data);
         }
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace WelroTor.Lib.Data.Expert.CTrader.Receiver
         /// </summary>
         public override bool EqualsSettings(IExpertData other)
         {
-            return other is CtReceiverData && EqualsValues((CtReceiverData)other);
+            return other is CtReceiverData data && EqualsValues(data);
         }
 
         /// <summary>

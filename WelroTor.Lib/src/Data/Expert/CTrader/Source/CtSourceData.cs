@@ -67,7 +67,7 @@ namespace WelroTor.Lib.Data.Expert.CTrader.Source
         /// </summary>
         public override bool Equals(object? obj)
         {
-            return obj is CtSourceData && EqualsBasic(obj as CtSourceData) && EqualsValues((CtSourceData)obj);
+            return obj is CtSourceData data && EqualsBasic(data) && EqualsValues(data);
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace WelroTor.Lib.Data.Expert.CTrader.Source
         /// </summary>
         public override bool EqualsSettings(IExpertData other)
         {
-            return other is CtSourceData && EqualsValues((CtSourceData)other);
+            return other is CtSourceData data && EqualsValues(data);
         }
 
         /// <summary>

@@ -32,9 +32,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.WriteAdvanc
         public static List<SearchItem> GetTags(RoleType type = default(RoleType))
         {
             // The role argument is ignored: this control's tags are the same for every role.
-            var result = Helpers.ParseTags(MethodBase.GetCurrentMethod()?.DeclaringType);
-
-            return result;
+            return Helpers.ParseTags(MethodBase.GetCurrentMethod()?.DeclaringType);
         }
 
         /// <summary>

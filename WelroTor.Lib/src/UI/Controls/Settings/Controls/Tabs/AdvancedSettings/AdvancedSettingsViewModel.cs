@@ -32,8 +32,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.Tabs.AdvancedSettings
         {
             // Start from this tab's own tags, resolved through the declaring type, then append the
             // tags of the child controls.
-            var res = Helpers.ParseTags(rootType, MethodBase.GetCurrentMethod()?.DeclaringType);
-            var result = res;
+            var result = Helpers.ParseTags(rootType, MethodBase.GetCurrentMethod()?.DeclaringType);
 
             #region Both tab
 

@@ -26,8 +26,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.Tabs.Comments
         {
             // This tab's own tags are taken from the declaring type of this method, and the
             // role-specific control tags are appended after them.
-            var res = Helpers.ParseTags(rootType, MethodBase.GetCurrentMethod()?.DeclaringType);
-            var result = res;
+            var result = Helpers.ParseTags(rootType, MethodBase.GetCurrentMethod()?.DeclaringType);
 
             #region Source tab
 

@@ -36,8 +36,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.Tabs.FilteringOrders
             // Tags for this tab itself come first; the tags of each child control are appended
             // after them. MethodBase.GetCurrentMethod().DeclaringType resolves to this view model,
             // so the call stays correct if the class is renamed.
-            var res = Helpers.ParseTags(rootType, MethodBase.GetCurrentMethod()?.DeclaringType);
-            var result = res;
+            var result = Helpers.ParseTags(rootType, MethodBase.GetCurrentMethod()?.DeclaringType);
 
             #region Both tab
 
