@@ -87,15 +87,15 @@ namespace WelroTor.Lib.Services.Email
       mail.Body += $"Sent: {DateTime.Now}";
 
       mail.IsBodyHtml = IsHtml;
-      foreach (string attachment in Attachments)
+      foreach (string attachmentPath in Attachments)
       {
         // Each attachment must be an existing file path; its file timestamps are copied into the
         // MIME disposition.
-        Attachment attachment1 = new Attachment(attachment);
-        attachment1.ContentDisposition.CreationDate = File.GetCreationTime(attachment);
-        attachment1.ContentDisposition.ModificationDate = File.GetLastWriteTime(attachment);
-        attachment1.ContentDisposition.ReadDate = File.GetLastAccessTime(attachment);
-        mail.Attachments.Add(attachment1);
+        Attachment attachment = new Attachment(attachmentPath);
+        attachment.ContentDisposition.CreationDate = File.GetCreationTime(attachmentPath);
+        attachment.ContentDisposition.ModificationDate = File.GetLastWriteTime(attachmentPath);
+        attachment.ContentDisposition.ReadDate = File.GetLastAccessTime(attachmentPath);
+        mail.Attachments.Add(attachment);
       }
 
       // An empty or null cc adds no CC.

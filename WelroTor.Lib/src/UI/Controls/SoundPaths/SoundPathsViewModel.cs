@@ -36,27 +36,27 @@ namespace WelroTor.Lib.UI.Controls.SoundPaths
                        int sepIndex = string.IsNullOrEmpty(SelectedItem) ? -1 : SelectedItem.LastIndexOf(Env.SEP);
                        string dir = sepIndex < 0 ? string.Empty : SelectedItem.Substring(0, sepIndex);
 
-                       OpenFileDialog fb = new OpenFileDialog
+                       OpenFileDialog dialog = new OpenFileDialog
                        {
                            Filter = "Sound(.wav)|*.wav",
                            InitialDirectory = dir
                        };
 
                        // A cancelled or closed dialog leaves the list and the selection unchanged.
-                       if (fb.ShowDialog() != DialogResult.OK)
+                       if (dialog.ShowDialog() != DialogResult.OK)
                            return;
 
                        // Files already in the list are matched by exact string equality, so the
                        // same path with different letter case is added again as a separate entry.
-                       string index = ItemsSource.FirstOrDefault(path => path == fb.FileName);
-                       if (index == null)
+                       string soundPath = ItemsSource.FirstOrDefault(path => path == dialog.FileName);
+                       if (soundPath == null)
                        {
-                           index = fb.FileName;
+                           soundPath = dialog.FileName;
                            // Adding goes straight through ItemsSource, so it must be a list that
                            // accepts additions and must not be null.
-                           ItemsSource.Add(index);
+                           ItemsSource.Add(soundPath);
                        }
-                       SelectedItem = index;
+                       SelectedItem = soundPath;
                    }, null));
             }
         }

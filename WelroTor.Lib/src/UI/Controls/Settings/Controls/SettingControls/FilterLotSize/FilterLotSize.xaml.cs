@@ -46,16 +46,16 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.FilterLotSi
             BaseReceiverData data = Helpers.GetData<BaseReceiverData>(terminal);
 
             // Filter by a lot size
-            bool checkboxChecked0 = Context.CheckboxContext[0].IsCheckedProperty;
+            bool isLotSizeOn = Context.CheckboxContext[0].IsCheckedProperty;
             // One checkbox governs both bounds; unchecked stores 0 for each, which reads back as
             // unchecked.
-            data.MinLotSize = checkboxChecked0 ? Convert.ToDecimal(Context.NumericValues[0]) : 0;
-            data.MaxLotSize = checkboxChecked0 ? Convert.ToDecimal(Context.NumericValues[1]) : 0;
+            data.MinLotSize = isLotSizeOn ? Convert.ToDecimal(Context.NumericValues[0]) : 0;
+            data.MaxLotSize = isLotSizeOn ? Convert.ToDecimal(Context.NumericValues[1]) : 0;
 
-            bool checkboxChecked1 = Context.CheckboxContext[1].IsCheckedProperty;
-            data.MaxLotSum = checkboxChecked1 ? Convert.ToDecimal(Context.NumericValues[2]) : 0;
+            bool isLotSumOn = Context.CheckboxContext[1].IsCheckedProperty;
+            data.MaxLotSum = isLotSumOn ? Convert.ToDecimal(Context.NumericValues[2]) : 0;
             // Including pending orders counts only while the lot sum limit is on.
-            data.ConsiderPendingInMaxLotSum = checkboxChecked1 && Context.CheckboxContext[2].IsCheckedProperty;
+            data.ConsiderPendingInMaxLotSum = isLotSumOn && Context.CheckboxContext[2].IsCheckedProperty;
 
             return true;
         }

@@ -53,7 +53,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.SymbolNameM
 
         private void OpenModal()
         {
-            ListViewerViewModel context = new ListViewerViewModel(CreateAlias, AliasCollection, 10, "Alias")
+            ListViewerViewModel context = new ListViewerViewModel(CreateAlias, AliasCollection, AliasInputSet.MAX_VALUES, "Alias")
             {
                 IsValidsPredicates = new Func<string, bool>[]
                 {

@@ -80,7 +80,7 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.WaitBetterP
 
             // The master switch counts as on when either the open wait or any close wait is
             // stored, so a saved close-only setup still shows as enabled.
-            var isTurnedOn = data.WaitForOpenPrice || data.WaitForCloseType != 0;
+            var isTurnedOn = data.WaitForOpenPrice || data.WaitForCloseType != WaitForCloseTypes.None;
 
             // Setting IsOnChecked after the DataContext exists lets the switcher callback push the
             // initial state into both sub-panels.

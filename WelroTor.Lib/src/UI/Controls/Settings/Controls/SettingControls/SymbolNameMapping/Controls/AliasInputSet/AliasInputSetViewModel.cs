@@ -51,28 +51,28 @@ namespace WelroTor.Lib.UI.Controls.Settings.Controls.SettingControls.SymbolNameM
         public AliasInputField.AliasInputField CreateField()
         {
             AliasInputField.AliasInputField field = new AliasInputField.AliasInputField();
-            field.Context.RemoveEvent += AttachField;
+            field.Context.RemoveEvent += RemoveField;
 
             return field;
         }
 
-        private void AttachField(AliasInputField.AliasInputField field)
+        private void RemoveField(AliasInputField.AliasInputField field)
         {
             if (AliasCollection.Count <= 2)
             {
                 return;
             }
 
-            field.Context.RemoveEvent -= AttachField;
-            string nullableValue = field.Context.Value;
+            field.Context.RemoveEvent -= RemoveField;
+            string removedValue = field.Context.Value;
 
             _ = AliasCollection?.Remove(field);
-            List<AliasInputField.AliasInputField> collectionWithoutNullable = AliasCollection?
-                .Where(a => a.Context.Value == nullableValue)
+            List<AliasInputField.AliasInputField> fieldsWithSameValue = AliasCollection?
+                .Where(a => a.Context.Value == removedValue)
                 .ToList();
-            if (collectionWithoutNullable?.Count == 1)
+            if (fieldsWithSameValue?.Count == 1)
             {
-                collectionWithoutNullable.ForEach(a => a.Context.IsValid = true);
+                fieldsWithSameValue.ForEach(a => a.Context.IsValid = true);
             }
         }
         #endregion
