@@ -4,6 +4,7 @@ using System.Xml.Linq;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using WelroTor.Lib;
+using Common.Constants;
 using Common.Dependency.Configs;
 using System.Collections.Concurrent;
 
@@ -81,7 +82,7 @@ namespace CTrader.Lib.v2
         /// not.
         /// </summary>
         public static bool IsNotEqualsLotSize(this double lotOne, double lotTwo)
-        { return Math.Abs(lotOne - lotTwo) > 0.001; }
+        { return Math.Abs(lotOne - lotTwo) > Const.LOT_SIZE_TOLERANCE; }
 
         public static bool IsEqualsLotSize(this double lotOne, double lotTwo)
         { return !lotOne.IsNotEqualsLotSize(lotTwo); }

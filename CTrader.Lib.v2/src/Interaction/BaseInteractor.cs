@@ -271,8 +271,7 @@ namespace CTrader.Lib.v2.Interaction
                     {
                         if (value.Type == OperationType.Tick)
                         {
-                            var order = new TerminalOrders {GetGridPendingOrder(value)};
-                            UpdateInfo(order);
+                            UpdateInfo(new TerminalOrders {GetGridPendingOrder(value)});
                             continue;
                         }
 
@@ -725,14 +724,12 @@ namespace CTrader.Lib.v2.Interaction
 
             // The side is mapped to the opposite quote, so a buy reads the bid and a sell the ask;
             // any other side throws.
-            var position = direction switch
+            return direction switch
             {
                 ProtoOATradeSide.Buy => symbol.Bid,
                 ProtoOATradeSide.Sell => symbol.Ask,
                 _ => throw new ArgumentOutOfRangeException()
             };
-
-            return position;
         }
 
         public double GetPriceInPips(string symbolName, double price)

@@ -22,13 +22,13 @@ namespace CTrader.Lib.v2.Interaction
         /// Prefers the diff, then the new snapshot, then the old one, and falls back to an empty
         /// string rather than null.
         /// </summary>
-        public string Symbol => (Diff as BaseOrderInfo)?.Symbol ?? (New as BaseOrderInfo)?.Symbol ?? (Old as BaseOrderInfo)?.Symbol ?? string.Empty;
-        public string Label => (Diff as BaseOrderInfo)?.Label ?? (New as BaseOrderInfo)?.Label ?? (Old as BaseOrderInfo)?.Label ?? string.Empty;
+        public string Symbol => Diff?.Symbol ?? New?.Symbol ?? Old?.Symbol ?? string.Empty;
+        public string Label => Diff?.Label ?? New?.Label ?? Old?.Label ?? string.Empty;
         /// <summary>
         /// Diff is skipped here because a diff built by InitDiff has Id set only when the id
         /// changed.
         /// </summary>
-        public long Id => (New as BaseOrderInfo)?.Id ?? (Old as BaseOrderInfo)?.Id ?? 0;
+        public long Id => New?.Id ?? Old?.Id ?? 0;
 
         public List<string> DiffList { get; } = new List<string>();
         public T Old { get; set; }

@@ -34,8 +34,7 @@ namespace CTrader.Lib.v2.Pipelines
         
         public bool Execute()
         {
-            var name = Data.NameInScheme;
-            Logger.Info(name, LoggerTag.CT_Task, new[] { "Start filtering/modifying pipeline" });
+            Logger.Info(Data.NameInScheme, LoggerTag.CT_Task, new[] { "Start filtering/modifying pipeline" });
 
             // All() short-circuits and the yield lists are lazy, so handlers after a failure are
             // never even constructed.

@@ -45,13 +45,11 @@ namespace CTrader.Lib.v2.Interaction.Source
             // Format is "symbol:count" pairs joined by ';'. Pairs without exactly one ':' are
             // dropped and a non-numeric count reads as 0, so "EURUSD:2;GBPUSD:x" gives EURUSD=2,
             // GBPUSD=0. A repeated symbol makes ToDictionary throw.
-            var keyValue = field
+            return field
                 .Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
                 .Select(part => part.Split(new[] { ':' }))
                 .Where(split => split.Length == 2)
                 .ToDictionary(split => split.First(), split => int.TryParse(split.Last(), out var value) ? value : 0);
-
-            return keyValue;
         }
 
         public Dictionary<string, int> GetValue()

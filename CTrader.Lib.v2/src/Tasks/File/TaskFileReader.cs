@@ -356,8 +356,7 @@ namespace CTrader.Lib.v2.Tasks.File
                     {
                         text = await reader.ReadToEndAsync();
                     }
-                    var file = new FileInfo(filePath);
-                    file.Delete();
+                    new FileInfo(filePath).Delete();
                     
                     break;
                 }

@@ -52,10 +52,10 @@ namespace CTrader.Lib.v2.UI.Controls.Terminal
             case StatusType.Disconnected:
               // Start is queued on the UI dispatcher rather than awaited here, so the command
               // handler returns at once.
-              Host.Dispatcher.BeginInvoke((Func<Task<bool>>)(async () =>
+              Host.Dispatcher.BeginInvoke(async () =>
               {
                 return await Start();
-              }));
+              });
               break;
             case StatusType.Connected:
             case StatusType.Wait:
@@ -444,7 +444,7 @@ namespace CTrader.Lib.v2.UI.Controls.Terminal
             // reconnecting.
             if (ConnectionState == StatusType.Disconnected)
             {
-              Host.Dispatcher.BeginInvoke((Action)UpdateInfo);
+              Host.Dispatcher.BeginInvoke(UpdateInfo);
             }
             else
             {
