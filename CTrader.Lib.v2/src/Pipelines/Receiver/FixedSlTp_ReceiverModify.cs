@@ -34,9 +34,9 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
                 {
                     // The pip setting is converted to a price distance for the symbol before it is
                     // added to or subtracted from the price.
-                    var pips = _Informer.GetPipsInPrice(_Order.SymbolName, _Data.StopLossPips);
+                    var priceOffset = _Informer.GetPipsInPrice(_Order.SymbolName, _Data.StopLossPips);
 
-                    _Order.StopLoss = _Order.Operation.Contains("BUY") ? _Order.Price - pips : _Order.Price + pips;
+                    _Order.StopLoss = _Order.Operation.Contains("BUY") ? _Order.Price - priceOffset : _Order.Price + priceOffset;
 
                     if (original != _Order.StopLoss)
                     {
@@ -54,9 +54,9 @@ namespace CTrader.Lib.v2.Pipelines.Receiver
                 var original = _Order.TakeProfit;
                 if (isOpen)
                 {
-                    var pips = _Informer.GetPipsInPrice(_Order.SymbolName, _Data.TakeProfitPips);
+                    var priceOffset = _Informer.GetPipsInPrice(_Order.SymbolName, _Data.TakeProfitPips);
 
-                    _Order.TakeProfit = _Order.Operation.Contains("BUY") ? _Order.Price + pips : _Order.Price - pips;
+                    _Order.TakeProfit = _Order.Operation.Contains("BUY") ? _Order.Price + priceOffset : _Order.Price - priceOffset;
 
                     if (original != _Order.TakeProfit)
                     {

@@ -195,19 +195,19 @@ namespace CTrader.Lib.v2.Tasks.File
                     
                     var groupList = group.OrderBy(t => t.FileInfo.CreationTime).ToList();
 
-                    var openCloseLots = groupList.Where(t => t.Task.Operation == "MODIFY").OrderBy(t => t.FileInfo.CreationTime).ToList();
+                    var modifyTasks = groupList.Where(t => t.Task.Operation == "MODIFY").OrderBy(t => t.FileInfo.CreationTime).ToList();
 
                     // Only the newest MODIFY of a ticket matters; older ones are removed from the
                     // group and the batch.
-                    if (openCloseLots.Count > 1)
+                    if (modifyTasks.Count > 1)
                     {
-                        var lastOpenCloseLotsItem = openCloseLots.Last();
-                        if (lastOpenCloseLotsItem != null)
+                        var lastModify = modifyTasks.Last();
+                        if (lastModify != null)
                         {
-                            var lastOpenCloseLotsItemIndex = openCloseLots.IndexOf(lastOpenCloseLotsItem);
-                            var ignoreOpenCloseLots = openCloseLots.Take(lastOpenCloseLotsItemIndex).ToList();
-                            groupList.RemoveAll(ignoreOpenCloseLots.Contains);
-                            tasks.RemoveAll(ignoreOpenCloseLots.Contains);
+                            var lastModifyIndex = modifyTasks.IndexOf(lastModify);
+                            var olderModifies = modifyTasks.Take(lastModifyIndex).ToList();
+                            groupList.RemoveAll(olderModifies.Contains);
+                            tasks.RemoveAll(olderModifies.Contains);
                         }
                     }
 

@@ -70,8 +70,8 @@ namespace CTrader.Lib.v2.Tasks.File
             int random = _random.Next(10000);
             // Ticks since 2007-01-01, not milliseconds; with the random suffix this keeps names
             // distinct for one ticket.
-            string unixTimeMilliseconds = Math.Abs(DateTime.Now.Ticks - new DateTime(2007, 1, 1).Ticks).ToString();
-            return $"task_{unixTimeMilliseconds}_0_{order.Ticket}_{random}.dat";
+            string ticksSince2007 = Math.Abs(DateTime.Now.Ticks - new DateTime(2007, 1, 1).Ticks).ToString();
+            return $"task_{ticksSince2007}_0_{order.Ticket}_{random}.dat";
         }
     }
 }

@@ -326,11 +326,11 @@ namespace CTrader.Lib.v2.Trading.Services
         /// </summary>
         public async Task SubscribeSymbolsToSpot()
         {
-            var positionIds = _account.Positions.Select(p => p.Symbol.Id).ToArray();
-            var pendingOrdersIds = _account.PendingOrders.Select(p => p.Symbol.Id).ToArray();
+            var positionSymbolIds = _account.Positions.Select(p => p.Symbol.Id).ToArray();
+            var pendingOrderSymbolIds = _account.PendingOrders.Select(p => p.Symbol.Id).ToArray();
             // Distinct keeps one wait entry per symbol even when several positions or orders share
             // it.
-            var actualSymbolIds = positionIds.Concat(pendingOrdersIds).Distinct().ToArray();
+            var actualSymbolIds = positionSymbolIds.Concat(pendingOrderSymbolIds).Distinct().ToArray();
 
             var symbolIds = _account.Symbols.Select(s => s.Id).ToArray();
 
@@ -548,8 +548,8 @@ namespace CTrader.Lib.v2.Trading.Services
                         position = new PositionModel(executionEvent.Position, symbol);
                         _account.Positions.Add(position);
                         type = OperationType.Open;
-                        // A new position takes its order id from the deal; line 506 replaces it
-                        // when the fill came from a known pending order.
+                        // A new position takes its order id from the deal; the pending-order branch
+                        // below replaces it when the fill came from a known pending order.
                         position.OrderId = executionEvent.Deal.OrderId;
                     }
 

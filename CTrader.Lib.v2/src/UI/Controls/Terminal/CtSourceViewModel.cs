@@ -50,8 +50,8 @@ namespace CTrader.Lib.v2.UI.Controls.Terminal
         {
             // Runs on the thread raising the event; the receiver lookup is marshalled to the UI
             // dispatcher.
-            var senders = GetReceivers();
-            if (!senders.Any())
+            var receivers = GetReceivers();
+            if (!receivers.Any())
             {
                 Logger.Info(
                     ExpertData.NameInScheme,
@@ -76,8 +76,8 @@ namespace CTrader.Lib.v2.UI.Controls.Terminal
 
             // Each platform gets only receivers whose view model type matches its platform flag;
             // others are skipped.
-            SendOrderToCt(data, task, senders.Where(r => r.Platform == PlatformType.CTrader).OfType<CtReceiverViewModel>());
-            SendOrderToMt(data, task, senders.Where(r => r.Platform == PlatformType.MetaTrader).OfType<MtTerminalViewModel>());
+            SendOrderToCt(data, task, receivers.Where(r => r.Platform == PlatformType.CTrader).OfType<CtReceiverViewModel>());
+            SendOrderToMt(data, task, receivers.Where(r => r.Platform == PlatformType.MetaTrader).OfType<MtTerminalViewModel>());
         }
 
         private List<ITerminalViewModel> GetReceivers()
