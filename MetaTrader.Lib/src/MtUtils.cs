@@ -949,12 +949,12 @@ namespace MetaTrader.Lib
             return new List<ProblemManagerType>(problemTypes);
         }
 
-        public static List<(ProblemManagerType type, int? customSleepingTimerMs)> ParseProblemTypesCustomTimer(
+        public static List<(ProblemManagerType type, int? customSleepingTimerSeconds)> ParseProblemTypesCustomTimer(
             string str)
         {
             if (string.IsNullOrWhiteSpace(str))
             {
-                return new List<(ProblemManagerType type, int? customSleepingTimerMs)>();
+                return new List<(ProblemManagerType type, int? customSleepingTimerSeconds)>();
             }
 
             var list = str.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
@@ -962,7 +962,7 @@ namespace MetaTrader.Lib
                 .Select(x =>
                 {
                     var parts = x.Trim().Split(':');
-                    // Each entry must be exactly "Type:milliseconds" with a timer of at least 1;
+                    // Each entry must be exactly "Type:seconds" with a timer of at least 1;
                     // "X:0", "X:-5", "X" or "X:1:2" are dropped, as are unknown type names.
                     if (parts.Length != 2 || !int.TryParse(parts[1].Trim(), out var timer) || timer < 1)
                     {
@@ -973,15 +973,15 @@ namespace MetaTrader.Lib
                         ProblemManagerType.None, new int?(timer));
                 })
                 .Where(x => x.Item1 != ProblemManagerType.None);
-            return new List<(ProblemManagerType type, int? customSleepingTimerMs)>(problemTypes);
+            return new List<(ProblemManagerType type, int? customSleepingTimerSeconds)>(problemTypes);
         }
 
         public static int? TryGetCustomTimer(ProblemManagerType type,
-            List<(ProblemManagerType type, int? customSleepingTimerMs)> customTimers)
+            List<(ProblemManagerType type, int? customSleepingTimerSeconds)> customTimers)
         {
             // A type absent from the list yields the default tuple, so the result is null rather
             // than an exception; duplicates resolve to the first entry.
-            return customTimers.FirstOrDefault(x => x.type == type).customSleepingTimerMs;
+            return customTimers.FirstOrDefault(x => x.type == type).customSleepingTimerSeconds;
         }
     }
 }
