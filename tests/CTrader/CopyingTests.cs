@@ -89,9 +89,12 @@ namespace WelroTor.Tests.CTrader
             data.Receivers.Add(new ReceiverInfo { Guid = receivers[0].Guid, ReceiverLotMultiplier = 2 });
             data.Receivers.Add(new ReceiverInfo { Guid = receivers[1].Guid });
 
-            // What CtSourceViewModel.OnSendTask does with each task.
+            // What CtSourceViewModel.OnSendTask does with each task; the first two fail.
+            var calls = 0;
             source.SendTaskEvent += task =>
             {
+                if (++calls <= 2)
+                    throw new IOException("The task folder is not writable.");
                 task.Update();
                 if (!new SourcePipeline(task, data, source).Execute())
                     return;
@@ -104,16 +107,25 @@ namespace WelroTor.Tests.CTrader
                 }
             };
 
+            // A failed pending order (order 2) and a failed position (order 3) stop neither the
+            // order updates nor the position updates that come after them.
+            await account.Client.Server.PlaceOrder(new ProtoOANewOrderReq { SymbolId = 2, OrderType = ProtoOAOrderType.Limit, TradeSide = ProtoOATradeSide.Buy, Volume = 100000, LimitPrice = 1.2 });
+            await Ct.Until(() => calls == 1);
+            await account.Client.Server.PlaceOrder(new ProtoOANewOrderReq { SymbolId = 2, OrderType = ProtoOAOrderType.Market, TradeSide = ProtoOATradeSide.Sell, Volume = 100000 });
+            await Ct.Until(() => calls == 2);
             await account.Client.Server.PlaceOrder(new ProtoOANewOrderReq { SymbolId = 2, OrderType = ProtoOAOrderType.Market, TradeSide = ProtoOATradeSide.Sell, Volume = 3000000, Comment = "manual" });
 
             var folders = receivers.Select(r => r.TerminalHash.GetTasksFolder()).ToArray();
             await Ct.Until(() => folders.All(f => Directory.Exists(f) && Directory.GetFiles(f, "*.dat").Length == 1));
             var bodies = folders.Select(f => File.ReadAllText(Directory.GetFiles(f, "*.dat").Single()).Split(';')).ToArray();
 
-            // Order 2 opened position 3: sold 0.3 lot at the bid.
-            Assert.Equal(new[] { "2", "SELL", "GBPUSD", "1.27000" }, bodies[0].Take(4));
+            // Order 6 opened position 7: sold 0.3 lot at the bid.
+            Assert.Equal(new[] { "6", "SELL", "GBPUSD", "1.27000" }, bodies[0].Take(4));
             Assert.Equal(("0.600", "0.600", "0.300"), (bodies[0][6], bodies[0][9], bodies[1][6]));
-            Assert.Equal(("manual", "7000001", "PositionId:3&CtFlags:1&", "100", "ct-" + account.Hash), (bodies[0][8], bodies[0][12], bodies[0][16], bodies[0][17], bodies[0][18]));
+            Assert.Equal(("manual", "7000001", "PositionId:7&CtFlags:1&", "100", "ct-" + account.Hash), (bodies[0][8], bodies[0][12], bodies[0][16], bodies[0][17], bodies[0][18]));
+
+            await account.Client.SendMessage(new ProtoOACancelOrderReq { CtidTraderAccountId = 2000001, OrderId = 2 }, ProtoOAPayloadType.ProtoOaCancelOrderReq);
+            await Ct.Until(() => folders.All(f => Directory.GetFiles(f, "*.dat").Length == 2));
             source.Stop();
         }
     }

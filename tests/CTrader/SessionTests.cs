@@ -63,7 +63,7 @@ namespace WelroTor.Tests.CTrader
         }
 
         [Fact]
-        public async Task ALostStreamReconnectsAndAuthorisesTheAccountAgain()
+        public async Task ALostStreamOrARefusedTokenConnectsTheAccountAgain()
         {
             var account = await CtAccount<ReceiverInteractor>.Start(s => new ReceiverInteractor(s));
             var session = account.Interactor.Session;
@@ -77,6 +77,13 @@ namespace WelroTor.Tests.CTrader
             Assert.NotSame(lost, account.Client);
             await account.Client.Server.PlaceOrder(new ProtoOANewOrderReq { SymbolId = 2, OrderType = ProtoOAOrderType.Market, TradeSide = ProtoOATradeSide.Buy, Volume = 100000 });
             await Ct.Until(() => session.Account.Positions.Any(p => p.Symbol.Name == "GBPUSD"));
+
+            // A refused access token refreshes the tokens in place, and the account is connected again.
+            statuses.Clear();
+            var refreshToken = session.Info.RefreshToken;
+            await account.Client.SendMessage(new ProtoOAAccountAuthReq { CtidTraderAccountId = 2000001, AccessToken = string.Empty }, ProtoOAPayloadType.ProtoOaAccountAuthReq);
+            await Ct.Until(() => statuses.Contains(StatusType.Wait) && session.StatusType == StatusType.Connected);
+            Assert.NotEqual(refreshToken, session.Info.RefreshToken);
             account.Interactor.Stop();
         }
     }

@@ -167,6 +167,7 @@ namespace CTrader.Lib.v2.Interaction
                                 return;
                             
                             Session.Info.UpdateTokens(refreshTokensModel);
+                            Session.StatusType = StatusType.Connected;
 
                             continue;
                         }
@@ -195,32 +196,40 @@ namespace CTrader.Lib.v2.Interaction
                 {
                     while (reader.Reader.TryRead(out var value))
                     {
-                        // Tick updates only refresh the live view; Delete, Modify and Open go to
-                        // OnPositionUpdates only when the matching Is* check returns true, and
-                        // Reconcile or None are skipped.
-                        switch (value.Type)
+                        try
                         {
-                            case OperationType.None:
-                            case OperationType.Reconcile:
-                                continue;
-                            case OperationType.Tick:
-                                OnTick(value);
-                                continue;
-                            case OperationType.Delete:
-                                // IsDelete moves the position to history as a side effect before
-                                // deciding whether the subclass sees the update.
-                                if (!IsDelete(value)) continue;
-                                break;
-                            case OperationType.Modify:
-                                if (!IsModify(value)) continue;
-                                break;
-                            case OperationType.Open:
-                            case OperationType.Execution:
-                                if (!IsOpen(value)) continue;
-                                break;
-                        }
+                            // Tick updates only refresh the live view; Delete, Modify and Open go to
+                            // OnPositionUpdates only when the matching Is* check returns true, and
+                            // Reconcile or None are skipped.
+                            switch (value.Type)
+                            {
+                                case OperationType.None:
+                                case OperationType.Reconcile:
+                                    continue;
+                                case OperationType.Tick:
+                                    OnTick(value);
+                                    continue;
+                                case OperationType.Delete:
+                                    // IsDelete moves the position to history as a side effect before
+                                    // deciding whether the subclass sees the update.
+                                    if (!IsDelete(value)) continue;
+                                    break;
+                                case OperationType.Modify:
+                                    if (!IsModify(value)) continue;
+                                    break;
+                                case OperationType.Open:
+                                case OperationType.Execution:
+                                    if (!IsOpen(value)) continue;
+                                    break;
+                            }
 
-                        await OnPositionUpdates(value);
+                            await OnPositionUpdates(value);
+                        }
+                        catch (Exception e)
+                        {
+                            // One failed update is logged, and the updates after it are still read.
+                            Logger.Error(Session.Info.TerminalName, LoggerTag.CT_Error, e, "Position update not handled");
+                        }
                     }
                 }
             }
@@ -269,30 +278,37 @@ namespace CTrader.Lib.v2.Interaction
                 {
                     while (orderReader.Reader.TryRead(out var value))
                     {
-                        if (value.Type == OperationType.Tick)
+                        try
                         {
-                            UpdateInfo(new TerminalOrders {GetGridPendingOrder(value)});
-                            continue;
-                        }
-
-                        // A Modify with no difference between old and new values is ignored, as
-                        // are reconcile and empty updates.
-                        if (value.Type == OperationType.Reconcile || value.Type == OperationType.None ||
-                            value.Type == OperationType.Modify && !value.HasDiff)
-                            continue;
-
-                        // A filled pending order leaves the live pending list and is moved to
-                        // history but not passed on; a deleted one is moved to history and still
-                        // passed to OnOrderUpdates.
-                        if (value.Type == OperationType.Delete || value.Type == OperationType.Execution)
-                        {
-                            MoveToHistory(GetGridPendingOrder(value));
-
-                            if (value.Type == OperationType.Execution)
+                            if (value.Type == OperationType.Tick)
+                            {
+                                UpdateInfo(new TerminalOrders {GetGridPendingOrder(value)});
                                 continue;
-                        }
+                            }
 
-                        await OnOrderUpdates(value);
+                            // A Modify with no difference between old and new values is ignored, as
+                            // are reconcile and empty updates.
+                            if (value.Type == OperationType.Reconcile || value.Type == OperationType.None ||
+                                value.Type == OperationType.Modify && !value.HasDiff)
+                                continue;
+
+                            // A filled pending order leaves the live pending list and is moved to
+                            // history but not passed on; a deleted one is moved to history and still
+                            // passed to OnOrderUpdates.
+                            if (value.Type == OperationType.Delete || value.Type == OperationType.Execution)
+                            {
+                                MoveToHistory(GetGridPendingOrder(value));
+
+                                if (value.Type == OperationType.Execution)
+                                    continue;
+                            }
+
+                            await OnOrderUpdates(value);
+                        }
+                        catch (Exception e)
+                        {
+                            Logger.Error(Session.Info.TerminalName, LoggerTag.CT_Error, e, "Order update not handled");
+                        }
                     }
                 }
             }
@@ -325,7 +341,7 @@ namespace CTrader.Lib.v2.Interaction
 
             var position = updatePositionModel.New;
 
-            var symbol = Session.Account.Symbols.FirstOrDefault(s => s.Name == position.Symbol);
+            var symbol = Session.Account.Symbols.FirstOrDefault(s => s.Name == position?.Symbol);
 
             // A zero lot size would divide by zero, so such symbols yield no row.
             if (position == null || symbol == null || symbol.Data.LotSize == 0)
@@ -368,7 +384,7 @@ namespace CTrader.Lib.v2.Interaction
 
             var order = updateOrderModel.New;
 
-            var symbol = Session.Account.Symbols.FirstOrDefault(s => s.Name == order.Symbol);
+            var symbol = Session.Account.Symbols.FirstOrDefault(s => s.Name == order?.Symbol);
 
             if (order == null || symbol == null || symbol.Data.LotSize == 0)
                 return null;
