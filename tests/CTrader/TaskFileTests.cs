@@ -33,6 +33,11 @@ namespace WelroTor.Tests.CTrader
             Assert.NotEqual(0xEF, bytes[0]);
             Assert.Equal("7;BUY_LIMIT;EURUSD;1.08000;1.07000;1.10000;0.100;1700000000;c;0.250;2;5;7000001;1.500;2.000;1700003600;PositionId:9&CtFlags:6&;100;src",
                 System.Text.Encoding.UTF8.GetString(bytes));
+
+            // The receiver's reader can be stopped as soon as it is made (its watcher is built on
+            // the pool, so this is tried several times).
+            for (var i = 0; i < 10; i++)
+                new TaskFileReader(hash).Dispose();
         }
     }
 }

@@ -24,6 +24,7 @@ namespace CTrader.Lib.v2.Tasks.File
         private readonly string _tasksFolder;
         private FileSystemWatcher _fileWatcher;
         private CancellationTokenSource _cts;
+        private readonly Task _watcherCreation;
 
         public TaskFileReader(string terminalHash)
         {
@@ -35,9 +36,8 @@ namespace CTrader.Lib.v2.Tasks.File
             if (!Directory.Exists(_tasksFolder))
                 Directory.CreateDirectory(_tasksFolder);
 
-            // The watcher is built on a pool thread, so _fileWatcher can still be null right after
-            // the constructor returns.
-            Task.Run(() =>
+            // The watcher is built on a pool thread; Start and Stop wait until it exists.
+            _watcherCreation = Task.Run(() =>
             {
                 _fileWatcher = new FileSystemWatcher(_tasksFolder)
                 {
@@ -58,7 +58,14 @@ namespace CTrader.Lib.v2.Tasks.File
                 {
                     Logger.Error(_settings?.TerminalName, LoggerTag.CT_Task, e.GetException(), "FileWatcher error");
                     await Stop();
-                    ProcessThenStartAsync();
+                    try
+                    {
+                        await ProcessThenStartAsync();
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Error(_settings?.TerminalName, LoggerTag.CT_Task, ex, "Task folder not read, watching stopped");
+                    }
                 };
             });
         }
@@ -69,11 +76,13 @@ namespace CTrader.Lib.v2.Tasks.File
         private void Start()
         {
             _cts = new CancellationTokenSource();
+            _watcherCreation.Wait();
             _fileWatcher.EnableRaisingEvents = true;
         }
 
         public async Task Stop()
         {
+            _watcherCreation.Wait();
             _fileWatcher.EnableRaisingEvents = false;
             _cts?.Cancel();
         }
@@ -251,6 +260,8 @@ namespace CTrader.Lib.v2.Tasks.File
                             needIgnore = true;
                             openPartialTask.Volume = openPartialTask.PreviousVolume;
                             groupList.Remove(partialLots.First(t => t.Task == openPartialTask));
+                            // The merged full close replaces the other partials.
+                            tasks.RemoveAll(partialLots.Skip(1).Contains);
                         }
 
                         if (!needIgnore)
