@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using WelroTor.Lib.Data;
 using WelroTor.Lib.Data.Expert;
 using WelroTor.Lib.Data.Expert.CTrader.Receiver;
@@ -60,11 +62,24 @@ namespace WelroTor.Tests.Core
                 var clone = (ExpertData)expert.Clone();
                 Assert.True(clone.Equals(expert));
                 Assert.Equal(expert.Guid, clone.Guid);
+                Assert.Contains(clone, new HashSet<ExpertData> { expert });
 
                 var target = (ExpertData)expert.GetDefault();
                 CopyInto(expert, target);
                 Assert.True(target.EqualsSettings(expert), expert.GetType().Name);
                 Assert.NotEqual(expert.Guid, target.Guid);
+
+                // Each flag that a copy carries also tells two experts apart on its own.
+                foreach (var flag in expert.GetType().GetProperties().Where(p => p.PropertyType == typeof(bool) && p.CanWrite &&
+                             p.Name is not (nameof(ExpertData.AutoFixProblems) or nameof(ExpertData.Is64Bit))))
+                {
+                    var other = (ExpertData)expert.Clone();
+                    flag.SetValue(other, !(bool)flag.GetValue(other));
+                    Assert.False(other.EqualsSettings(expert), flag.Name);
+                    var copy = (ExpertData)expert.GetDefault();
+                    CopyInto(other, copy);
+                    Assert.True(copy.EqualsSettings(other), flag.Name);
+                }
 
                 // The copy shares no list with its original.
                 if (expert is BaseReceiverData r1)

@@ -374,11 +374,11 @@ public bool EqualsBool(IExpertData other) =>
 	}
 
 	/// <summary>
-	/// Uses the object's identity hash, so two instances that Equals reports as equal can still
-	/// hash differently.
+	/// Uses the Guid, which Equals compares, so two instances that Equals reports as equal hash
+	/// the same.
 	/// </summary>
 	public override int GetHashCode() =>
-		base.GetHashCode();
+		Guid.GetHashCode();
 
 	/// <summary>
 	/// NameInScheme starts as an empty string, so a new instance prints as empty text.

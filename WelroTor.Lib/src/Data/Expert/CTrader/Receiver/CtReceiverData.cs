@@ -113,11 +113,12 @@ namespace WelroTor.Lib.Data.Expert.CTrader.Receiver
         public void CloneBool(CtReceiverData clone)
         {
             base.CloneBool(clone);
+            clone.CtIsLive = this.CtIsLive;
         }
 
         public bool EqualsBool(CtReceiverData other)
         {
-            return base.EqualsBool(other);
+            return base.EqualsBool(other) && this.CtIsLive == other.CtIsLive;
         }
 
         #endregion Bool

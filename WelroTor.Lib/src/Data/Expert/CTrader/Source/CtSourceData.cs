@@ -115,11 +115,12 @@ namespace WelroTor.Lib.Data.Expert.CTrader.Source
         {
             base.CloneBool(clone);
             clone.IsOpenOrdersTrackAutoDecrement = this.IsOpenOrdersTrackAutoDecrement;
+            clone.CtIsLive = this.CtIsLive;
         }
 
         public bool EqualsBool(CtSourceData other)
         {
-            return base.EqualsBool(other) && this.IsOpenOrdersTrackAutoDecrement == other.IsOpenOrdersTrackAutoDecrement;
+            return base.EqualsBool(other) && this.IsOpenOrdersTrackAutoDecrement == other.IsOpenOrdersTrackAutoDecrement && this.CtIsLive == other.CtIsLive;
         }
 
         #endregion Bool
