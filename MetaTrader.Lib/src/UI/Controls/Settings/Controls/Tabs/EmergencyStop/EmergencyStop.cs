@@ -77,8 +77,9 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.EmergencyStop
             }
 
             // On a platform other than MetaTrader Context is null, because the error content is
-            // not an EmergencyStopViewModel, so this line would throw.
-            Context.TitleProperty = Title;
+            // not an EmergencyStopViewModel, and the error is shown without a title.
+            if (Context != null)
+                Context.TitleProperty = Title;
         }
 
     }

@@ -79,8 +79,9 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.EventSounds
             }
 
             // On a platform other than MetaTrader Context is null, because the error content is
-            // not an EventSoundsViewModel, so this line would throw.
-            Context.TitleProperty = Title;
+            // not an EventSoundsViewModel, and the error is shown without a title.
+            if (Context != null)
+                Context.TitleProperty = Title;
         }
 
     }

@@ -89,8 +89,9 @@ namespace MetaTrader.Lib.UI.Controls.Settings.Controls.Tabs.Problems
             }
 
             // On a non-MetaTrader platform Context is null here, because the error content is not
-            // a ProblemsViewModel, so this line would throw.
-            Context.TitleProperty = Title.Long;
+            // a ProblemsViewModel, and the error is shown without a title.
+            if (Context != null)
+                Context.TitleProperty = Title.Long;
         }
 
     }
